@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MyApplication
+{
+    public static class SystemMessageLabel
+    {
+        private static void CollisionCheck()
+        {
+        }
+    }
+};
