@@ -104,7 +104,7 @@ public class BinarySerializer
 
 		byte[] byte_array = null;
 
-		if(! ConsoleSaveManager.GetVirtualFileData(filename, out byte_array))
+		if(! ConsoleSaveManager.GetVirtualFileData(filename, ref byte_array))
 			return false; // 仮想セーブデータの上限を超えていたら終了する。
 
 		ms = new MemoryStream(byte_array);

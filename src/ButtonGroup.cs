@@ -245,7 +245,7 @@ public class ButtonGroup : MonoBehaviour
     /// <summary>
     /// ボタングループを有効化。
     /// </summary>
-    public void Activate(bool clear_state)
+    public void Activate(bool clear_state = false)
 	{
 		if (this.is_active_)
 			return;

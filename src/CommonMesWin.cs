@@ -5,7 +5,6 @@
  * sits on the frame as its child, so Update can cross-fade the old and new frames. Start must run
  * before the other calls, since it finds the text object and builds the clone.
  */
-using Fungus;
 using MyApplication;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TNRD;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;

@@ -8,8 +8,6 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-using CriWare;
-
 /// <summary>
 /// ロードしてきたAssetBundleの中からファイル名でアセットを取得する.
 /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -82,7 +81,7 @@ public class MenuItemSelect : Selectable, SelectableInterface
                 parent_buttonGroup.OnButtonSelected(this);
                 if (select_se_enabled_)
                 {
-                    SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+                    SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
                 }
             }
         }
@@ -183,7 +182,7 @@ public class MenuItemSelect : Selectable, SelectableInterface
 
     public void ValueIncrement()
     {
-        SoundManager.Instance.PlaySE(Label.SE.CLICK);
+        SoundManager.Instance.PlaySE(MyApplication.Label.SE.CLICK);
 
         this.animator_.Play("MenuItemSelectRight");
         label_index_++;
@@ -202,7 +201,7 @@ public class MenuItemSelect : Selectable, SelectableInterface
 
     public void ValueDecrement()
     {
-        SoundManager.Instance.PlaySE(Label.SE.CLICK);
+        SoundManager.Instance.PlaySE(MyApplication.Label.SE.CLICK);
 
         this.animator_.Play("MenuItemSelectLeft");
         label_index_--;

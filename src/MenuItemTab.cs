@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -152,7 +151,7 @@ public class MenuItemTab : Selectable, SelectableInterface
         {
             if (temp_select_index_ != index)
             {
-                SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+                SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
             }
         }
         
@@ -177,7 +176,7 @@ public class MenuItemTab : Selectable, SelectableInterface
             {
                 if (select_se_enabled_)
                 {
-                    SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+                    SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
                 }
                 parent_buttonGroup.OnButtonSelected(this);
             }
@@ -303,7 +302,7 @@ public class MenuItemTab : Selectable, SelectableInterface
 
     public void ValueIncrement()
     {
-        SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+        SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
 
         temp_select_index_++;
         while (disabled_item_index.Contains(temp_select_index_))
@@ -324,7 +323,7 @@ public class MenuItemTab : Selectable, SelectableInterface
 
     public void ValueDecrement()
     {
-        SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+        SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
 
         temp_select_index_--;
         while (disabled_item_index.Contains(temp_select_index_))
@@ -350,7 +349,7 @@ public class MenuItemTab : Selectable, SelectableInterface
         if (temp_select_index_ == -1) return;
         if (disabled_item_index.Contains(temp_select_index_)) return;
         select_index_ = temp_select_index_;
-        SoundManager.Instance.PlaySE(Label.SE.CLICK);
+        SoundManager.Instance.PlaySE(MyApplication.Label.SE.CLICK);
 
 
         if (parent_buttonGroup)

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using System.IO;
 using System;
 using System.Security.Cryptography;
-using CriWare;
 using System.Collections.Generic;
 using System.Linq;
 

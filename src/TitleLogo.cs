@@ -11,11 +11,11 @@ public class TitleLogo : MonoBehaviour
 	// Use this for initialization
 	IEnumerator Start ()
 	{
-		SplashScreen.Begin();
+		UnityEngine.Rendering.SplashScreen.Begin();
 
-		while( !SplashScreen.isFinished )
+		while( !UnityEngine.Rendering.SplashScreen.isFinished )
 		{
-			SplashScreen.Draw();
+			UnityEngine.Rendering.SplashScreen.Draw();
 			yield return null;
 		}
 		

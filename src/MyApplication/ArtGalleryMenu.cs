@@ -125,7 +125,7 @@ namespace MyApplication
 			var video_player = transform.Find("VideoPlayerSub").GetComponent<VideoPlayerControl>();
 			if(!SingletonMonoBehaviour<UserData>.Instance.GetIsLowResolutionMode())
 			{
-				video_player.PlayMovie("MOV_config_effect.mp4", isLoopEdge : true, preStartDelay : 0f, speed : 1f, isSkipEnable : true);
+				video_player.PlayMovie("MOV_config_effect.mp4", loop_flag : true, fade_duration : 0f, disp_alpha : 1f, auto_hide : true);
 				while(!video_player.IsDisp())
 				{
 					yield return null;
@@ -133,7 +133,7 @@ namespace MyApplication
 			}
 
 			SingletonMonoBehaviour<UserData>.Instance.SetNovelFlag("sf.enterArtGallery", 1);
-			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(duration_ : 0.5f);
+			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(fadetime : 0.5f);
 			yield return null;
 		}
 
@@ -273,7 +273,7 @@ namespace MyApplication
 		private IEnumerator ExitMenuCoroutine()
 		{
 			{
-				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, duration_ : 0.5f);
+				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, fadetime : 0.5f);
 
 				//フェードが終わるまで待機
 				while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -673,7 +673,7 @@ namespace MyApplication
 				image_anim.change_immediate();
 
 				//フェードアウトさせる
-				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(duration_ : 0.5f);
+				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(fadetime : 0.5f);
 				while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
 				{
 					yield return null;
@@ -823,7 +823,7 @@ namespace MyApplication
 			SetCaption(false, false);
 			SetCaptionDisp(true);
 
-			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, duration_ : 0.5f);
+			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, fadetime : 0.5f);
 
 			//フェードが終わるまで待機
 			while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -835,7 +835,7 @@ namespace MyApplication
 			var movie_image = transform.Find("MovieImage");
 			var white_image = transform.Find("WhiteImage");
 
-			video_player.PlayMovie(image_file_name, isLoopEdge: true, preStartDelay: 0, speed: 1, isSkipEnable: true);
+			video_player.PlayMovie(image_file_name, loop_flag: true, fade_duration: 0, disp_alpha: 1, auto_hide: true);
 			while(video_player.IsPreparing())
 			{
 				yield return null;
@@ -847,7 +847,7 @@ namespace MyApplication
 			var old_pos = movie_image.GetSiblingIndex();
 			movie_image.SetSiblingIndex(white_image.GetSiblingIndex() + 1);
 
-			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(duration_ : 0.5f);
+			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(fadetime : 0.5f);
 
 			//フェードが終わるまで待機
 			while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -889,7 +889,7 @@ namespace MyApplication
 				yield return null;
 			}
 
-			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, duration_ : 0.5f);
+			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, fadetime : 0.5f);
 
 			//フェードが終わるまで待機
 			while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -902,7 +902,7 @@ namespace MyApplication
 			white_image.GetComponent<Image>().enabled = false;
 			if(!SingletonMonoBehaviour<UserData>.Instance.GetIsLowResolutionMode())
 			{
-				video_player.PlayMovie("MOV_config_effect.mp4", isLoopEdge: true, preStartDelay: 0, speed: 1, isSkipEnable: true);
+				video_player.PlayMovie("MOV_config_effect.mp4", loop_flag: true, fade_duration: 0, disp_alpha: 1, auto_hide: true);
 				while(video_player.IsPreparing())
 				{
 					yield return null;
@@ -915,7 +915,7 @@ namespace MyApplication
 			//閉じると判定した場合
 			if(next_move_ == NEXT_MOVE.CLOSE)
 			{
-				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(duration_ : 0.5f);
+				SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(fadetime : 0.5f);
 
 				//フェードが終わるまで待機
 				while(SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -962,7 +962,7 @@ namespace MyApplication
 			SoundManager.Instance.PlaySE(SE.金貨の音);
 
 			//フェードアウトさせる
-			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, duration_: 0.5f);
+			SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK, fadetime: 0.5f);
 			yield return new WaitForSecondsRealtime(0.1f);
 
 			CommonDialog.HideMessageDialog();

@@ -299,7 +299,7 @@ namespace MyApplication
                 yield return null;
             }
 
-            var fade_request = SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK,0.5f);
+            SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeIn(FadeManager.FadeTypeEnum.FADE_BLACK,0.5f);
 
             //fadeの表示を待つ
             while (SingletonMonoBehaviour<FadeManager>.Instance.isChanging())
@@ -312,7 +312,7 @@ namespace MyApplication
             yield return null;
 
 
-            fade_request = SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(0.5f);
+            SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(0.5f);
             voice_saving_flag = false;
 
             yield return null;

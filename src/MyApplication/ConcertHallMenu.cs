@@ -313,7 +313,7 @@ namespace MyApplication {
             if (button2.name.IndexOf("PageTab") != -1)
             {
                 MenuItemTab mit = button2.GetComponent<MenuItemTab>();
-                int index = mit.GetValue();
+                int index = (int)mit.GetValue();
                 return;
             }
             if (button2.name.IndexOf("LButton") != -1)

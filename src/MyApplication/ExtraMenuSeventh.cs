@@ -224,11 +224,11 @@ namespace MyApplication
             {
                 foreach (var i in SingletonMonoBehaviour<MenuFontDataManager>.Instance.menu_font_list)
                 {
-                    if (i.font_name[(int)MenuFontDataManager.MenuFontData.FontIndex.JPN] == text.font.name && i.mat_name[(int)MenuFontDataManager.MenuFontData.FontIndex.JPN] == "" && found_font_data_ == null)
+                    if (i.font_name[(int)defs.LangIndex.JP] == text.font.name && i.mat_name[(int)defs.LangIndex.JP] == "" && found_font_data_ == null)
                     {
                         found_font_data_ = i;       //フォントは写っているけど、マテリアルがリセットされている場合だけ特殊な登録
                     }
-                    if (i.font_name[(int)MenuFontDataManager.MenuFontData.FontIndex.JPN] == text.font.name && i.mat_name[(int)MenuFontDataManager.MenuFontData.FontIndex.JPN] == text.fontSharedMaterial.name)
+                    if (i.font_name[(int)defs.LangIndex.JP] == text.font.name && i.mat_name[(int)defs.LangIndex.JP] == text.fontSharedMaterial.name)
                     {
                         found_font_data_ = i;
                         break;

@@ -195,7 +195,7 @@ namespace MyApplication
         /// パラメータ確定できた瞬間に実行するので、値を退避するタイミングとしては操作できる一瞬前を意味する
         /// </summary>
         /// <param name="reserved"></param>
-        void RequestBackSave(bool reserved)
+        public void RequestBackSave(bool reserved)
         {
             // セーブデータ作成
             TransitionManager.BinarySerializerStack bin = new TransitionManager.BinarySerializerStack();
@@ -352,7 +352,7 @@ namespace MyApplication
             save_info_serializer.BeginSave(SAVEDATA_VERSION_LANG_CHANGE);
             SerializeInfo(save_info_serializer);
             byte[] savedata_info_bytes = null;
-            save_info_serializer.EndSave(ref savedata_info_bytes);
+            save_info_serializer.EndSave(out savedata_info_bytes);
 
             SaveRequestManager.RequestHandle req_handle = SaveRequestManager.Instance.RequestGameSave
             (   
@@ -397,7 +397,7 @@ namespace MyApplication
         public byte[] GetSaveDataBytes()
         {
             byte[] point_save_bytes = null;
-            binary_serializer.EndSave(ref point_save_bytes);
+            binary_serializer.EndSave(out point_save_bytes);
 
             return point_save_bytes;
         }

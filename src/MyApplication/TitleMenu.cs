@@ -550,19 +550,19 @@ namespace MyApplication{
         public static void OpenRoyaumeURL()
         {
             // 言語によってリンク先を変える
-            if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LanguageType.FRENCH)
+            if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.FR)
             {
                 Application.OpenURL("https://studio.example/royaume_fr/royaume.html");
             }
-            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LanguageType.ENGLISH)
+            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.EN)
             {
                 Application.OpenURL("https://studio.example/royaume_en/royaume.html");
             }
-            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LanguageType.SIMPLE_CHINESE)
+            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.CH_SC)
             {
                 Application.OpenURL("https://studio.example/royaume_sc/royaume.html");
             }
-            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LanguageType.TRADITIONAL_CHINESE)
+            else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.CH_TC)
             {
                 Application.OpenURL("https://studio.example/royaume_tc/royaume.html");
             }

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Lib;
 
 namespace MyApplication
 {
@@ -76,7 +75,7 @@ namespace MyApplication
             UserData.Instance.SetNovelFlag("sf.append", 1);
             UserData.Instance.SetNovelFlag("sf.mainprologue", 1);
 
-            Lib.TrophyManager.allowTrophyAwarding = true;
+            TrophyManager.allowTrophyAwarding = true;
 
             SaveRequestManager.RequestHandle save_request_handle = UserData.Instance.SaveSystemData();
 

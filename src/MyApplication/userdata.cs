@@ -378,7 +378,7 @@ namespace MyApplication
       serializer.BeginSave(USER_DATA_CURRENT_VERSION);
       Serialize(serializer);
       byte[] systemDataBytes = null;
-      serializer.EndSave(ref systemDataBytes);
+      serializer.EndSave(out systemDataBytes);
       Debug.Log("attempting to save " + systemDataBytes.Length.ToString() + " bytes...");
 
       return SaveRequestManager.Instance.RequestSystemSave(systemDataBytes);

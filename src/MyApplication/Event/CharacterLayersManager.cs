@@ -6,38 +6,6 @@ using System;
 namespace MyApplication.Event
 {
 
-    public class LayerMotionData
-    {
-        [SerializeField]
-        public string Name;
-        public BinaryTimerFloat chara_x;
-        public BinaryTimerFloat chara_y;
-        public int loop;
-        public int loopx;
-        public int loopy;
-
-        public void Init(string name, string locatex, string locatey, int loop, int loopx, int loopy)
-        {
-            Name = name;
-            chara_x = new BinaryTimerFloat();
-            chara_x.BisecTimeFloat(locatex);
-            this.loop = loop;
-            chara_y = new BinaryTimerFloat();
-            chara_y.BisecTimeFloat(locatey);
-            this.loopx = loopx;
-            this.loopy = loopy;
-        }
-
-
-        public Vector2 GetPosition(float passed_time)
-        {
-            float x = chara_x.GetCurrentPosition(passed_time, loop);
-            float y = chara_y.GetCurrentPosition(passed_time, loopy);
-            return new Vector2(x, y);
-        }
-    };
-
-
     public class CharacterLayersManager
     {
         static int PARTS_NUM = 4;

@@ -1,4 +1,3 @@
-using MyApplication.Common;
 using MyApplication.Label;
 using System;
 using System.Collections;
@@ -329,7 +328,7 @@ namespace MyApplication.Event
 			}
 			else
 			{
-				sprite = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetData<UnityEngine.U2D.SpriteAtlas>("fgimage_pack", storage.Substring(0, storage.IndexOf("_"))).GetSprite(storage);
+				sprite = ((UnityEngine.U2D.SpriteAtlas)SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetData("fgimage_pack", storage.Substring(0, storage.IndexOf("_")))).GetSprite(storage);
 				if (!sprite)
 				{
 					Debug.LogError("Image:"+ storage+ " is not found.");

@@ -1,5 +1,3 @@
-using MyApplication.Common;
-
 namespace MyApplication.Label
 {
     public enum BGM

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Sprite: a rectangle of a texture; drawn nowhere.
+namespace UnityEngine
+{
+	public class Sprite : Object
+	{
+		internal Sprite() { }
+
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+		{
+			return new Sprite { texture = texture, rect = rect };
+		}
+	}
+}

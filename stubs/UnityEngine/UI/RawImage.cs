@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.UI.RawImage (Unity UI): keeps texture and uvRect. Draws nothing.
+namespace UnityEngine.UI
+{
+	public class RawImage : Graphic
+	{
+		public Texture texture { get; set; }
+		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+	}
+}
