@@ -255,7 +255,7 @@ namespace MyApplication
 				return;
 			}
 			string file = VOICELabel.GetFileName(voice);
-			if( false ) {
+			if( IsMuteVoice(file) ) {
 				return;
 			}
 			AudioClip clip;

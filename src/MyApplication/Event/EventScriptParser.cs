@@ -2617,7 +2617,7 @@ namespace MyApplication.Event
 			public CallCommand( string str, EventScriptParser script )
 			{
 				target = getParam( str, "target", true );
-				line_number = script.script_reader_.reading_line_number;
+				line_number = script.script_reader_.reading_line_number + 1;
 			}
 			public override IEnumerator exec( EventScriptParser script )
 			{

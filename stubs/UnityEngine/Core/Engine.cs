@@ -45,12 +45,15 @@ namespace StandIn
 		/// <summary>The repository's folder: the first above this program that holds Game.sln.</summary>
 		public static string RepositoryFolder {
 			get {
-				foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+				foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(SourceFile()) })
 					for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 						if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return d.FullName;
 				return Directory.GetCurrentDirectory();
 			}
 		}
+
+		/// <summary>Where this file was compiled from: found again when the program runs from another folder.</summary>
+		static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = "") { return path; }
 
 		static void SetDefaultFolders()
 		{

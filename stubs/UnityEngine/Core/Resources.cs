@@ -77,7 +77,11 @@ namespace UnityEngine
 		}
 
 		public bool Contains(string assetName) { return true; }
-		public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Sprite)); }
+		/// <summary>An untyped load gives what such a bundle packs: sprite atlases in a "_pack" bundle, else textures.</summary>
+		public Object LoadAsset(string assetName)
+		{
+			return LoadAsset(assetName, name.EndsWith("_pack") ? typeof(UnityEngine.U2D.SpriteAtlas) : typeof(Texture2D));
+		}
 		public T LoadAsset<T>(string assetName) where T : Object { return LoadAsset(assetName, typeof(T)) as T; }
 		public Object LoadAsset(string assetName, Type type)
 		{

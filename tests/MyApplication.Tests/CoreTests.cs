@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace MyApplication.Tests
+{
+	public class CoreTests
+	{
+		// EvalFunction is internal to MyApplication: its public static methods are reached by name.
+		static readonly Type Eval = typeof(BinarySerializer).Assembly.GetType("EvalFunction", true);
+
+		static object Call(string method, params object[] args)
+		{
+			try { return Eval.GetMethod(method).Invoke(null, args); }
+			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+		static int EvalInt(string exp, Dictionary<string, int> vars = null) { return (int)Call("EvalInt", exp, vars ?? new Dictionary<string, int>()); }
+		static bool EvalBoolean(string exp, Dictionary<string, int> vars = null) { return (bool)Call("EvalBoolean", exp, vars ?? new Dictionary<string, int>()); }
+
+		// ---- BinarySerializer ----
+
+		[Theory]
+		[InlineData(false)]	// from a byte array
+		[InlineData(true)]	// from a virtual file, read through a stream
+		public void Binary_SaveThenLoad_RoundTripsEveryType_AndTheVersionCode(bool fromVirtualFile)
+		{
+			StandIn.Engine.Reset();
+			int i = -42; float f = 1.5f; bool b = true; string s = "héllo"; string empty = "";
+			var set = new HashSet<int> { 3, 7, 11 };
+			Vector2 v2 = new Vector2(1, 2); Vector3 v3 = new Vector3(3, 4, 5); Vector4 v4 = new Vector4(6, 7, 8, 9);
+			var save = new BinarySerializer();
+			save.BeginSave(12);
+			save.Serialize(ref i); save.Serialize(ref f); save.Serialize(ref b); save.Serialize(ref s); save.Serialize(ref empty);
+			save.Serialize(ref set); save.Serialize(ref v2); save.Serialize(ref v3); save.Serialize(ref v4);
+			save.EndSave(out byte[] bytes);
+
+			var load = new BinarySerializer();
+			if (fromVirtualFile) {
+				ConsoleSaveManager.WriteVirtualFileData("test/sys_save", bytes);
+				Assert.True(load.BeginLoad("test/sys_save"));
+			}
+			else Assert.True(load.BeginLoad(ref bytes));
+			int i2 = 0; float f2 = 0; bool b2 = false; string s2 = null, empty2 = null;
+			var set2 = new HashSet<int> { 99 };
+			Vector2 w2 = default; Vector3 w3 = default; Vector4 w4 = default;
+			load.Serialize(ref i2); load.Serialize(ref f2); load.Serialize(ref b2); load.Serialize(ref s2); load.Serialize(ref empty2);
+			load.Serialize(ref set2); load.Serialize(ref w2); load.Serialize(ref w3); load.Serialize(ref w4);
+			load.EndLoad();
+			ConsoleSaveManager.systemSaveData = null;
+
+			Assert.Equal(12, load.VersionCode);
+			Assert.Equal((i, f, b, s, empty), (i2, f2, b2, s2, empty2));
+			Assert.Equal(set, set2);
+			Assert.Equal((v2, v3, v4), (w2, w3, w4));
+		}
+
+		[Fact]
+		public void Binary_Header_IsTheLengthPrefixedWordVersion_ThenTheCode()
+		{
+			StandIn.Engine.Reset();
+			var save = new BinarySerializer();
+			save.BeginSave(7001);
+			save.EndSave(out byte[] bytes);
+
+			Assert.Equal(15, bytes.Length);
+			Assert.Equal(7, BitConverter.ToInt32(bytes, 0));
+			Assert.Equal("version", Encoding.UTF8.GetString(bytes, 4, 7));
+			Assert.Equal(7001, BitConverter.ToInt32(bytes, 11));
+		}
+
+		[Fact]
+		public void Binary_LoadOfAMissingVirtualFile_Fails()
+		{
+			StandIn.Engine.Reset();
+			ConsoleSaveManager.systemSaveData = null;
+			Assert.False(new BinarySerializer().BeginLoad("test/sys_save"));
+		}
+
+		// ---- CsvParser ----
+
+		[Fact]
+		public void Csv_QuotedCommas_StayInTheirField()
+		{
+			StandIn.Engine.Reset();
+			var csv = new CsvParser(new TextAsset("1,\"Hello, world\",x\n2,\"a,b,c\",\"\""));
+			Assert.Equal(new[] { "Hello, world", "x", "a,b,c", "" },
+				new[] { csv.getValue(0, 1), csv.getValue(0, 2), csv.getValue(1, 1), csv.getValue(1, 2) });
+			Assert.Equal(3, csv.getColNum());
+		}
+
+		[Fact]
+		public void Csv_ShortLines_AreSkippedOrReadAsEmptyCells()
+		{
+			StandIn.Engine.Reset();
+			// lines of 0 or 1 characters are not rows; a short row reads "" past its end
+			var csv = new CsvParser(new TextAsset("id,name,flag\r\n\r\nx\r\n7,Ann\r\n"));
+			Assert.Equal(2, csv.getRowNum());
+			Assert.Equal("Ann", csv.getValue(1, 1));
+			Assert.Equal(7, csv.getValueAsInt(1, 0));
+			Assert.Equal("", csv.getValue(1, 2));
+		}
+
+		// ---- EvalFunction ----
+
+		[Theory]
+		[InlineData("1+2*3", 7)]
+		[InlineData("2*3-4/2", 4)]
+		[InlineData("10-4-3", 3)]
+		[InlineData("(1+2)*3", 9)]
+		[InlineData("7/2", 3)]
+		[InlineData(" 2 + 2 ", 4)]
+		[InlineData("-5", -5)]
+		[InlineData("(2>1)+2", 3)]	// a bracketed comparison counts as 1 or 0
+		public void EvalInt_Operators_AndPrecedence(string exp, int expected)
+		{
+			StandIn.Engine.Reset();
+			Assert.Equal(expected, EvalInt(exp));
+		}
+
+		[Theory]
+		[InlineData("3>2", true)]
+		[InlineData("2>=3", false)]
+		[InlineData("2<=2", true)]
+		[InlineData("2<1", false)]
+		[InlineData("1+1==2", true)]
+		[InlineData("1!=1", false)]
+		[InlineData("(1+1)*2==4", true)]
+		[InlineData("1>2||2>1", true)]
+		[InlineData("1<2&&3>4", false)]
+		[InlineData("1<2||1>2&&1>2", false)]	// no precedence: read left to right
+		[InlineData("True", true)]
+		[InlineData("false", false)]
+		public void EvalBoolean_Comparisons_AndLogic(string exp, bool expected)
+		{
+			StandIn.Engine.Reset();
+			Assert.Equal(expected, EvalBoolean(exp));
+		}
+
+		[Fact]
+		public void Eval_Variables_ResolveByTheirFullName_UnknownIsZeroWithAWarning()
+		{
+			StandIn.Engine.Reset();
+			var vars = new Dictionary<string, int> { { "f.a", 5 }, { "sf.b", 2 } };
+			Assert.Equal(11, EvalInt("f.a*sf.b+1", vars));
+			Assert.True(EvalBoolean("sf.b", vars));
+			Assert.True(EvalBoolean("(f.a+1)>5", vars));
+
+			Assert.Equal(1, EvalInt("f.none+1", vars));
+			Assert.False(EvalBoolean("sf.gone", vars));
+			Assert.Contains(StandIn.Engine.Log, l => l.Contains("f.none"));
+			Assert.Contains(StandIn.Engine.Log, l => l.Contains("sf.gone"));
+		}
+
+		[Fact]
+		public void EvalSubstitute_StoresTheValue_OrTheComparisonAsOneOrZero_AndReportsIt()
+		{
+			StandIn.Engine.Reset();
+			var vars = new Dictionary<string, int> { { "f.a", 5 } };
+			var changed = new List<string>();
+			Action<string, int> onChanged = (name, value) => changed.Add(name + "=" + value);
+
+			Call("EvalSubstitute", "f.c = f.a+1", vars, onChanged);
+			Call("EvalSubstitute", "sf.ok=f.a==5", vars, onChanged);
+			Call("EvalSubstitute", "f.a=f.a*2", vars, onChanged);
+
+			Assert.Equal(new[] { "f.c=6", "sf.ok=1", "f.a=10" }, changed);
+			Assert.Equal((6, 1, 10), (vars["f.c"], vars["sf.ok"], vars["f.a"]));
+		}
+	}
+}
