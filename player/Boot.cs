@@ -6,7 +6,6 @@ using MyApplication;
 using StandIn;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.InputSystem.UI;
 
 namespace Player
 {
@@ -32,22 +31,22 @@ namespace Player
 			Engine.RegisterPrefab("Prefabs/TransitionManager", g => g.AddComponent<TransitionManager>());
 			Engine.RegisterPrefab("Prefabs/QuakeControlManager", g => g.AddComponent<QuakeControlManager>());
 			Engine.RegisterPrefab("Prefabs/ConsoleSaveManager", g => { g.AddComponent<ConsoleSaveManager>(); g.AddComponent<SaveRequestManager>(); });
+			Engine.RegisterPrefab("Prefabs/ruby_text", g => { g.AddComponent<TMPro.TextMeshProUGUI>(); g.AddComponent<TextUpdater>(); });
 			Engine.RegisterScene("SplashScene", Scenes.BuildSplashScene);
 			Engine.RegisterScene("NovelScene", Scenes.BuildNovelScene);
 		}
 
 		/// <summary>
-		/// Makes every manager: the DontDestroyOnLoad object "Managers" (input, event system, the data tables'
-		/// managers, asset bundles, novel strings, macros) and a GlobalObjectCreator, which instantiates the
-		/// registered prefabs (SoundManager, …, ConsoleSaveManager). Their Start runs on the next frame.
+		/// Makes every manager, each kept across scenes: "Managers" (input, the data tables' managers, novel
+		/// strings, macros, asset bundles), "EventSystem" (with its input module), and a GlobalObjectCreator,
+		/// which instantiates the registered prefabs (SoundManager, …, ConsoleSaveManager). Their Start runs
+		/// on the next frame.
 		/// </summary>
 		public static GameObject CreateManagers()
 		{
 			var m = new GameObject("Managers");
 			m.SetActive(false);
-			m.AddComponent(Internal("MyInput"));
-			m.AddComponent<EventSystem>();
-			m.AddComponent<InputSystemUIInputModule>();
+			m.AddComponent<MyInput>();
 			m.AddComponent<SystemMessageDataManager>().csv_files = Tables("SystemMessageData");
 			m.AddComponent<LanguageDataManager>().csv_files = Tables("LanguageData");
 			m.AddComponent<MesWinSettingDataManager>().csv_files = Tables("MesWinFontData", "NameTagFontData");
@@ -58,6 +57,12 @@ namespace Player
 			m.AddComponent<MyAssetBundleManager>();
 			Object.DontDestroyOnLoad(m);
 			m.SetActive(true);
+			var events = new GameObject("EventSystem");
+			events.SetActive(false);
+			events.AddComponent<EventSystem>();
+			events.AddComponent<PS4InputModule>();
+			Object.DontDestroyOnLoad(events);
+			events.SetActive(true);
 			new GameObject("GlobalObjectCreator").AddComponent<GlobalObjectCreator>();
 			return m;
 		}
@@ -65,7 +70,7 @@ namespace Player
 		/// <summary>Starts a script as the title screen's start button does: main scenario root, then the novel scene.</summary>
 		public static void Start(string script)
 		{
-			Internal("MyApplication.Event.NovelUtil").GetMethod("set_param").Invoke(null, new object[] { 800F, 600F, "scenario/" });
+			MyApplication.Event.NovelUtil.set_param(800F, 600F, "scenario/");
 			TransitionManager.Instance.RequestNovelScene(script);
 		}
 

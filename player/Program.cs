@@ -1,19 +1,20 @@
-// The start: does the engine's part of starting the game (see README.md).
+// The start: does the engine's part of starting the game (see README.md). Usage: Player <script>;
+// keys are read from standard input, one a line (an empty line is Enter).
 using System;
-using StandIn;
-using UnityEngine;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Player.Boot.Register();
-		Player.Boot.CreateManagers();
-		Engine.Frames(3);
-		foreach (string n in new[] { "Managers", "SoundManager", "CharaYOffsetDataManager", "MessWinDataManager", "UserDataManager", "FadeManager", "TransitionManager", "QuakeControlManager", "ConsoleSaveManager" })
-			Console.WriteLine(n + ": " + (GameObject.Find(n) != null));
-		Console.WriteLine(MyApplication.SystemMessageDataManager.GetMessage(MyApplication.Label.SystemMessage.SAVELOAD_LOADING));
-		foreach (var l in Engine.Log) if (!l.StartsWith("Log")) Console.WriteLine(l);
+		if (args.Length < 1) {
+			Console.Error.WriteLine("usage: Player <script>");
+			return 1;
+		}
+		var session = new Player.Session(Console.Out, args[0]);
+		session.Boot();
+		string line;
+		while ((line = Console.In.ReadLine()) != null)
+			if (!session.Key(line)) Console.Error.WriteLine("unknown key: " + line);
 		return 0;
 	}
 }

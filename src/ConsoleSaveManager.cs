@@ -133,6 +133,7 @@ public class ConsoleSaveManager : MonoBehaviour
 
 		isLoadingPage = true;
 		loadCorrupt = false;
+		loadWasDataFound = false;
 	
 		string path = MyApplication.NovelSceneMain.GetSaveDirName() + "/page"+liveSavePage.ToString()+".sav";
 
@@ -279,6 +280,16 @@ public class ConsoleSaveManager : MonoBehaviour
 			settings.saveLocation = ES2Settings.SaveLocation.ByteArray;
 
 			ES2Reader reader = ES2Reader.Create(saveDataBytes, settings);
+			try
+			{
+				for (int i = 0; i < 20; i++) reader.Read<VitaSaveEntry>("saveEntry" + i.ToString());
+			}
+			catch (System.Exception)
+			{
+				reader.Dispose();
+				loadCorrupt = true;
+				return;
+			}
 			instance.StartCoroutine(ReadVirtualFileAsync(reader));
 
 		}

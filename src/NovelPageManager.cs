@@ -218,9 +218,9 @@ public class NovelPageManager : MonoBehaviour {
 
 	//Back側にForeの要素を乗せる
 	public void Backlay() {
-		for( int ii = 0; ii < backPage.transform.childCount; ii++ ) {
+		for( int ii = backPage.transform.childCount - 1; ii >= 0; ii-- ) {
 			Image obj = backPage.transform.GetChild(ii).gameObject.GetComponent<Image>();
-			GameObject.Destroy(backPage.transform.GetChild(ii).gameObject);
+			GameObject.DestroyImmediate(backPage.transform.GetChild(ii).gameObject);
 		}
 		for( int ii = 0; ii < forePage.transform.childCount; ii++ ) {
 			GameObject newobj = GameObject.Instantiate(forePage.transform.GetChild(ii).gameObject, backPage.transform);

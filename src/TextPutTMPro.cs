@@ -106,6 +106,13 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         }
     }
 
+    protected override void Awake()
+    {
+        base.Awake();
+        // CommonMesWin.Start clears this text, which may run before this Start.
+        _textMesh = GetComponent<TextMeshProUGUI>();
+    }
+
     // Start is called before the first frame update
     protected override void Start()
     {

@@ -133,6 +133,12 @@ public class UI_Playback : ButtonGroup
 	
 	internal void SetAutoMode( bool isAutoMode )
 	{
+		// オート中はオートボタンの文字を光らせておく
+		Transform glow = transform.Find( "ButtonAutoPlay/Text2" );
+		if( glow )
+		{
+			glow.GetComponent<TMPro.TextMeshProUGUI>().enabled = isAutoMode;
+		}
 	}
 	
 	internal bool IsFastButtonPressing()

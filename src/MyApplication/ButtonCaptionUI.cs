@@ -51,6 +51,7 @@ namespace MyApplication
         {
             foreach (var obj in captions)
             {
+                obj.transform.SetParent(null, false);   // 破棄待ちの間もボタングループに拾われないよう外す
                 Destroy(obj);
             }
             captions.Clear();

@@ -485,7 +485,7 @@ namespace MyApplication
 
         public static string GetSaveDirName()
         {
-            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/SavedGames/SeventhLair";
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify) + "/SavedGames/SeventhLair";
         }
 
         public static string GetFileName(int savedata_index)

@@ -153,12 +153,12 @@ namespace MyApplication
 
     public void AddReadTextTag(string tag)
     {
-      read_messages.Add(tag.GetHashCode()); //タグのIDのハッシュ
+      read_messages.Add(System.BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(tag)), 0)); //タグのIDのハッシュ(実行毎に変わらないもの)
     }
 
     public bool IsAlreadyRead(string tag)
     {
-      int hash = tag.GetHashCode();
+      int hash = System.BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(tag)), 0);
       return read_messages.Contains(hash);
     }
 

@@ -49,7 +49,7 @@ public class ES2Reader : IDisposable
 
 	public T[] ReadArray<T>(ES2Type type)
 	{
-		int count = reader.ReadInt32();
+		int count = ReadCount();
 		if (typeof(T) == typeof(byte))
 		{
 			return (T[])(object)reader.ReadBytes(count);
@@ -64,7 +64,7 @@ public class ES2Reader : IDisposable
 
 	public List<T> ReadList<T>()
 	{
-		int count = reader.ReadInt32();
+		int count = ReadCount();
 		if (typeof(T) == typeof(byte))
 		{
 			return (List<T>)(object)new List<byte>(reader.ReadBytes(count));
@@ -82,6 +82,17 @@ public class ES2Reader : IDisposable
 		reader.Dispose();
 	}
 
+	/// <summary>An item count; one that the remaining bytes cannot hold means the data is corrupt.</summary>
+	int ReadCount()
+	{
+		int count = reader.ReadInt32();
+		if (count < 0 || count > reader.BaseStream.Length - reader.BaseStream.Position)
+		{
+			throw new InvalidDataException("ES2: the data is corrupt (item count " + count + ")");
+		}
+		return count;
+	}
+
 	void SeekTag(string tag)
 	{
 		Stream s = reader.BaseStream;
@@ -90,6 +101,10 @@ public class ES2Reader : IDisposable
 		{
 			string found = reader.ReadString();
 			int length = reader.ReadInt32();
+			if (length < 0)
+			{
+				throw new InvalidDataException("ES2: the data is corrupt (value length " + length + ")");
+			}
 			if (found == tag)
 			{
 				return;

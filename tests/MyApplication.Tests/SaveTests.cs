@@ -1,104 +1,468 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using MyApplication;
 using MyApplication.Label;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace MyApplication.Tests
 {
 	public class SaveTests
 	{
-		static string Home()
+		// A short script: state set before the label *one (image, BGM, character, variable), changed after it.
+		const string Script =
+			"*start\n" +
+			"[title name=Chapter@One]\n" +
+			"[image storage=bg_room layer=base page=fore]\n" +
+			"[playbgm storage=Twilight]\n" +
+			"[eval exp=\"f.route=1\"]\n" +
+			"[alice storage=\"a01 f01\" posx=center]\n" +
+			"*one\n" +
+			"Route [emb exp=\"f.route\"], first page.[p][cm]\n" +
+			"[eval exp=\"f.route=2\"]\n" +
+			"[image storage=bg_street layer=base page=fore]\n" +
+			"[playbgm storage=SCM1]\n" +
+			"[char_erase name=alice]\n" +
+			"*two\n" +
+			"Route [emb exp=\"f.route\"], second page.[p][cm]\n" +
+			"[s]\n";
+
+		// Autosaves: at [title] and at a choice while the options are on, not while [unityautosave enabled=false].
+		const string AutoScript =
+			"*start\n" +
+			"First page.[p][cm]\n" +
+			"[title name=Chapter@Two]\n" +
+			"Second page.[p][cm]\n" +
+			"[unityautosave enabled=false]\n" +
+			"[title name=Chapter@Three]\n" +
+			"Third page.[p][cm]\n" +
+			"[unityautosave enabled=true]\n" +
+			"[choice]\n" +
+			"Left[r]\n" +
+			"Right\n" +
+			"[button target=*left]\n" +
+			"[button target=*left]\n" +
+			"[choice_exec]\n" +
+			"*left\n" +
+			"Last page.[p][cm]\n" +
+			"[s]\n";
+
+		string home;
+		Player.Session session;
+		StringWriter seen;
+
+		// The save menu's messages (SystemMessageData.csv has no rows for them yet).
+		static readonly string[] MenuMessages = {
+			"6944634,Save here?", "303423,The data on ", "306495, is damaged and will be cleared.",
+			"6943008,You cannot save on this page.", "6946812,Saving...", "6946635,Auto", "2293757,Quick",
+		};
+
+		// Saves in a fresh HOME, and copies of the Resources holding the script above
+		// (alice registered in the sprite macros, as characters must be before a save is loaded) and
+		// of the data tables with the save menu's messages.
+		void Fresh()
 		{
-			string home = Directory.CreateTempSubdirectory("saves").FullName;
+			home = Directory.CreateTempSubdirectory("saves").FullName;
 			Environment.SetEnvironmentVariable("HOME", home);
-			return home;
+			string res = Copy(StandIn.Engine.ResourcesFolder, "Resources");
+			File.AppendAllText(Path.Combine(res, "data/scenario/ks_jp/macros_sprites.txt"), "\n[char_reg name=alice initpos=0,0 coordinate=0,0,0,0]\n");
+			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/savetest.txt"), Script);
+			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/autotest.txt"), AutoScript);
+			string pages = "*start\n[eval exp=\"f.n=1\"]\n";
+			for (int i = 1; i <= 35; i++) pages += "*p" + i + "\nPage [emb exp=\"f.n\"].[p][cm]\n[eval exp=\"f.n=f.n+1\"]\n[jump target=*p" + (i + 1) + "]\n";
+			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/rewindtest.txt"), pages + "[s]\n");
+			StandIn.Engine.ResourcesFolder = res;
+			string data = Copy(StandIn.Engine.DataFolder, "Data");
+			foreach (string row in MenuMessages)
+			{
+				string text = row.Substring(row.IndexOf(',') + 1);
+				File.AppendAllText(Path.Combine(data, "SystemMessageData.csv"), "\n" + row.Substring(0, row.IndexOf(',')) + string.Concat(Enumerable.Repeat("," + text, 5)));
+			}
+			StandIn.Engine.DataFolder = data;
+			NewRun();
 		}
 
-		// The managers the save code reaches: user data, sound (master volume), the two save managers.
-		static UserData Managers()
+		// What a new run of the program starts from: an engine as fresh as the scripts' static state.
+		void NewRun()
 		{
-			var g = new GameObject("Managers");
-			g.AddComponent<SoundManager>();
-			UserData user = g.AddComponent<UserData>();
-			g.AddComponent<ConsoleSaveManager>();
-			g.AddComponent<SaveRequestManager>();
-			StandIn.Engine.Frame();
-			return user;
+			if (StandIn.Engine.FrameCount > 0)
+			{
+				StandIn.Engine.Reset();
+				StandIn.Engine.ResourcesFolder = Path.Combine(home, "Resources");
+				StandIn.Engine.DataFolder = Path.Combine(home, "Data");
+			}
+			typeof(SaveMenu).GetField("page_index_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
+			NovelSceneMain.is_quick_saving_or_loading = false;
+		}
+
+		string Copy(string from, string name)
+		{
+			string dir = Path.Combine(home, name);
+			foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(dir, Path.GetRelativePath(from, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			return dir;
+		}
+
+		// Boots through the splash into the script (with the save menu's prefab registered), then presses the keys.
+		void Play(params string[] keys)
+		{
+			PlayScript("savetest", keys);
+		}
+
+		void PlayScript(string script, params string[] keys)
+		{
+			seen = new StringWriter();
+			session = new Player.Session(seen, script);
+			StandIn.Engine.RegisterPrefab("SaveMenu", SaveMenuPrefab);
+			session.Boot();
+			Keys(keys);
+		}
+
+		void Keys(params string[] keys)
+		{
+			foreach (string k in keys) session.Key(k);
+		}
+
+		string Seen { get { return seen.ToString(); } }
+
+		static string SavePath(string file)
+		{
+			return NovelSceneMain.GetSaveDirName() + "/" + file;
+		}
+
+		static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var g = new GameObject(name, components);
+			g.transform.SetParent(parent.transform, false);
+			return g;
+		}
+
+		static Image Sprite(GameObject g)
+		{
+			Image image = g.AddComponent<Image>();
+			image.sprite = (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), g.name);
+			return image;
+		}
+
+		// The save/load menu as SaveMenu finds it: 20 slots (Button, Image, NoData, New, Shine), the page tab,
+		// the info texts, the mode titles, the caption bar and the background movie.
+		static void SaveMenuPrefab(GameObject g)
+		{
+			g.AddComponent<SpriteHolder>().sprite_list = new[] { (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), "slot_bg") };
+			g.AddComponent<Animator>();
+			var spinners = new Image[SaveMenu.PAGE_IMAGE_NUM];
+			for (int i = 0; i < SaveMenu.PAGE_IMAGE_NUM; i++)
+			{
+				GameObject slot = Child(g, "saveslot" + i.ToString("00"), typeof(CanvasGroup));
+				Child(Child(slot, "Button", typeof(MyButton)), "Text", typeof(TextMeshProUGUI));
+				foreach (string part in new[] { "Image", "NoData", "New", "Shine" }) Sprite(Child(slot, part));
+				spinners[i] = Sprite(Child(slot, "Spinner"));
+			}
+			GameObject tab = Child(g, "PageTab", typeof(MenuItemTab));
+			for (int i = 0; i < 8; i++)
+			{
+				GameObject item = Child(tab, "Item" + i);
+				Child(item, "Text", typeof(TextMeshProUGUI));
+				Child(item, "Text2", typeof(TextMeshProUGUI));
+			}
+			foreach (string info in new[] { "Info_Title", "Info_Datetime", "Info_Message" }) Child(g, info, typeof(TextMeshProUGUI));
+			foreach (string part in new[] { "LoadModeBG", "LoadModeTitle", "SaveModeBG", "SaveModeTitle" }) Sprite(Child(g, part));
+			Child(g, "ButtonCaption", typeof(ButtonCaptionUI));
+			Child(g, "MovieImage", typeof(RawImage));
+			Child(g, "VideoPlayerSub", typeof(VideoPlayerControl));
+			g.AddComponent<SaveMenu>().spinners = spinners;
+		}
+
+		// The pause menu's Save (0) or Load (1) item: the save menu it opens.
+		SaveMenu OpenSaveMenu(int item)
+		{
+			Keys("s", "down");	// the first arrow selects the first item
+			for (int i = 0; i < item; i++) Keys("down");
+			Keys("");
+			StandIn.Engine.Frames(120);
+			return UnityEngine.Object.FindObjectOfType<SaveMenu>();
+		}
+
+		static MyButton SlotButton(int slot)
+		{
+			return GameObject.Find("saveslot" + slot.ToString("00")).transform.Find("Button").GetComponent<MyButton>();
+		}
+
+		// A click on a slot, and the frames until its dialog waits.
+		static void Click(SaveMenu menu, int slot)
+		{
+			menu.OnClick(SlotButton(slot));
+			StandIn.Engine.Frames(30);
+		}
+
+		// The CommonDialog's message while it is shown, else null.
+		static string Dialog()
+		{
+			GameObject dialog = GameObject.Find("CommonDialog");
+			return dialog.GetComponent<TweenDispControl>().is_disp() ? TransformExtensions.FindChildObjectRecursive(dialog, "text").GetComponent<TextMeshProUGUI>().text : null;
+		}
+
+		static string Text(string name)
+		{
+			return GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 		}
 
 		[Fact]
-		public void SystemData_RoundTrip()
+		public void Boot_FirstRunWritesSystemData_NextRunLoadsIt()
 		{
 			StandIn.Engine.Reset();
-			string home = Home();
-			UserData user = Managers();
+			Fresh();
+			Play();
+			Assert.Contains("Creating system data", Seen);
+			Assert.True(File.Exists(SavePath("master.sav")));
+			UserData user = UserData.Instance;
 			user.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, true);
-			user.AddReadTextTag("*label_12");
+			user.SetFlag(UserData.Flags.FIRST_BOOT_END, true);
+			user.SetNovelFlag("sf.seen", 1);
+			user.AddReadTextTag("*somewhere");
 			user.TextPutDelay = 7;
 			user.BgmVolume = 0.25f;
-			user.LastQuickSavedIndex = 3;
 			user.voice_info_list[2].voice_id = (VOICE)5;
 			user.voice_info_list[2].message = "hello";
 			user.voice_info_list[2].speaker = "Mell";
 			SoundManager.Instance.master_volume.SE = 0.5f;
-			SaveRequestManager.RequestHandle h = user.SaveSystemData();
+			user.SaveSystemData();
 			StandIn.Engine.Frames(5);
-			Assert.True(h.is_finished);
-			Assert.True(File.Exists(NovelSceneMain.GetSaveDirName() + "/master.sav"));
 
-			StandIn.Engine.Reset();
-			user = Managers();
-			ConsoleSaveManager.LoadSystemData();
-			byte[] bytes;
-			ConsoleSaveManager.GetLoadedGame(out bytes);
-			user.LoadSystemData(ref bytes);
+			NewRun();
+			Play();
+			Assert.DoesNotContain("Creating system data", Seen);
+			Assert.Contains("TitleMenuSeventhIndependent", StandIn.Engine.LoadedScenes);
+			user = UserData.Instance;
 			Assert.True(user.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE));
-			Assert.True(user.IsAlreadyRead("*label_12"));
+			Assert.True(user.GetNovelFlag("sf.seen"));
+			Assert.True(user.IsAlreadyRead("*somewhere"));
+			Assert.True(user.IsAlreadyRead("*start"));
 			Assert.Equal(7, user.TextPutDelay);
 			Assert.Equal(0.25f, user.BgmVolume);
-			Assert.Equal(3, user.LastQuickSavedIndex);
 			Assert.Equal((VOICE)5, user.voice_info_list[2].voice_id);
 			Assert.Equal("hello", user.voice_info_list[2].message);
 			Assert.Equal("Mell", user.voice_info_list[2].speaker);
 			Assert.Equal(0.5f, SoundManager.Instance.master_volume.SE);
 		}
-			[Fact]
-		public void GameSave_PageFile_RoundTrip()
+
+		[Fact]
+		public void QuickSave_ThenQuickLoad_RestoresLabelVariablesImagesCharactersAndBgm()
 		{
 			StandIn.Engine.Reset();
-			Home();
-			Managers();
-			int index = SaveMenu.GetSaveDataIndex(1, 5);
-			byte[] png = new Texture2D(320, 180, TextureFormat.RGB24, false).EncodeToPNG();
-			byte[] data = new byte[] { 1, 2, 3, 4 };
-			byte[] info = new byte[] { 9, 8, 7 };
-			SaveRequestManager.RequestHandle h = SaveRequestManager.Instance.RequestGameSave(
-				NovelSceneMain.GetImageFileName(index), png, NovelSceneMain.GetFileName(index), data,
-				NovelSceneMain.GetInfoFileName(index), info, 1);
-			StandIn.Engine.Frames(60);
-			Assert.True(h.is_finished);
-			Assert.False(h.is_failed);
-			Assert.True(File.Exists(NovelSceneMain.GetSaveDirName() + "/page1.sav"));
+			Fresh();
+			Play("space", "");
+			Assert.Contains("Quick save complete.", Seen);
+			Assert.True(File.Exists(SavePath("page6.sav")));
+			Assert.Contains("Route 2, second page.", Seen);
+			Assert.Equal(BGM.SCM1, SoundManager.Instance.GetPlayingBGM(SoundManager.BGM_LAYER.FIELD_DEFAULT));
 
+			int shown = seen.ToString().Length;
+			Keys("ctrl", "left", "");	// Yes
+			StandIn.Engine.Frames(300);
+			string after = Seen.Substring(shown);
+			Assert.Contains("Route 1, first page.", after);
+			Assert.Contains("bg_room, alice_a01, alice_f01", after);
+			Assert.Equal("*one", GameObject.Find("EventScriptParser").GetComponent<MyApplication.Event.EventScriptParser>().CurrentTag);
+			Assert.Equal(BGM.TWILIGHT, SoundManager.Instance.GetPlayingBGM(SoundManager.BGM_LAYER.FIELD_DEFAULT));
+		}
+
+		[Fact]
+		public void SaveMenu_SavesASlot_ShowsItsInfoAndImage_AndLoadsIt()
+		{
 			StandIn.Engine.Reset();
-			Managers();
-			h = SaveRequestManager.Instance.RequestLoadLiveSavePageData(1);
+			Fresh();
+			Play();
+			SaveMenu menu = OpenSaveMenu(0);
+			menu.OnClick(SlotButton(3));
+			Keys("left", "", "");	// Yes
+			Assert.True(File.Exists(SavePath("page0.sav")));
+
+			menu.OnButtonSelected(SlotButton(3));
+			Assert.Equal("003. Chapter One", Text("Info_Title"));
+			Assert.Equal("Route 1, first page.", Text("Info_Message"));
+			Assert.Equal(DateTime.Now.ToString("yyyy / MM / dd"), Text("Info_Datetime").Substring(0, 14));
+			Image thumb = GameObject.Find("saveslot03").transform.Find("Image").GetComponent<Image>();
+			Assert.True(thumb.enabled);
+			Assert.Equal(320, thumb.sprite.texture.width);
+			Assert.Equal(180, thumb.sprite.texture.height);
+
+			UserData.Instance.LanguageIndex = 0;
+			menu.OnButtonSelected(SlotButton(3));
+			Assert.Equal("003. ", Text("Info_Title"));
+			Assert.Equal(" ", Text("Info_Message"));
+			UserData.Instance.LanguageIndex = 1;
+
+			Keys("escape", "escape", "");	// close the menus, next page
+			Assert.Contains("Route 2, second page.", Seen);
+			menu = OpenSaveMenu(1);
+			menu.OnClick(SlotButton(3));
+			StandIn.Engine.Frames(300);
+			Assert.Equal("Route 1, first page.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
+			Assert.Equal(BGM.TWILIGHT, SoundManager.Instance.GetPlayingBGM(SoundManager.BGM_LAYER.FIELD_DEFAULT));
+		}
+
+		[Fact]
+		public void SaveMenu_RefusesTheQuickAndAutoPages()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Play();
+			SaveMenu menu = OpenSaveMenu(0);
+			Keys("y");	// L1 from the first page: the auto page
+			Click(menu, 0);
+			Assert.Equal("You cannot save on this page.", Dialog());
+			Keys("", "y");	// the quick page
+			Assert.Null(Dialog());
+			Click(menu, 0);
+			Assert.Equal("You cannot save on this page.", Dialog());
+			Keys("");
+			Assert.False(File.Exists(SavePath("page6.sav")));
+			Assert.False(File.Exists(SavePath("page7.sav")));
+		}
+
+		[Fact]
+		public void SaveMenu_ReportsACorruptPage_AndClearsIt()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Directory.CreateDirectory(NovelSceneMain.GetSaveDirName());
+			File.WriteAllBytes(SavePath("page0.sav"), new byte[] { 10, 115, 97, 118, 101, 69, 110, 116, 114, 121, 48, 255, 255, 255, 127, 1 });
+			Play();
+			OpenSaveMenu(0);
+			Assert.Contains("The data on Page 1 is damaged and will be cleared.", Seen);
+			Keys("right", "");	// the arrow selects the dialog's one button
+			Assert.Contains("The save page was cleared.", Seen);
+			Assert.False(File.Exists(SavePath("page0.sav")));
+		}
+
+		[Fact]
+		public void QuickSave_OverACorruptQuickPage_WarnsClearsAndSaves()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Directory.CreateDirectory(NovelSceneMain.GetSaveDirName());
+			File.WriteAllBytes(SavePath("page6.sav"), new byte[] { 1, 2, 3 });
+			Play("space");
+			Assert.Contains("The quick save page is damaged and will be cleared.", Seen);
+			Keys("right", "");
+			Assert.Contains("The save page was cleared.", Seen);
+			Keys("right", "");
+			Assert.Contains("Quick save complete.", Seen);
+			ConsoleSaveManager.LoadLiveSavePageData(6);
+			StandIn.Engine.Frames(30);
+			Assert.True(ConsoleSaveManager.SlotExistsInCurrentPage(0));
+		}
+
+		[Fact]
+		public void Autosave_AtTitleAndChoice_WhenOn_NotWhileDisabledByScript()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			PlayScript("autotest");
+			UserData.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, true);
+			UserData.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, true);
+			Keys("", "", "");
+			StandIn.Engine.Frames(180);
+			Assert.Equal(1, UserData.Instance.LastAutoSavedIndex);
+			ConsoleSaveManager.LoadLiveSavePageData(7);
+			StandIn.Engine.Frames(30);
+			Assert.True(ConsoleSaveManager.SlotExistsInCurrentPage(0));
+			Assert.True(ConsoleSaveManager.SlotExistsInCurrentPage(1));
+			Assert.False(ConsoleSaveManager.SlotExistsInCurrentPage(2));
+			var info = new BinarySerializer();
+			Assert.True(info.BeginLoad(NovelSceneMain.GetInfoFileName(SaveMenu.GetSaveDataIndex(7, 0))));
+			Assert.Equal("Chapter Two", NovelSceneMain.SerializeInfo(info).title);
+		}
+
+		[Fact]
+		public void Rewind_KeepsAtMost30Snapshots_AndBackSkipRestoresAnEarlierCheckpoint()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			PlayScript("rewindtest", Enumerable.Repeat("", 34).ToArray());
+			Assert.Contains("Page 35.", Seen);
+			Assert.Equal(30, TransitionManager.Instance.back_target_stack_.Count);	// one snapshot per jump, the oldest dropped
+
+			// right after a jump the back skip passes over the jump's own snapshot to the one before
+			Keys("up");	// the playback bar
+			GameObject.Find("UI_Playback_Root/ButtonBackSkip").GetComponent<MyButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+			StandIn.Engine.Frames(300);
+			Assert.Equal("Page 33.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
+			Assert.Equal("*p33", GameObject.Find("EventScriptParser").GetComponent<MyApplication.Event.EventScriptParser>().CurrentTag);
+			Assert.Equal(28, TransitionManager.Instance.back_target_stack_.Count);
+		}
+
+		[Fact]
+		public void PageFile_RoundTrip_KeepsEverySlotOfThePage()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Play();
+			byte[] png = new Texture2D(320, 180, TextureFormat.RGB24, false).EncodeToPNG();
+			foreach (int slot in new[] { 3, 19 })	// the second save reads the page back from its file first
+			{
+				int index = SaveMenu.GetSaveDataIndex(2, slot);
+				SaveRequestManager.RequestHandle h = SaveRequestManager.Instance.RequestGameSave(
+					NovelSceneMain.GetImageFileName(index), png, NovelSceneMain.GetFileName(index), new byte[] { 1, 2, (byte)slot },
+					NovelSceneMain.GetInfoFileName(index), new byte[] { 9, (byte)slot }, 2);
+				StandIn.Engine.Frames(60);
+				Assert.True(h.is_finished && !h.is_failed);
+			}
+
+			NewRun();
+			Player.Boot.Register();
+			Player.Boot.CreateManagers();
+			StandIn.Engine.Frame();
+			SaveRequestManager.RequestHandle load = SaveRequestManager.Instance.RequestLoadLiveSavePageData(2);
 			StandIn.Engine.Frames(60);
-			Assert.True(h.is_finished);
-			Assert.True(ConsoleSaveManager.SlotExistsInCurrentPage(5));
+			Assert.True(load.is_finished);
 			Assert.False(ConsoleSaveManager.SlotExistsInCurrentPage(4));
-			byte[] read = null;
-			Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetFileName(index), ref read));
-			Assert.Equal(data, read);
-			Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetInfoFileName(index), ref read));
-			Assert.Equal(info, read);
-			Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetImageFileName(index), ref read));
-			var tex = new Texture2D(2, 2);
-			Assert.True(tex.LoadImage(read));
-			Assert.Equal(320, tex.width);
-			Assert.Equal(180, tex.height);
+			foreach (int slot in new[] { 3, 19 })
+			{
+				int index = SaveMenu.GetSaveDataIndex(2, slot);
+				byte[] read = null;
+				Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetFileName(index), ref read));
+				Assert.Equal(new byte[] { 1, 2, (byte)slot }, read);
+				Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetInfoFileName(index), ref read));
+				Assert.Equal(new byte[] { 9, (byte)slot }, read);
+				Assert.True(ConsoleSaveManager.GetVirtualFileData(NovelSceneMain.GetImageFileName(index), ref read));
+				var image = new Texture2D(2, 2);
+				Assert.True(image.LoadImage(read));
+				Assert.Equal(320, image.width);
+				Assert.Equal(180, image.height);
+			}
+		}
+
+		[Fact]
+		public void QuickLoad_WithTheQuickPageGone_SaysThereIsNone()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Play("space");
+			int index = SaveMenu.GetSaveDataIndex(0, 3);
+			SaveRequestManager.Instance.RequestGameSave(NovelSceneMain.GetImageFileName(index), new byte[] { 1, 2 },
+				NovelSceneMain.GetFileName(index), new byte[] { 1, 2 }, NovelSceneMain.GetInfoFileName(index), new byte[] { 1, 2 }, 0);
+			StandIn.Engine.Frames(60);
+			Assert.True(File.Exists(SavePath("page0.sav")));
+			File.Delete(SavePath("page6.sav"));
+
+			NewRun();
+			Play();
+			OpenSaveMenu(0);	// reads page 0, which is there
+			Assert.True(ConsoleSaveManager.loadWasDataFound);
+			Keys("escape", "escape", "ctrl", "left", "");
+			StandIn.Engine.Frames(120);
+			Assert.Equal("There is no quick save.", Dialog());
+			Assert.Equal("Route 1, first page.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
 		}
 	}
 }

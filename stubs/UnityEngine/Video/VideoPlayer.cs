@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Video (VideoPlayer, VideoClip and their enums): keeps the settings; a
-// video is one blank frame: prepared the frame after its source is set, it ends the frame after
-// Play (raising loopPointReached) and stops unless it loops. Nothing is shown or heard.
+// video is one blank frame: prepared the frame after its source is set (after Stop, only once set
+// or played again), it ends the frame after Play (raising loopPointReached) and stops unless it
+// loops. Nothing is shown or heard.
 using System;
 
 namespace UnityEngine.Video
@@ -20,15 +21,15 @@ namespace UnityEngine.Video
 
 		string source;
 		VideoClip sourceClip;
-		bool prepared, playing, paused;
+		bool prepared, playing, paused, stopped;
 		int playFrame;
 
 		public delegate void EventHandler(VideoPlayer source);
 		/// <summary>Raised when the video reaches its end (looping or not).</summary>
 		public event EventHandler loopPointReached;
 
-		public string url { get { return source; } set { if (source != value) { source = value; Unload(); } } }
-		public VideoClip clip { get { return sourceClip; } set { if (sourceClip != value) { sourceClip = value; Unload(); } } }
+		public string url { get { return source; } set { if (source != value) { source = value; Unload(); } stopped = false; } }
+		public VideoClip clip { get { return sourceClip; } set { if (sourceClip != value) { sourceClip = value; Unload(); } stopped = false; } }
 		public RenderTexture targetTexture { get; set; }
 		public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
 		public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitVertically;
@@ -51,6 +52,7 @@ namespace UnityEngine.Video
 		{
 			if (!HasSource) return;
 			if (paused) { paused = false; return; }
+			stopped = false;
 			prepared = true;
 			playing = true;
 			frame = 0;
@@ -60,7 +62,7 @@ namespace UnityEngine.Video
 		public void Pause() { if (playing) paused = true; }
 
 		/// <summary>Stops and lets go of the video: back to unprepared, no frame shown.</summary>
-		public void Stop() { Unload(); }
+		public void Stop() { Unload(); stopped = true; }
 
 		void Unload()
 		{
@@ -73,7 +75,7 @@ namespace UnityEngine.Video
 		void Update()
 		{
 			if (!prepared) {
-				if (HasSource) prepared = true;
+				if (HasSource && !stopped) prepared = true;
 				return;
 			}
 			if (!isPlaying || Time.frameCount <= playFrame) return;

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MyApplication;
+using UnityEngine;
+using Xunit;
+
+namespace MyApplication.Tests
+{
+	// The novel scene's jobs played through the player (its own boot, scenes and keys), asserting the
+	// lines it prints: what a person would see.
+	public class PlayerTests
+	{
+		static string Home()
+		{
+			string home = Directory.CreateTempSubdirectory("player").FullName;
+			Environment.SetEnvironmentVariable("HOME", home);
+			return home;
+		}
+
+		// Boots on a fresh engine, presses the keys ("" is Enter) and returns what was printed.
+		static List<string> Play(string script, Action setup, params string[] keys)
+		{
+			StandIn.Engine.Reset();
+			if (setup != null) setup();
+			var output = new StringWriter();
+			var session = new Player.Session(output, script);
+			session.Boot();
+			foreach (string key in keys) Assert.True(session.Key(key), key);
+			return output.ToString().Split(Environment.NewLine).ToList();
+		}
+
+		static List<string> Demo(params string[] keys)
+		{
+			return Play("demo", null, keys);
+		}
+
+		// A script of its own in a Resources folder that also holds the macro files.
+		static Action Script(string text)
+		{
+			string resources = Directory.CreateTempSubdirectory("resources").FullName;
+			string macros = Path.Combine(StandIn.Engine.ResourcesFolder, "data/scenario/ks_jp");
+			Directory.CreateDirectory(Path.Combine(resources, "data/scenario/ks_jp"));
+			Directory.CreateDirectory(Path.Combine(resources, "data/scenario/ks_en"));
+			foreach (string f in Directory.GetFiles(macros))
+				File.Copy(f, Path.Combine(resources, "data/scenario/ks_jp", Path.GetFileName(f)));
+			File.WriteAllText(Path.Combine(resources, "data/scenario/ks_en/test.txt"), text);
+			return () => StandIn.Engine.ResourcesFolder = resources;
+		}
+
+		static int Index(List<string> lines, string line)
+		{
+			int i = lines.IndexOf(line);
+			Assert.True(i >= 0, "missing: " + line + "\n" + string.Join("\n", lines));
+			return i;
+		}
+
+		[Fact]
+		public void MessageText_PagesWaitsSpeakersRubyStylesAndCentring()
+		{
+			Home();
+			var lines = Demo("", "", "", "", "", "", "");
+			// First boot: the system data is written, the language scene (not built) starts the script.
+			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...", "[scene] FirstLangSelect", "[scene] NovelScene" },
+				lines.Where(l => l.StartsWith("[scene]") || l.StartsWith("[dialog]")).ToArray());
+			int hello = Index(lines, "Alice: Hello! I am Alice.");
+			Assert.Equal("  I will show you around.", lines[hello + 1]);
+			int ruby = Index(lines, "Alice: Some words carry a reading, like cherry blossoms.");
+			Assert.Equal("  Words can be <color=#ff8000>orange</color>, <i>slanted</i> or <size=75>large</size>.", lines[ruby + 1]);
+			Assert.Equal("  (ruby: sakura)", lines[ruby + 2]);
+			// [cm] cleared the page: the next one stands alone, narration has no speaker.
+			Index(lines, "Alice: Hop, hop! I can move and change my face.");
+			int letter = Index(lines, "A letter lies on the table.");
+			Assert.Equal("  It says: meet me at the crossroads.", lines[letter + 1]);
+			Assert.Contains(lines, l => l.Trim() == "~ The Crossroads ~" && l.StartsWith("        "));
+		}
+
+		[Fact]
+		public void Choice_ArrowsAndEnterTakeTheChosenRoad()
+		{
+			Home();
+			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "down", "", "");
+			int choice = Index(lines, "[choice]");
+			Assert.Equal("Alice: Two roads lie ahead. Which one shall we take?", lines[choice - 1]);
+			Assert.Equal(new[] { "  1. The road by the river", "  2. The road over the hill", "> The road by the river", "> The road over the hill" },
+				lines.Skip(choice + 1).Take(4).ToArray());
+			Index(lines, "The ground shakes as you climb the hill!");
+			Assert.DoesNotContain("The river murmurs beside the path.", lines);
+		}
+
+		[Fact]
+		public void Flow_JumpCallReturnIfOnVariablesMacrosAndLoadScene()
+		{
+			Home();
+			string[] keys = { "", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "" };
+			var lines = Demo(keys);
+			Index(lines, "Welcome to the demo. This is your first visit.");
+			Index(lines, "The river murmurs beside the path.");
+			Index(lines, "Alice: The river path was calm.");
+			Assert.Equal(2, lines.Count(l => l == "This lesson is told by a subroutine."));
+			Index(lines, "Alice: Petals are falling. That is all for this demo.");
+			Assert.Equal("[scene] TitleMenuSeventhIndependent", lines.Last(l => l != ""));
+			Assert.Single(lines, "[scene] NovelScene");
+			// sf. flags live on in the system data: the next boot takes the second branch.
+			lines = Demo("");
+			Index(lines, "Welcome back. This is your second visit.");
+		}
+
+		[Fact]
+		public void Flow_ScriptMacroWithDefaultsAndElse()
+		{
+			Home();
+			var lines = Play("test", Script(
+				"[macro name=say]\n[setspeaker name=%who|Bob ]\n[endmacro]\n" +
+				"[eval exp=\"f.n=3\"]\n[if exp=\"f.n<2\"]\nsmall[p][cm]\n[elsif exp=\"f.n==2\"]\ntwo[p][cm]\n[else]\nbig[p][cm]\n[endif]\n" +
+				"[say]\nHi.[p][cm]\n[say who=Eve]\nHello.[p][cm]\n"), "", "");
+			Assert.Contains("big", lines);
+			Assert.DoesNotContain("small", lines);
+			Index(lines, "Bob: Hi.");
+			Index(lines, "Eve: Hello.");
+		}
+
+		[Fact]
+		public void Sound_BgmChangesAndSeReachSoundManager()
+		{
+			Home();
+			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "");
+			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate" }, lines.Where(l => l.StartsWith("[bgm]")).ToArray());
+			// [playse storage=click buf=1 loop=true] on the river road.
+			Index(lines, "The river murmurs beside the path.");
+			Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.loop && s.clip.name == "click");
+			lines = Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "");
+			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate", "[bgm] (none)", "[bgm] SCM1", "[bgm] (none)" },
+				lines.Where(l => l.StartsWith("[bgm]")).ToArray());
+		}
+
+		[Fact]
+		public void Images_CharactersTransitionsQuakeAndPetals()
+		{
+			Home();
+			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "down", "", "", "", "", "", "", "", "", "");
+			var images = lines.Where(l => l.StartsWith("[images]")).ToArray();
+			Assert.Equal(new[] {
+				"[images] bg_room",
+				"[images] bg_room, alice_a01, alice_f01",
+				"[images] bg_room, alice_a02, alice_f02",
+				"[images] bg_room, alice_a02, alice_f02, item_letter",
+				"[images] bg_room, alice_a02, alice_f02",
+				"[images] bg_street, alice_a02, alice_f02",
+				"[images] bg_street",
+			}, images);
+			Assert.Equal(2, lines.Count(l => l == "[quake]"));
+			Assert.True(Index(lines, "[petals falling]") < Index(lines, "[petals gone]"));
+		}
+
+		[Fact]
+		public void Backlog_B_ShowsTheEarlierLines()
+		{
+			Home();
+			var lines = Demo("", "", "b", "b");
+			int log = Index(lines, "[backlog]");
+			Assert.Equal(new[] { "  Welcome to the demo. This is your first visit.", "  - Alice -", "  Hello! I am Alice. I will show you around." },
+				lines.Skip(log + 1).Take(3).ToArray());
+			Assert.True(Index(lines, "[backlog closed]") > log);
+		}
+
+		[Fact]
+		public void Auto_Y_TurnsThePagesUntilTheChoice()
+		{
+			Home();
+			var lines = Demo("", "y");
+			Index(lines, "[auto]");
+			Index(lines, "A letter lies on the table.");
+			Index(lines, "[choice]");
+		}
+
+		[Fact]
+		public void Skip_T_PassesReadTextOnly()
+		{
+			Home();
+			// On unread text T only turns skip on: the page waits.
+			var lines = Demo("t");
+			Assert.Equal("[skip]", lines.Last(l => l != ""));
+			// Read to the end (the read labels are saved with the system data), then T on the next boot
+			// runs through the read text up to the choice.
+			Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "");
+			lines = Demo("t");
+			int skip = Index(lines, "[skip]");
+			Assert.True(Index(lines, "A letter lies on the table.") > skip);
+			Assert.True(Index(lines, "[choice]") > skip);
+		}
+
+		[Fact]
+		public void Escape_HidesTheWindowAndEnterShowsIt()
+		{
+			Home();
+			var lines = Demo("", "escape", "");
+			int hidden = Index(lines, "(message window hidden)");
+			Assert.Equal("(message window shown)", lines[hidden + 1]);
+			// Enter only brought the window back: the page did not move on.
+			Assert.Equal("Alice: Hello! I am Alice.", lines.Last(l => l.StartsWith("Alice") || l.StartsWith("Welcome")));
+		}
+
+		[Fact]
+		public void PauseMenu_S_OpensAndCloses()
+		{
+			Home();
+			// Closed once with Escape, once with its Close item; then Enter goes on with the story.
+			var lines = Demo("", "s", "escape", "s", "down", "down", "down", "down", "down", "down", "", "");
+			Assert.Equal(2, lines.Count(l => l == "[pause menu] Save | Load | Options | Backlog | Return to Title | Close"));
+			Assert.Equal(2, lines.Count(l => l == "[pause menu closed]"));
+			Assert.Equal("[pause menu closed]", lines[Index(lines, "> Close") + 1]);
+			Assert.Equal("  I will show you around.", lines.Last(l => l != ""));
+		}
+
+		[Fact]
+		public void Achievement_ReachesSteamThroughUserData()
+		{
+			Home();
+			var lines = Play("test", Script("[set_achievement name=FIRST_STEP]\nDone.[p]\n"));
+			Index(lines, "Done.");
+			Index(lines, "[achievement] FIRST_STEP");
+			Assert.Contains("FIRST_STEP", Steamworks.SteamUserStats.Achievements);
+		}
+	}
+}
