@@ -1,5 +1,6 @@
 // The engine's part of starting the game: the prefabs GlobalObjectCreator instantiates, the other
-// managers the scripts reach through Instance, and the scene builders (see Scenes).
+// managers the scripts reach through Instance, the menus the screens load (see Prefabs) and the scene
+// builders (see Scenes).
 using System.IO;
 using GarviRia.Event;
 using MyApplication;
@@ -11,7 +12,7 @@ namespace Player
 {
 	public static class Boot
 	{
-		/// <summary>Registers the prefabs GlobalObjectCreator loads and the builders of SplashScene and NovelScene.</summary>
+		/// <summary>Registers the prefabs GlobalObjectCreator loads, the menus the screens load (Prefabs) and the builders of SplashScene and NovelScene.</summary>
 		public static void Register()
 		{
 			Engine.RegisterPrefab("Prefabs/SoundManager", g => { g.AddComponent<SoundManager>(); g.AddComponent<SoundLoader>(); });
@@ -32,6 +33,9 @@ namespace Player
 			Engine.RegisterPrefab("Prefabs/QuakeControlManager", g => g.AddComponent<QuakeControlManager>());
 			Engine.RegisterPrefab("Prefabs/ConsoleSaveManager", g => { g.AddComponent<ConsoleSaveManager>(); g.AddComponent<SaveRequestManager>(); });
 			Engine.RegisterPrefab("Prefabs/ruby_text", g => { g.AddComponent<TMPro.TextMeshProUGUI>(); g.AddComponent<TextUpdater>(); });
+			Engine.RegisterPrefab("SaveMenu", Prefabs.BuildSaveMenu);
+			Engine.RegisterPrefab("VoiceSaveMenu", Prefabs.BuildVoiceSaveMenu);
+			Engine.RegisterPrefab("OptionMenuRoot", Prefabs.BuildOptionMenuRoot);
 			Engine.RegisterScene("SplashScene", Scenes.BuildSplashScene);
 			Engine.RegisterScene("NovelScene", Scenes.BuildNovelScene);
 		}

@@ -70,8 +70,9 @@ namespace Player
 			GameObject playback = Root("UI_Playback_Root", typeof(UI_Playback), typeof(TweenDispControl), typeof(uTweenValue), typeof(CanvasGroup));
 			GameObject fast = Obj(playback, "ButtonFast", typeof(MyButtonLongPress));
 			Obj(fast, "Image", typeof(Image));
-			foreach (string name in new[] { "ButtonAutoPlay", "ButtonSkip", "ButtonBackSkip", "ButtonVoice" }) Obj(playback, name, typeof(MyButton));
-			foreach (string name in new[] { "ButtonQuickSave", "ButtonQuickLoad" }) {
+			foreach (string name in new[] { "ButtonSkip", "ButtonBackSkip", "ButtonVoice" }) Obj(playback, name, typeof(MyButton));
+			// These show labels: auto play lights its "Text2" while auto mode is on.
+			foreach (string name in new[] { "ButtonAutoPlay", "ButtonQuickSave", "ButtonQuickLoad" }) {
 				GameObject b = Obj(playback, name, typeof(MyButton));
 				Obj(b, "Text", typeof(TextMeshProUGUI));
 				Obj(b, "Text2", typeof(TextMeshProUGUI));
@@ -131,7 +132,7 @@ namespace Player
 		}
 
 		/// <summary>What TweenDispControl shows and hides through: an alpha tween and a CanvasGroup.</summary>
-		static GameObject Tweened(GameObject g)
+		internal static GameObject Tweened(GameObject g)
 		{
 			g.AddComponent<uTweenAlpha>();
 			g.AddComponent<CanvasGroup>();
@@ -147,7 +148,7 @@ namespace Player
 			return g;
 		}
 
-		static GameObject Obj(GameObject parent, string name, params Type[] components)
+		internal static GameObject Obj(GameObject parent, string name, params Type[] components)
 		{
 			var g = new GameObject(name);
 			g.transform.SetParent(parent.transform, false);

@@ -88,14 +88,29 @@ namespace Player
 			}
 		}
 
-		/// <summary>The splash is on, the script is asked for and not yet there, or the screen is fading.</summary>
+		/// <summary>
+		/// The splash is on, the script is asked for and not yet there, a quick save, a save or a page load
+		/// is running (unless a dialog's buttons ask the player on its way), a scene change is on its way,
+		/// or the screen is fading.
+		/// </summary>
 		bool Loading()
 		{
 			if (Engine.ActiveScene == "SplashScene" || (started && !Engine.LoadedScenes.Contains("NovelScene"))) return true;
+			if (!Asking() && (NovelSceneMain.is_quick_saving_or_loading || (SaveRequestManager.Instance != null && SaveRequestManager.Instance.IsSaving))) return true;
+			if (TransitionManager.Instance != null && TransitionManager.Instance.IsChanging()) return true;
+			// Before its first fade the manager counts as changing: only a fade on its way counts.
 			FadeManager fade = FadeManager.Instance;
 			if (fade == null) return false;
 			object machine = fadeMachine.GetValue(fade);
 			return machine != null && machine.GetType().GetMethod("GetCurrentState").Invoke(machine, null).ToString() != "NONE" && fade.isChanging();
+		}
+
+		/// <summary>The CommonDialog's buttons wait for the player's answer.</summary>
+		static bool Asking()
+		{
+			GameObject g = GameObject.Find("CommonDialog");
+			CommonDialog dialog = g != null ? g.GetComponent<CommonDialog>() : null;
+			return dialog != null && dialog.IsActive() && !dialog.IsFinished;
 		}
 
 		/// <summary>

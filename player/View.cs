@@ -30,6 +30,7 @@ namespace Player
 		string selected = "";
 		string pauseMenu = "";
 		string dialog = "";
+		string screen = "";
 		bool backlog;
 		bool windowShown = true;
 		bool windowSeen;
@@ -59,6 +60,7 @@ namespace Player
 			ObserveBgm();
 			ObserveDialog();
 			ObserveNovel();
+			ObserveScreens();
 			ObserveAchievements();
 			return printed;
 		}
@@ -141,6 +143,19 @@ namespace Player
 			bool p = GameObject.Find("PetalEffectClone") != null;
 			if (p != petals) Print(p ? "[petals falling]" : "[petals gone]");
 			petals = p;
+		}
+
+		/// <summary>The menu screens opened from prefabs (Prefabs): the save or load menu, the options, the voice save menu.</summary>
+		void ObserveScreens()
+		{
+			string now = "";
+			SaveMenu save = UnityEngine.Object.FindObjectOfType<SaveMenu>();
+			if (save != null) now = save.transform.Find("SaveModeBG").gameObject.activeSelf ? "[save menu]" : "[load menu]";
+			else if (UnityEngine.Object.FindObjectOfType<OptionMenuRoot>() != null) now = "[options]";
+			else if (UnityEngine.Object.FindObjectOfType<VoiceSave>() != null) now = "[voice save menu]";
+			if (now == screen) return;
+			Print(now != "" ? now : screen.Replace("]", " closed]"));
+			screen = now;
 		}
 
 		/// <summary>The page of text once it is shown in full and the script waits on it.</summary>

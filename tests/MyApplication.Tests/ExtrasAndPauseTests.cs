@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using TMPro;
 using Xunit;
 using static MyApplication.Tests.MenuScreenBuilder;
+using static Player.Prefabs;
 
 namespace MyApplication.Tests
 {
@@ -361,28 +362,6 @@ namespace MyApplication.Tests
 			return session;
 		}
 
-		// The voice save menu (the prefab "VoiceSaveMenu"): six slots in its MenuItemList.
-		static void BuildVoiceSave(GameObject root)
-		{
-			root.AddComponent<CanvasGroup>();
-			root.AddComponent<uTools.uTweenAlpha>();
-			root.AddComponent<TweenDispControl>();
-			GameObject list = Obj(root, "MenuItemList");
-			for (int y = 0; y < 6; y++)
-			{
-				GameObject item = Obj(list, "Item0_" + y);
-				foreach (string text in new[] { "Text_", "Text2", "Text_speaker" }) Obj(item, text, typeof(TextMeshProUGUI), typeof(FontReplacer));
-				Obj(item, "Text_num", typeof(TextMeshProUGUI));
-			}
-			list.AddComponent<MenuItemList>();
-			Picture(Obj(root, "BG_Save"), "Title");
-			Picture(Obj(root, "BG_Play"), "Title");
-			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
-			Obj(root, "Scroller");
-			Video(root);
-			root.AddComponent<VoiceSave>();
-		}
-
 		static string SlotText(int y)
 		{
 			return GameObject.Find("MenuItemList").transform.Find("Item0_" + y + "/Text_").GetComponent<TextMeshProUGUI>().text;
@@ -392,7 +371,6 @@ namespace MyApplication.Tests
 		public void BackLog_VoiceButtonReplaysAndSavesTheVoiceToASlot()
 		{
 			StartDemo().Key("");		// Alice speaks with a voice
-			StandIn.Engine.RegisterPrefab("VoiceSaveMenu", BuildVoiceSave);
 			StandIn.Engine.Frames(120);
 			Assert.False(SoundManager.Instance.IsPlayingVoice());
 
@@ -428,7 +406,7 @@ namespace MyApplication.Tests
 			UserData.Instance.voice_info_list[0].voice_id = Label.VOICE._1_CLICK;
 			UserData.Instance.voice_info_list[0].message = "Hello! I am Alice.";
 			GameObject root = Root("VoiceSaveMenu");
-			BuildVoiceSave(root);
+			BuildVoiceSaveMenu(root);
 			Wake(root, 10);
 			Assert.Equal("Hello! I am Alice.", SlotText(0));
 
@@ -483,7 +461,6 @@ namespace MyApplication.Tests
 		public void PauseMenu_OptionsOpenOverTheSceneAndCloseBackToTheMenu()
 		{
 			Player.Session session = StartDemo();
-			StandIn.Engine.RegisterPrefab("OptionMenuRoot", OptionMenuPrefab);
 			var pause = GameObject.Find("PauseMenu").GetComponent<SubMenuBase>();
 			session.Key("s");
 			Choose(PauseItem(2));
@@ -535,7 +512,7 @@ namespace MyApplication.Tests
 			ClickBar("ButtonVoice");
 			Assert.True(SoundManager.Instance.IsPlayingVoice());
 
-			var glow = Obj(GameObject.Find("ButtonAutoPlay"), "Text2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			var glow = GameObject.Find("ButtonAutoPlay").transform.Find("Text2").GetComponent<TextMeshProUGUI>();
 			ClickBar("ButtonAutoPlay");
 			Assert.True(Parser().IsAutoMode);
 			Assert.True(glow.enabled);

@@ -18,6 +18,8 @@ namespace MyApplication.Tests
 			var event_system = new GameObject("EventSystem");
 			event_system.AddComponent<EventSystem>();
 			event_system.AddComponent<PS4InputModule>();
+			// the save data of an earlier test is cleared as a new run would have it
+			new GameObject("ConsoleSaveManager").AddComponent<ConsoleSaveManager>();
 			new GameObject("UserData").AddComponent<UserData>();
 			new GameObject("MyInput").AddComponent(typeof(UserData).Assembly.GetType("MyInput"));
 			new GameObject("SoundManager").AddComponent<SoundManager>();

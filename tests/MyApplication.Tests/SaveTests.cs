@@ -55,34 +55,19 @@ namespace MyApplication.Tests
 		Player.Session session;
 		StringWriter seen;
 
-		// The save menu's messages (SystemMessageData.csv has no rows for them yet).
-		static readonly string[] MenuMessages = {
-			"6944634,Save here?", "303423,The data on ", "306495, is damaged and will be cleared.",
-			"6943008,You cannot save on this page.", "6946812,Saving...", "6946635,Auto", "2293757,Quick",
-		};
-
-		// Saves in a fresh HOME, and copies of the Resources holding the script above
-		// (alice registered in the sprite macros, as characters must be before a save is loaded) and
-		// of the data tables with the save menu's messages.
+		// Saves in a fresh HOME, and a copy of the Resources holding the scripts above (alice is
+		// registered in the shipped sprite macros, as characters must be before a save is loaded).
 		void Fresh()
 		{
 			home = Directory.CreateTempSubdirectory("saves").FullName;
 			Environment.SetEnvironmentVariable("HOME", home);
 			string res = Copy(StandIn.Engine.ResourcesFolder, "Resources");
-			File.AppendAllText(Path.Combine(res, "data/scenario/ks_jp/macros_sprites.txt"), "\n[char_reg name=alice initpos=0,0 coordinate=0,0,0,0]\n");
 			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/savetest.txt"), Script);
 			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/autotest.txt"), AutoScript);
 			string pages = "*start\n[eval exp=\"f.n=1\"]\n";
 			for (int i = 1; i <= 35; i++) pages += "*p" + i + "\nPage [emb exp=\"f.n\"].[p][cm]\n[eval exp=\"f.n=f.n+1\"]\n[jump target=*p" + (i + 1) + "]\n";
 			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/rewindtest.txt"), pages + "[s]\n");
 			StandIn.Engine.ResourcesFolder = res;
-			string data = Copy(StandIn.Engine.DataFolder, "Data");
-			foreach (string row in MenuMessages)
-			{
-				string text = row.Substring(row.IndexOf(',') + 1);
-				File.AppendAllText(Path.Combine(data, "SystemMessageData.csv"), "\n" + row.Substring(0, row.IndexOf(',')) + string.Concat(Enumerable.Repeat("," + text, 5)));
-			}
-			StandIn.Engine.DataFolder = data;
 			NewRun();
 		}
 
@@ -93,7 +78,6 @@ namespace MyApplication.Tests
 			{
 				StandIn.Engine.Reset();
 				StandIn.Engine.ResourcesFolder = Path.Combine(home, "Resources");
-				StandIn.Engine.DataFolder = Path.Combine(home, "Data");
 			}
 			typeof(SaveMenu).GetField("page_index_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
 			NovelSceneMain.is_quick_saving_or_loading = false;
@@ -111,7 +95,7 @@ namespace MyApplication.Tests
 			return dir;
 		}
 
-		// Boots through the splash into the script (with the save menu's prefab registered), then presses the keys.
+		// Boots through the splash into the script, then presses the keys.
 		void Play(params string[] keys)
 		{
 			PlayScript("savetest", keys);
@@ -121,7 +105,6 @@ namespace MyApplication.Tests
 		{
 			seen = new StringWriter();
 			session = new Player.Session(seen, script);
-			StandIn.Engine.RegisterPrefab("SaveMenu", SaveMenuPrefab);
 			session.Boot();
 			Keys(keys);
 		}
@@ -136,49 +119,6 @@ namespace MyApplication.Tests
 		static string SavePath(string file)
 		{
 			return NovelSceneMain.GetSaveDirName() + "/" + file;
-		}
-
-		static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			var g = new GameObject(name, components);
-			g.transform.SetParent(parent.transform, false);
-			return g;
-		}
-
-		static Image Sprite(GameObject g)
-		{
-			Image image = g.AddComponent<Image>();
-			image.sprite = (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), g.name);
-			return image;
-		}
-
-		// The save/load menu as SaveMenu finds it: 20 slots (Button, Image, NoData, New, Shine), the page tab,
-		// the info texts, the mode titles, the caption bar and the background movie.
-		static void SaveMenuPrefab(GameObject g)
-		{
-			g.AddComponent<SpriteHolder>().sprite_list = new[] { (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), "slot_bg") };
-			g.AddComponent<Animator>();
-			var spinners = new Image[SaveMenu.PAGE_IMAGE_NUM];
-			for (int i = 0; i < SaveMenu.PAGE_IMAGE_NUM; i++)
-			{
-				GameObject slot = Child(g, "saveslot" + i.ToString("00"), typeof(CanvasGroup));
-				Child(Child(slot, "Button", typeof(MyButton)), "Text", typeof(TextMeshProUGUI));
-				foreach (string part in new[] { "Image", "NoData", "New", "Shine" }) Sprite(Child(slot, part));
-				spinners[i] = Sprite(Child(slot, "Spinner"));
-			}
-			GameObject tab = Child(g, "PageTab", typeof(MenuItemTab));
-			for (int i = 0; i < 8; i++)
-			{
-				GameObject item = Child(tab, "Item" + i);
-				Child(item, "Text", typeof(TextMeshProUGUI));
-				Child(item, "Text2", typeof(TextMeshProUGUI));
-			}
-			foreach (string info in new[] { "Info_Title", "Info_Datetime", "Info_Message" }) Child(g, info, typeof(TextMeshProUGUI));
-			foreach (string part in new[] { "LoadModeBG", "LoadModeTitle", "SaveModeBG", "SaveModeTitle" }) Sprite(Child(g, part));
-			Child(g, "ButtonCaption", typeof(ButtonCaptionUI));
-			Child(g, "MovieImage", typeof(RawImage));
-			Child(g, "VideoPlayerSub", typeof(VideoPlayerControl));
-			g.AddComponent<SaveMenu>().spinners = spinners;
 		}
 
 		// The pause menu's Save (0) or Load (1) item: the save menu it opens.
@@ -282,6 +222,7 @@ namespace MyApplication.Tests
 			Fresh();
 			Play();
 			SaveMenu menu = OpenSaveMenu(0);
+			Assert.Contains("[save menu]", Seen);
 			menu.OnClick(SlotButton(3));
 			Keys("left", "", "");	// Yes
 			Assert.True(File.Exists(SavePath("page0.sav")));
@@ -304,6 +245,8 @@ namespace MyApplication.Tests
 			Keys("escape", "escape", "");	// close the menus, next page
 			Assert.Contains("Route 2, second page.", Seen);
 			menu = OpenSaveMenu(1);
+			Assert.Contains("[save menu closed]", Seen);
+			Assert.Contains("[load menu]", Seen);
 			menu.OnClick(SlotButton(3));
 			StandIn.Engine.Frames(300);
 			Assert.Equal("Route 1, first page.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());

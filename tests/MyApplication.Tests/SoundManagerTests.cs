@@ -15,6 +15,8 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("sound").FullName);
+			// the save data of an earlier test is cleared as a new run would have it
+			new GameObject("ConsoleSaveManager").AddComponent<ConsoleSaveManager>();
 			new GameObject("UserData").AddComponent<UserData>();
 			var sm = new GameObject("SoundManager").AddComponent<SoundManager>();
 			StandIn.Engine.Frame();

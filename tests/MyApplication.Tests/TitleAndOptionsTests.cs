@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using TMPro;
 using Xunit;
 using static MyApplication.Tests.MenuScreenBuilder;
+using static Player.Prefabs;
 
 namespace MyApplication.Tests
 {
@@ -141,8 +142,7 @@ namespace MyApplication.Tests
 		public void SeventhIndependent_EachButtonReachesItsScreen(string button, string outcome)
 		{
 			StandIn.Engine.Reset();
-			Boot(SaveMenuMessages);
-			StandIn.Engine.RegisterPrefab("SaveMenu", SaveMenuPrefab);
+			Boot();
 			SetFlags("sf.sevenend sf.sevenend_title");
 			BuildSeventhIndependent();
 
@@ -179,8 +179,7 @@ namespace MyApplication.Tests
 		public void SeventhIndependent_LoadComesBackFromTheSaveMenu()
 		{
 			StandIn.Engine.Reset();
-			Boot(SaveMenuMessages);
-			StandIn.Engine.RegisterPrefab("SaveMenu", SaveMenuPrefab);
+			Boot();
 			var title = BuildSeventhIndependent().GetComponent<TitleMenuSeventhIndependent>();
 			Press("Load");
 			Assert.False(title.IsActive());
@@ -244,8 +243,7 @@ namespace MyApplication.Tests
 		public void TitleMenuRoot_EachButtonsSceneOrScriptByItsFlag(string button, string flags, string outcome)
 		{
 			StandIn.Engine.Reset();
-			Boot(SaveMenuMessages);
-			StandIn.Engine.RegisterPrefab("SaveMenu", SaveMenuPrefab);
+			Boot();
 			SetFlags(flags);
 			// nine items named by the default layout (the tenth is hidden), and the buttons of the other layouts
 			GameObject menu = BuildTitle<TitleMenuRoot>(Enumerable.Range(0, 10).Select(i => "TitleItem" + i).Concat(new[] {
@@ -436,7 +434,7 @@ namespace MyApplication.Tests
 		{
 			Dialog();
 			GameObject root = Root("OptionMenuRoot");
-			OptionMenuPrefab(root);
+			BuildOptionMenuRoot(root);
 			return Wake(root, 60);
 		}
 
@@ -555,7 +553,6 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Boot();
-			StandIn.Engine.RegisterPrefab("OptionMenuRoot", OptionMenuPrefab);
 			Dialog();
 			SoundManager.Instance.PlayBGM(MyApplication.Label.BGM.TWILIGHT, SoundManager.BGM_LAYER.FIELD_DEFAULT);
 			// as the pause menu opens it

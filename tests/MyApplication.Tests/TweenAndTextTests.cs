@@ -169,6 +169,8 @@ namespace MyApplication.Tests
 
 		static void BuildStrings(int languageIndex)
 		{
+			// the save data of an earlier test is cleared as a new run would have it
+			new GameObject("ConsoleSaveManager").AddComponent<ConsoleSaveManager>();
 			new GameObject("UserData").AddComponent<UserData>().LanguageIndex = languageIndex;
 			var obj = new GameObject("NovelStringManager");
 			obj.SetActive(false);

@@ -1,0 +1,161 @@
+// The menu prefabs the screens load by Resources.Load ("SaveMenu", "VoiceSaveMenu", "OptionMenuRoot") and
+// the parts they are made of: the objects the scripts look up by name, with the components they get and
+// no layout values.
+using System;
+using MyApplication;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class Prefabs
+	{
+		/// <summary>
+		/// The save/load menu (the pause menu's Save and Load, the title's Load): 20 slots, the page tab, the
+		/// info texts, the mode backgrounds and titles, the caption bar and the background movie.
+		/// </summary>
+		public static void BuildSaveMenu(GameObject g)
+		{
+			g.AddComponent<SpriteHolder>().sprite_list = new[] { (Sprite)BlankAssets.Create(typeof(Sprite), "slot_bg") };
+			g.AddComponent<Animator>();
+			var spinners = new Image[SaveMenu.PAGE_IMAGE_NUM];
+			for (int i = 0; i < spinners.Length; i++) {
+				GameObject slot = Scenes.Obj(g, "saveslot" + i.ToString("00"), typeof(CanvasGroup));
+				Text(Scenes.Obj(slot, "Button", typeof(MyButton)), "Text");
+				foreach (string part in new[] { "Image", "NoData", "New", "Shine" }) Picture(slot, part);
+				spinners[i] = Picture(slot, "Spinner").GetComponent<Image>();
+			}
+			Tab(g, "PageTab", 8);
+			foreach (string info in new[] { "Info_Title", "Info_Datetime", "Info_Message" }) Text(g, info);
+			foreach (string part in new[] { "LoadModeBG", "LoadModeTitle", "SaveModeBG", "SaveModeTitle" }) Picture(g, part);
+			Scenes.Obj(g, "ButtonCaption", typeof(ButtonCaptionUI));
+			Video(g);
+			g.AddComponent<SaveMenu>().spinners = spinners;
+		}
+
+		/// <summary>The voice save menu (the backlog's voice save, the extras' voice collection): six slots in its MenuItemList.</summary>
+		public static void BuildVoiceSaveMenu(GameObject g)
+		{
+			Scenes.Tweened(g).AddComponent<TweenDispControl>();
+			GameObject list = Scenes.Obj(g, "MenuItemList");
+			for (int y = 0; y < 6; y++) {
+				GameObject item = Scenes.Obj(list, "Item0_" + y);
+				foreach (string text in new[] { "Text_", "Text2", "Text_speaker" }) Scenes.Obj(item, text, typeof(TextMeshProUGUI), typeof(FontReplacer));
+				Text(item, "Text_num");
+			}
+			list.AddComponent<MenuItemList>();
+			Picture(Scenes.Obj(g, "BG_Save"), "Title");
+			Picture(Scenes.Obj(g, "BG_Play"), "Title");
+			Scenes.Obj(g, "ButtonCaption", typeof(ButtonCaptionUI));
+			Scenes.Obj(g, "Scroller");
+			Video(g);
+			g.AddComponent<VoiceSave>();
+		}
+
+		/// <summary>
+		/// The options screen (the pause menu's Options, or the options scene's root): the five tab groups
+		/// under "Menu/MenuGroups" with their settings, the main tab, the footer, the clickable "Title", the
+		/// caption bar and the background movie.
+		/// </summary>
+		public static void BuildOptionMenuRoot(GameObject g)
+		{
+			g.AddComponent<Animator>();
+			Picture(g, "Title", typeof(MyButton));
+			Video(g);
+			Scenes.Obj(g, "ButtonCaption", typeof(ButtonCaptionUI));
+			Text(Scenes.Tweened(Scenes.Obj(g, "Footer", typeof(TweenDispControl))), "FooterText");
+			Tab(g, "MainTab", 5);
+			GameObject groups = Scenes.Obj(Scenes.Obj(g, "Menu"), "MenuGroups");
+
+			GameObject sound = Scenes.Obj(groups, "SoundOptionGroup");
+			foreach (string name in new[] { "BGMVolume", "VoiceVolume", "SEVolume" }) Slider(sound, name);
+			Tab(sound, "BGMAutoControll", 2);
+
+			GameObject voice = Scenes.Obj(groups, "VoiceOptionGroup");
+			foreach (string chara in new[] { "Giselle", "Michel", "Nellie", "Mell", "Jacopo", "Morgana", "Yukimasa", "Pauline", "Maria", "Other" }) {
+				Scenes.Obj(voice, chara + "Button", typeof(Image), typeof(MenuItemToggle));
+				GameObject name = Scenes.Obj(voice, chara + "Name");
+				Text(name, "Text");
+				Text(name, "TextLight");
+			}
+
+			GameObject text = Scenes.Obj(groups, "TextOptionGroup");
+			foreach (string name in new[] { "TextDispSpeed", "TextAutoSpeed", "WindowAlpha" }) Slider(text, name);
+			Tab(text, "SkipMode", 2);
+			Tab(text, "StopSkipOnSelect", 2);
+
+			GameObject system = Scenes.Obj(groups, "SystemOptionGroup");
+			foreach (string name in new[] { "LanguageSelect", "DecideButtonSwap", "Resolution", "FullScreen" }) Select(system, name);
+			GameObject auto_save = Tab(system, "AutoSave", 2);
+			for (int i = 0; i < 2; i++) Text(auto_save.transform.Find("Item" + i).gameObject, "Text_toggle");
+
+			GameObject guide = Scenes.Obj(groups, "GuideOptionGroup");
+			Picture(guide, "BG");
+			Picture(guide, "BG_PC");
+			foreach (string name in new[] { "ButtonImageOnly", "ButtonImageOnlyPS4", "ButtonImageOnlyXB" }) {
+				GameObject buttons = Scenes.Obj(guide, name);
+				Scenes.Obj(buttons, "Button_for_JP");
+				Scenes.Obj(buttons, "Button_for_WW");
+			}
+			g.AddComponent<OptionMenuRoot>();
+		}
+
+		/// <summary>A text label.</summary>
+		public static GameObject Text(GameObject parent, string name)
+		{
+			return Scenes.Obj(parent, name, typeof(TextMeshProUGUI));
+		}
+
+		/// <summary>An Image showing a blank sprite of the object's name.</summary>
+		public static GameObject Picture(GameObject parent, string name, params Type[] components)
+		{
+			GameObject obj = Scenes.Obj(parent, name, components);
+			obj.AddComponent<Image>().sprite = (Sprite)BlankAssets.Create(typeof(Sprite), name);
+			return obj;
+		}
+
+		/// <summary>A MenuItemTab with items "Item0".. (each "Text", "Text2" and its "Selected" image).</summary>
+		public static GameObject Tab(GameObject parent, string name, int items)
+		{
+			GameObject tab = Scenes.Obj(parent, name, typeof(Image));
+			for (int i = 0; i < items; i++) {
+				GameObject item = Scenes.Obj(tab, "Item" + i);
+				Text(item, "Text");
+				Text(item, "Text2");
+				Scenes.Obj(item, "Selected", typeof(Image));
+			}
+			tab.AddComponent<MenuItemTab>();	// it lists its items when it wakes
+			return tab;
+		}
+
+		/// <summary>A MenuItemSelect: its arrows with their shine, "LabelText", "Text" and "Text2".</summary>
+		public static GameObject Select(GameObject parent, string name)
+		{
+			GameObject s = Scenes.Obj(parent, name, typeof(Image), typeof(Animator));
+			Scenes.Obj(Scenes.Obj(s, "RightArrow", typeof(Image)), "RightArrowShine", typeof(Image));
+			Scenes.Obj(Scenes.Obj(s, "LeftArrow", typeof(Image)), "LeftArrowShine", typeof(Image));
+			Text(s, "LabelText");
+			Text(s, "Text");
+			Text(s, "Text2");
+			s.AddComponent<MenuItemSelect>();
+			return s;
+		}
+
+		/// <summary>A MenuItemSlider with its "Value_Text".</summary>
+		public static GameObject Slider(GameObject parent, string name)
+		{
+			GameObject s = Scenes.Obj(parent, name, typeof(Image), typeof(MenuItemSlider));
+			Text(s, "Value_Text");
+			return s;
+		}
+
+		/// <summary>The menus' looping background movie: "VideoPlayerSub" beside its "MovieImage".</summary>
+		public static void Video(GameObject parent)
+		{
+			Scenes.Obj(parent, "MovieImage", typeof(RawImage));
+			Scenes.Obj(parent, "VideoPlayerSub", typeof(VideoPlayerControl));
+		}
+	}
+}
