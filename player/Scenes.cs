@@ -148,7 +148,7 @@ namespace Player
 			return g;
 		}
 
-		internal static GameObject Obj(GameObject parent, string name, params Type[] components)
+		public static GameObject Obj(GameObject parent, string name, params Type[] components)
 		{
 			var g = new GameObject(name);
 			g.transform.SetParent(parent.transform, false);

@@ -44,10 +44,7 @@ namespace MyApplication.Tests
 
 		public static GameObject Obj(GameObject parent, string name, params Type[] components)
 		{
-			var obj = new GameObject(name);
-			obj.transform.SetParent(parent.transform, false);
-			foreach (Type t in components) obj.AddComponent(t);
-			return obj;
+			return Player.Scenes.Obj(parent, name, components);
 		}
 
 		/// <summary>A label: a TextMeshProUGUI with the SystemMessageSetter the screens retarget.</summary>
