@@ -12,7 +12,7 @@ namespace Player
 {
 	public static class Boot
 	{
-		/// <summary>Registers the prefabs GlobalObjectCreator loads, the menus the screens load (Prefabs) and the builders of SplashScene and NovelScene.</summary>
+		/// <summary>Registers the prefabs GlobalObjectCreator loads, the menus the screens load (Prefabs) and the builders of the scenes this build loads (Scenes).</summary>
 		public static void Register()
 		{
 			Engine.RegisterPrefab("Prefabs/SoundManager", g => { g.AddComponent<SoundManager>(); g.AddComponent<SoundLoader>(); });
@@ -37,6 +37,11 @@ namespace Player
 			Engine.RegisterPrefab("VoiceSaveMenu", Prefabs.BuildVoiceSaveMenu);
 			Engine.RegisterPrefab("OptionMenuRoot", Prefabs.BuildOptionMenuRoot);
 			Engine.RegisterScene("SplashScene", Scenes.BuildSplashScene);
+			Engine.RegisterScene("FirstLangSelect", Scenes.BuildFirstLangSelect);
+			Engine.RegisterScene("TitleMenuSeventhIndependent", Scenes.BuildTitleMenuSeventhIndependent);
+			Engine.RegisterScene("OptionMenuScene", Scenes.BuildOptionMenuScene);
+			Engine.RegisterScene("ExtraMenuSeventh", Scenes.BuildExtraMenuSeventh);
+			Engine.RegisterScene("ConcertHallScene", Scenes.BuildConcertHallScene);
 			Engine.RegisterScene("NovelScene", Scenes.BuildNovelScene);
 		}
 
@@ -69,13 +74,6 @@ namespace Player
 			events.SetActive(true);
 			new GameObject("GlobalObjectCreator").AddComponent<GlobalObjectCreator>();
 			return m;
-		}
-
-		/// <summary>Starts a script as the title screen's start button does: main scenario root, then the novel scene.</summary>
-		public static void Start(string script)
-		{
-			MyApplication.Event.NovelUtil.set_param(800F, 600F, "scenario/");
-			TransitionManager.Instance.RequestNovelScene(script);
 		}
 
 		/// <summary>The tables of src/Data as text assets named by file name.</summary>

@@ -2,7 +2,9 @@
 // the parts they are made of: the objects the scripts look up by name, with the components they get and
 // no layout values.
 using System;
+using System.Collections.Generic;
 using MyApplication;
+using MyApplication.Label;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -13,7 +15,7 @@ namespace Player
 	public static class Prefabs
 	{
 		/// <summary>
-		/// The save/load menu (the pause menu's Save and Load, the title's Load): 20 slots, the page tab, the
+		/// The save/load menu (the pause menu's Save and Load, the title's Load): 20 slots in rows of four, the page tab, the
 		/// info texts, the mode backgrounds and titles, the caption bar and the background movie.
 		/// </summary>
 		public static void BuildSaveMenu(GameObject g)
@@ -21,12 +23,14 @@ namespace Player
 			g.AddComponent<SpriteHolder>().sprite_list = new[] { (Sprite)BlankAssets.Create(typeof(Sprite), "slot_bg") };
 			g.AddComponent<Animator>();
 			var spinners = new Image[SaveMenu.PAGE_IMAGE_NUM];
+			var slots = new Selectable[spinners.Length];
 			for (int i = 0; i < spinners.Length; i++) {
 				GameObject slot = Scenes.Obj(g, "saveslot" + i.ToString("00"), typeof(CanvasGroup));
-				Text(Scenes.Obj(slot, "Button", typeof(MyButton)), "Text");
+				slots[i] = Text(Scenes.Obj(slot, "Button", typeof(MyButton)), "Text").transform.parent.GetComponent<MyButton>();
 				foreach (string part in new[] { "Image", "NoData", "New", "Shine" }) Picture(slot, part);
 				spinners[i] = Picture(slot, "Spinner").GetComponent<Image>();
 			}
+			Scenes.Grid(4, slots);
 			Tab(g, "PageTab", 8);
 			foreach (string info in new[] { "Info_Title", "Info_Datetime", "Info_Message" }) Text(g, info);
 			foreach (string part in new[] { "LoadModeBG", "LoadModeTitle", "SaveModeBG", "SaveModeTitle" }) Picture(g, part);
@@ -56,22 +60,25 @@ namespace Player
 
 		/// <summary>
 		/// The options screen (the pause menu's Options, or the options scene's root): the five tab groups
-		/// under "Menu/MenuGroups" with their settings, the main tab, the footer, the clickable "Title", the
+		/// under "Menu/MenuGroups" with their settings and their labels' message ids, the main tab, the footer, the clickable "Title", the
 		/// caption bar and the background movie.
 		/// </summary>
 		public static void BuildOptionMenuRoot(GameObject g)
 		{
 			g.AddComponent<Animator>();
-			Picture(g, "Title", typeof(MyButton));
+			// Placed for the arrows: the main tab above the settings, the clickable title and the caption bar aside.
+			Scenes.At(Picture(g, "Title", typeof(MyButton)), -800, 400);
 			Video(g);
-			Scenes.Obj(g, "ButtonCaption", typeof(ButtonCaptionUI));
+			Scenes.At(Scenes.Obj(g, "ButtonCaption", typeof(ButtonCaptionUI)), 0, -1000);
 			Text(Scenes.Tweened(Scenes.Obj(g, "Footer", typeof(TweenDispControl))), "FooterText");
-			Tab(g, "MainTab", 5);
+			Scenes.At(Tab(g, "MainTab", 5), 0, 100);
 			GameObject groups = Scenes.Obj(Scenes.Obj(g, "Menu"), "MenuGroups");
 
 			GameObject sound = Scenes.Obj(groups, "SoundOptionGroup");
-			foreach (string name in new[] { "BGMVolume", "VoiceVolume", "SEVolume" }) Slider(sound, name);
-			Tab(sound, "BGMAutoControll", 2);
+			Scenes.Labelled(Slider(sound, "BGMVolume"), SystemMessage.CONFIG_BGM_VOL);
+			Scenes.Labelled(Slider(sound, "VoiceVolume"), SystemMessage.CONFIG_VOICE_VOL);
+			Scenes.Labelled(Slider(sound, "SEVolume"), SystemMessage.CONFIG_SE_VOL);
+			Scenes.Labelled(Tab(sound, "BGMAutoControll", 2), SystemMessage.CONFIG_AUTO_BGM, SystemMessage.CONFIG_OFF, SystemMessage.CONFIG_ON);
 
 			GameObject voice = Scenes.Obj(groups, "VoiceOptionGroup");
 			foreach (string chara in new[] { "Giselle", "Michel", "Nellie", "Mell", "Jacopo", "Morgana", "Yukimasa", "Pauline", "Maria", "Other" }) {
@@ -82,13 +89,18 @@ namespace Player
 			}
 
 			GameObject text = Scenes.Obj(groups, "TextOptionGroup");
-			foreach (string name in new[] { "TextDispSpeed", "TextAutoSpeed", "WindowAlpha" }) Slider(text, name);
-			Tab(text, "SkipMode", 2);
-			Tab(text, "StopSkipOnSelect", 2);
+			Scenes.Labelled(Slider(text, "TextDispSpeed"), SystemMessage.CONFIG_TEXT_SPEED);
+			Scenes.Labelled(Slider(text, "TextAutoSpeed"), SystemMessage.CONFIG_AUTO_TEXT_SPEED);
+			Scenes.Labelled(Slider(text, "WindowAlpha"), SystemMessage.CONFIG_WIN_TRANSPA);
+			Scenes.Labelled(Tab(text, "SkipMode", 2), SystemMessage.CONFIG_SKIP_MODE, SystemMessage.CONFIG_SKIP_MODE_ALL, SystemMessage.CONFIG_SKIP_MODE_READ);
+			Scenes.Labelled(Tab(text, "StopSkipOnSelect", 2), SystemMessage.CONFIG_SKIP_AUTO_STOP, SystemMessage.CONFIG_ON, SystemMessage.CONFIG_OFF);
 
 			GameObject system = Scenes.Obj(groups, "SystemOptionGroup");
-			foreach (string name in new[] { "LanguageSelect", "DecideButtonSwap", "Resolution", "FullScreen" }) Select(system, name);
-			GameObject auto_save = Tab(system, "AutoSave", 2);
+			Scenes.Labelled(Select(system, "LanguageSelect"), SystemMessage.CONFIG_LANG_SEL);
+			Scenes.Labelled(Select(system, "DecideButtonSwap"), SystemMessage.CONFIG_BUTTON_LAYOUT);
+			Scenes.Labelled(Select(system, "Resolution"), SystemMessage.CONFIG_RESOLUTION);
+			Scenes.Labelled(Select(system, "FullScreen"), SystemMessage.CONFIG_FULLSCREEN);
+			GameObject auto_save = Scenes.Labelled(Tab(system, "AutoSave", 2), SystemMessage.CONFIG_AUTO_SAVE, SystemMessage.CONFIG_AUTO_SAVE_SEL, SystemMessage.CONFIG_AUTO_SAVE_CHAPTER);
 			for (int i = 0; i < 2; i++) Text(auto_save.transform.Find("Item" + i).gameObject, "Text_toggle");
 
 			GameObject guide = Scenes.Obj(groups, "GuideOptionGroup");
@@ -98,6 +110,19 @@ namespace Player
 				GameObject buttons = Scenes.Obj(guide, name);
 				Scenes.Obj(buttons, "Button_for_JP");
 				Scenes.Obj(buttons, "Button_for_WW");
+			}
+			// Each tab's settings one under another, Up from the first back to the main tab.
+			foreach (Transform group in groups.transform) {
+				var rows = new List<Selectable>();
+				int y = 0;
+				foreach (Transform row in group)
+					if (row.GetComponent<Selectable>() != null && Scenes.At(row.gameObject, 0, y -= 100) != null && row.name != "VoiceVolume" && row.name != "BGMAutoControll")	// hidden on this platform
+						rows.Add(row.GetComponent<Selectable>());
+				if (rows.Count == 0) continue;
+				Scenes.Column(rows.ToArray());
+				Navigation nav = rows[0].navigation;
+				nav.selectOnUp = g.transform.Find("MainTab").GetComponent<Selectable>();
+				rows[0].navigation = nav;
 			}
 			g.AddComponent<OptionMenuRoot>();
 		}

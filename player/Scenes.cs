@@ -1,12 +1,17 @@
 // The scenes the player builds: the objects the scripts look up by name (GameObject.Find,
-// transform.Find), with the components they get and no layout values. Each root is built inactive
-// and woken at the end, as a scene's objects wake together when it loads.
+// transform.Find), with the components they get, the inspector data they read (labels' message
+// ids, tables) and no layout values. Each root is built inactive and woken at the end, as a
+// scene's objects wake together when it loads. The title and extras screens of other builds, which
+// this one never loads, are built by their tests through Title and Extras.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using MyApplication;
 using MyApplication.Event;
+using MyApplication.Label;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using uTools;
 
@@ -56,9 +61,9 @@ namespace Player
 			GameObject selection = Root("SelectionMenu", typeof(SelectionMenu), typeof(CanvasGroup), typeof(uTweenAlpha));
 			for (int i = 0; i < 5; i++) Item(selection, "Button" + i);
 			GameObject pause = Root("PauseMenu", typeof(SubMenuBase), typeof(Animator));
-			var items = new List<MyButton>();
+			var items = new List<Selectable>();
 			for (int i = 0; i < 7; i++) items.Add(Item(pause, "Button" + i));
-			Column(items);
+			Column(items.ToArray());
 
 			// The mouse's way to the pause menu: not reached by the arrow keys.
 			GameObject pause_button = Tweened(Root("PauseButton", typeof(Button), typeof(TweenDispControl)));
@@ -103,8 +108,132 @@ namespace Player
 			WakeRoots();
 		}
 
-		/// <summary>The "CommonDialog" both scenes have: a SubMenuBase with a "text" label and the No and Yes buttons.</summary>
-		static void CommonDialog()
+		/// <summary>FirstLangSelect: the language choice, its Decide button and the title image.</summary>
+		public static void BuildFirstLangSelect()
+		{
+			GameObject root = Root("FirstLangSelectMenu");
+			GameObject language = Labelled(Prefabs.Select(root, "LanguageSelect"), SystemMessage.CONFIG_LANG_SEL);
+			GameObject decide = Button(root, "DecideButton");
+			Column(language.GetComponent<Selectable>(), decide.GetComponent<Selectable>());
+			Prefabs.Picture(root, "TitleImage");
+			root.AddComponent<FirstLangSelectMenu>();
+			SelectFirst(decide);
+			WakeRoots();
+		}
+
+		/// <summary>TitleMenuSeventhIndependent, where TitleMenuScene leads in this build: its six buttons with their labels.</summary>
+		public static void BuildTitleMenuSeventhIndependent()
+		{
+			GameObject menu = Title<TitleMenuSeventhIndependent>("Start", "Royaume", "Config", "Load", "Extras", "Quit");
+			SystemMessage[] labels = { SystemMessage.SEV_TITLE_START, SystemMessage.SEV_TITLE_HEAVEN, SystemMessage.TITLE_CONFIG,
+				SystemMessage.TITLE_LOAD, SystemMessage.TITLE_EXTRA, SystemMessage.TITLE_QUIT };
+			for (int i = 0; i < labels.Length; i++) Labelled(menu.transform.GetChild(i).gameObject, SystemMessage.INVALID, labels[i]);
+			SelectFirst(menu.transform.Find("Start").gameObject);
+			CommonDialog();	// the save menu's, opened by Load
+			WakeRoots();
+		}
+
+		/// <summary>
+		/// A title screen: the menu of buttons (under "Canvas") with the background image it swaps, the
+		/// background images it shows per button, the caption bar and the ending list. Returns the menu;
+		/// the roots wake with WakeRoots.
+		/// </summary>
+		public static GameObject Title<T>(params string[] buttons) where T : ButtonGroup
+		{
+			GameObject canvas = Root("Canvas");
+			GameObject menu = Obj(canvas, "TitleMenu");
+			foreach (string name in buttons) Button(menu, name);
+			Prefabs.Picture(canvas, "MainBGImage", typeof(SpriteHolder)).GetComponent<SpriteHolder>().sprite_list =
+				new[] { (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), "title_cleared") };
+			GameObject images = Obj(canvas, "BGImages");
+			Panel(images, "Default");
+			Panel(images, "MainTitle");
+			Obj(canvas, "ButtonCaption", typeof(ButtonCaptionUI));
+			GameObject list = Panel(canvas, "EndingListUI");
+			Prefabs.Picture(list, "Title");
+			GameObject texts = Panel(list, "EndingTexts");
+			for (int i = 1; i <= 8; i++) TextLabel(texts, "EndingText" + i);
+			menu.AddComponent<T>();
+			return menu;
+		}
+
+		/// <summary>OptionMenuScene: the OptionMenuRoot prefab's parts as the scene's root, and the CommonDialog its Defaults asks in.</summary>
+		public static void BuildOptionMenuScene()
+		{
+			CommonDialog();
+			Prefabs.BuildOptionMenuRoot(Root("OptionMenuRoot"));
+			WakeRoots();
+		}
+
+		/// <summary>ExtraMenuSeventh, where ExtraMenu leads in this build.</summary>
+		public static void BuildExtraMenuSeventh()
+		{
+			Extras<ExtraMenuSeventh>();
+			WakeRoots();
+		}
+
+		/// <summary>
+		/// An extras screen: the caption bar, the title image, the Concert Hall and Art Gallery buttons
+		/// (ExtraMenuRoot adds Main, ToTitle and VoiceCollection) and the background movie. The roots
+		/// wake with WakeRoots.
+		/// </summary>
+		public static GameObject Extras<T>() where T : ButtonGroup
+		{
+			GameObject root = Root("ExtraMenu");
+			At(Obj(root, "ButtonCaption", typeof(ButtonCaptionUI)), 0, -1000);	// below the buttons, which the screen sets apart
+			Prefabs.Picture(Obj(root, "RootCanvas"), "TitleImage");
+			Button(root, "ConcertHall");
+			Button(root, "ArtGallery");
+			if (typeof(T) == typeof(ExtraMenuRoot)) {
+				Button(root, "Main");
+				Button(root, "ToTitle");
+				Button(root, "VoiceCollection");
+			}
+			Prefabs.Video(root);
+			root.AddComponent<T>();
+			return root;
+		}
+
+		/// <summary>ConcertHallScene: the songs' table (ConcertHallDataManager) and ConcertHallMenu with its 18 song buttons, page tab, player buttons and lyric image.</summary>
+		public static void BuildConcertHallScene()
+		{
+			DataManager<ConcertHallDataManager>("ConcertHallData_Seventh");
+			GameObject root = Root("ConcertHallMenu");
+			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
+			Prefabs.Picture(root, "TitleImage");
+			Obj(root, "PlayingBGMText", typeof(TextMeshProUGUI));
+			Panel(root, "MainImage", typeof(Image));
+			Prefabs.Tab(root, "PageTab", 9);
+			GameObject buttons = Prefabs.Tab(root, "ButtonList", 4);		// repeat, previous, play/stop, next
+			foreach (Transform item in buttons.transform) {
+				item.gameObject.AddComponent<Image>();
+				item.gameObject.AddComponent<SpriteHolder>().sprite_list = new Sprite[4];	// play, its shine, stop, its shine
+			}
+			var column = new List<Selectable> { buttons.GetComponent<Selectable>() };
+			for (int i = 0; i < 18; i++) {
+				GameObject b = Button(root, "ConcertHallTextButton (" + i + ")");
+				Obj(b, "TextNo", typeof(TextMeshProUGUI));
+				Obj(b, "TextNo2", typeof(TextMeshProUGUI));
+				Obj(b, "Image_lyric", typeof(Image));
+				Obj(b, "Image_note", typeof(Image));
+				column.Add(b.GetComponent<Selectable>());
+			}
+			Column(column.ToArray());	// the player's buttons above the songs
+			Prefabs.Video(root);
+			root.AddComponent<ConcertHallMenu>();
+			WakeRoots();
+		}
+
+		/// <summary>A scene's data manager, on an object named after its class, with its table from src/Data.</summary>
+		public static T DataManager<T>(string table) where T : Component
+		{
+			T manager = Root(typeof(T).Name).AddComponent<T>();
+			typeof(T).GetField("csv_files").SetValue(manager, Player.Boot.Tables(table));
+			return manager;
+		}
+
+		/// <summary>The "CommonDialog" every scene has: a SubMenuBase with a "text" label and the No and Yes buttons.</summary>
+		public static void CommonDialog()
 		{
 			GameObject dialog = Tweened(Root("CommonDialog", typeof(CommonDialog), typeof(TweenDispControl)));
 			Obj(dialog, "text", typeof(TextMeshProUGUI));
@@ -120,15 +249,92 @@ namespace Player
 			return item.GetComponent<MyButton>();
 		}
 
-		/// <summary>Items one under another: Up and Down go to the neighbour (the inspector's explicit navigation).</summary>
-		static void Column(List<MyButton> items)
+		/// <summary>A MyButton with its two labels "Text" and "Text2".</summary>
+		public static GameObject Button(GameObject parent, string name)
 		{
-			for (int i = 0; i < items.Count; i++) {
+			GameObject b = Obj(parent, name, typeof(Image), typeof(MyButton));
+			TextLabel(b, "Text");
+			TextLabel(b, "Text2");
+			return b;
+		}
+
+		/// <summary>A label: a TextMeshProUGUI with the SystemMessageSetter the screens retarget.</summary>
+		public static GameObject TextLabel(GameObject parent, string name)
+		{
+			return Obj(parent, name, typeof(TextMeshProUGUI), typeof(SystemMessageSetter));
+		}
+
+		/// <summary>
+		/// The message ids of a setting's or button's labels, as the inspector sets them: the row's
+		/// "LabelText" (made when missing; INVALID for none), then each item's "Text" and "Text2" (a
+		/// button's own, or those of a tab's "Item0".. in order).
+		/// </summary>
+		public static GameObject Labelled(GameObject row, SystemMessage label, params SystemMessage[] items)
+		{
+			if (label != SystemMessage.INVALID) {
+				Transform text = row.transform.Find("LabelText");
+				(text != null ? text.gameObject : Prefabs.Text(row, "LabelText")).AddComponent<SystemMessageSetter>().message_id = label;
+			}
+			for (int i = 0; i < items.Length; i++) {
+				Transform item = row.transform.Find("Item" + i) ?? row.transform;
+				foreach (string text in new[] { "Text", "Text2" }) {
+					GameObject obj = item.Find(text).gameObject;
+					(obj.GetComponent<SystemMessageSetter>() ?? obj.AddComponent<SystemMessageSetter>()).message_id = items[i];
+				}
+			}
+			return row;
+		}
+
+		/// <summary>A panel shown and hidden by TweenDispControl (its alpha tween and CanvasGroup).</summary>
+		public static GameObject Panel(GameObject parent, string name, params Type[] components)
+		{
+			GameObject p = Tweened(parent == null ? Root(name) : Obj(parent, name));
+			p.AddComponent<TweenDispControl>();
+			foreach (Type t in components) p.AddComponent(t);
+			return p;
+		}
+
+		/// <summary>Items one under another: Up and Down go to the neighbour (the inspector's explicit navigation).</summary>
+		public static void Column(params Selectable[] items)
+		{
+			Grid(1, items);
+		}
+
+		/// <summary>Items in rows of so many columns: the arrows go to the neighbour (the inspector's explicit navigation).</summary>
+		public static void Grid(int columns, params Selectable[] items)
+		{
+			for (int i = 0; i < items.Length; i++) {
 				Navigation nav = new Navigation { mode = Navigation.Mode.Explicit };
-				nav.selectOnUp = i > 0 ? items[i - 1] : null;
-				nav.selectOnDown = i < items.Count - 1 ? items[i + 1] : null;
+				nav.selectOnUp = i >= columns ? items[i - columns] : null;
+				nav.selectOnDown = i + columns < items.Length ? items[i + columns] : null;
+				nav.selectOnLeft = i % columns > 0 ? items[i - 1] : null;
+				nav.selectOnRight = i % columns < columns - 1 && i + 1 < items.Length ? items[i + 1] : null;
 				items[i].navigation = nav;
 			}
+		}
+
+		/// <summary>Places an object where the engine's automatic navigation (the arrows) finds it.</summary>
+		public static GameObject At(GameObject g, float x, float y)
+		{
+			g.transform.localPosition = new Vector3(x, y, 0);
+			return g;
+		}
+
+		/// <summary>The scene's first selected object, as its EventSystem's inspector names it: selected once the scene's screens have started.</summary>
+		class FirstSelected : MonoBehaviour
+		{
+			public GameObject target;
+
+			IEnumerator Start()
+			{
+				yield return null;
+				EventSystem.current.SetSelectedGameObject(target);
+			}
+		}
+
+		static void SelectFirst(GameObject target)
+		{
+			Root("FirstSelected").AddComponent<FirstSelected>().target = target;
 		}
 
 		/// <summary>What TweenDispControl shows and hides through: an alpha tween and a CanvasGroup.</summary>
@@ -156,7 +362,8 @@ namespace Player
 			return g;
 		}
 
-		static void WakeRoots()
+		/// <summary>Wakes the roots built since the last call, together.</summary>
+		public static void WakeRoots()
 		{
 			foreach (GameObject g in roots) g.SetActive(true);
 			roots.Clear();

@@ -27,60 +27,69 @@ namespace Player
 		};
 		static readonly FieldInfo fadeMachine = typeof(FadeManager).GetField("stateMachine_", BindingFlags.Instance | BindingFlags.NonPublic);
 		static readonly FieldInfo currentCommand = typeof(EventScriptParser).GetField("current_command_", BindingFlags.Instance | BindingFlags.NonPublic);
+		static readonly FieldInfo nextScene = typeof(TransitionManager).GetField("nextScene_", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		readonly View view;
-		readonly string script;
-		bool started;
 
-		public Session(TextWriter output, string script)
+		public Session(TextWriter output)
 		{
 			view = new View(output);
-			this.script = script;
 		}
 
 		/// <summary>What is printed, as the person saw it.</summary>
 		public View View { get { return view; } }
 
+		/// <summary>The game has quit (the title's Quit).</summary>
+		public bool Quit { get { return Engine.QuitRequested; } }
+
 		/// <summary>
 		/// Boots as the engine does: registrations, the managers and GlobalObjectCreator, then SplashScene
-		/// (system data loaded, or written on a first run). A scene asked for that isn't built (the
-		/// first-language or the title scene) is printed; the first one starts the script as the title's
-		/// start button does. Runs until the screen waits.
+		/// (system data loaded, or written on a first run), which goes on to the first-language menu or the
+		/// title by itself. Each scene loaded is printed. Runs until the screen waits.
 		/// </summary>
 		public void Boot()
 		{
-			Engine.SceneLoaded += OnSceneLoaded;
+			Engine.SceneLoaded += view.Scene;
 			Player.Boot.Register();
 			Player.Boot.CreateManagers();
 			SceneManager.LoadScene("SplashScene");
 			Run();
 		}
 
-		void OnSceneLoaded(string name)
-		{
-			view.Print("[scene] " + name);
-			if (name == "SplashScene" || name == "NovelScene" || started) return;
-			started = true;
-			Player.Boot.Start(script);
-		}
-
-		/// <summary>A key as a line of input: empty is Enter, otherwise a key's name. False when it names no key.</summary>
+		/// <summary>
+		/// A line of input: empty is Enter, "click NAME" clicks the object of that name on screen,
+		/// otherwise a key's name. False when it names no key or no object on screen.
+		/// </summary>
 		public bool Key(string line)
 		{
 			string key = line.Trim();
 			string name;
-			if (keyNames.TryGetValue(key, out name)) key = name;
-			else if (!(key.Length == 1 && char.IsLetterOrDigit(key[0])) && !keyNames.ContainsValue(key)) return false;
-			Engine.Press(key);
+			if (key.StartsWith("click ")) {
+				GameObject obj = GameObject.Find(key.Substring(6).Trim());
+				if (obj == null) return false;
+				Click(obj);
+			} else {
+				if (keyNames.TryGetValue(key, out name)) key = name;
+				else if (!(key.Length == 1 && char.IsLetterOrDigit(key[0])) && !keyNames.ContainsValue(key)) return false;
+				Engine.Press(key);
+			}
 			Run();
 			return true;
 		}
 
-		/// <summary>Runs frames until the screen waits for the player (or MaxFrames).</summary>
+		/// <summary>A mouse click on an object: its pointer-click handlers, then a frame.</summary>
+		public static void Click(GameObject obj)
+		{
+			foreach (UnityEngine.EventSystems.IPointerClickHandler h in obj.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+				h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+			Engine.Frame();
+		}
+
+		/// <summary>Runs frames until the screen waits for the player (or MaxFrames), or the game quits.</summary>
 		public void Run()
 		{
 			int quiet = 0;
-			for (int i = 0; i < MaxFrames; i++) {
+			for (int i = 0; i < MaxFrames && !Quit; i++) {
 				Engine.Frame();
 				bool changed = view.Observe();
 				quiet = changed || Busy() || Loading() ? 0 : quiet + 1;
@@ -89,15 +98,14 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The splash is on, the script is asked for and not yet there, a quick save, a save or a page load
-		/// is running (unless a dialog's buttons ask the player on its way), a scene change is on its way,
-		/// or the screen is fading.
+		/// The splash is on, a quick save, a save or a page load is running (unless a dialog's buttons ask
+		/// the player on its way), the novel scene is asked for and not yet there, or the screen is fading.
 		/// </summary>
-		bool Loading()
+		static bool Loading()
 		{
-			if (Engine.ActiveScene == "SplashScene" || (started && !Engine.LoadedScenes.Contains("NovelScene"))) return true;
+			if (Engine.ActiveScene == "SplashScene") return true;
 			if (!Asking() && (NovelSceneMain.is_quick_saving_or_loading || (SaveRequestManager.Instance != null && SaveRequestManager.Instance.IsSaving))) return true;
-			if (TransitionManager.Instance != null && TransitionManager.Instance.IsChanging()) return true;
+			if (TransitionManager.Instance != null && nextScene.GetValue(TransitionManager.Instance).ToString() != "SCENE_INVALID") return true;
 			// Before its first fade the manager counts as changing: only a fade on its way counts.
 			FadeManager fade = FadeManager.Instance;
 			if (fade == null) return false;

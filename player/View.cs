@@ -31,6 +31,13 @@ namespace Player
 		string pauseMenu = "";
 		string dialog = "";
 		string screen = "";
+		string screenTitle = "";
+		List<KeyValuePair<GameObject, string>> screenItems = new List<KeyValuePair<GameObject, string>>();
+		string slot = "";
+		string playing = "";
+		string lyrics = "";
+		int urls;
+		bool quit;
 		bool backlog;
 		bool windowShown = true;
 		bool windowSeen;
@@ -53,6 +60,14 @@ namespace Player
 			printed = true;
 		}
 
+		/// <summary>A scene was loaded: printed, and its screens are new.</summary>
+		public void Scene(string name)
+		{
+			Print("[scene] " + name);
+			screen = screenTitle = slot = playing = lyrics = "";
+			screenItems.Clear();
+		}
+
 		/// <summary>Prints what changed on screen since the last call; true when anything was printed.</summary>
 		public bool Observe()
 		{
@@ -61,7 +76,11 @@ namespace Player
 			ObserveDialog();
 			ObserveNovel();
 			ObserveScreens();
+			ObserveSelected();
+			for (; urls < StandIn.Engine.OpenedUrls.Count; urls++) Print("[url] " + StandIn.Engine.OpenedUrls[urls]);
 			ObserveAchievements();
+			if (StandIn.Engine.QuitRequested && !quit) Print("[quit]");
+			quit = StandIn.Engine.QuitRequested;
 			return printed;
 		}
 
@@ -116,8 +135,6 @@ namespace Player
 			if (now != pauseMenu) Print(now != "" ? "[pause menu] " + now : "[pause menu closed]");
 			pauseMenu = now;
 
-			ObserveSelected();
-
 			bool log = GameObject.Find("BackLog").GetComponent<TweenDispControl>().is_disp();
 			if (log && !backlog) {
 				Print("[backlog]");
@@ -145,17 +162,122 @@ namespace Player
 			petals = p;
 		}
 
-		/// <summary>The menu screens opened from prefabs (Prefabs): the save or load menu, the options, the voice save menu.</summary>
+		/// <summary>
+		/// The menu screens: those opened from prefabs over a scene (the save or load menu, the options,
+		/// the voice save menu) and the scenes' own (the first-language menu, the title, the options scene,
+		/// the extras, the concert hall). A screen is printed as it opens with its items in their order (the
+		/// title's hidden buttons left out), the options with the shown tab's settings and their values, one
+		/// a line; then a changed value alone, and the whole screen again when its items change. The save
+		/// menu shows the selected slot's info, the concert hall the song playing and the lyrics.
+		/// </summary>
 		void ObserveScreens()
 		{
-			string now = "";
+			string now = "", title;
+			bool oneLine = true;
+			var items = new List<KeyValuePair<GameObject, string>>();
 			SaveMenu save = UnityEngine.Object.FindObjectOfType<SaveMenu>();
+			OptionMenuRoot options = UnityEngine.Object.FindObjectOfType<OptionMenuRoot>();
+			ButtonGroup menu = null;
 			if (save != null) now = save.transform.Find("SaveModeBG").gameObject.activeSelf ? "[save menu]" : "[load menu]";
-			else if (UnityEngine.Object.FindObjectOfType<OptionMenuRoot>() != null) now = "[options]";
+			else if (options != null) now = "[options]";
 			else if (UnityEngine.Object.FindObjectOfType<VoiceSave>() != null) now = "[voice save menu]";
-			if (now == screen) return;
-			Print(now != "" ? now : screen.Replace("]", " closed]"));
-			screen = now;
+			else if ((menu = UnityEngine.Object.FindObjectOfType<FirstLangSelectMenu>()) != null) now = "[language select]";
+			else if ((menu = UnityEngine.Object.FindObjectOfType<TitleMenuSeventhIndependent>()) != null) now = "[title]";
+			else if ((menu = UnityEngine.Object.FindObjectOfType<ExtraMenuSeventh>()) != null) now = "[extras]";
+			else if ((menu = UnityEngine.Object.FindObjectOfType<ConcertHallMenu>()) != null) now = "[concert hall]";
+			title = now;
+			if (options != null && save == null) {
+				oneLine = false;
+				title += " " + TabValue(GameObject.Find("MainTab"));
+				foreach (Transform group in options.transform.Find("Menu/MenuGroups"))
+					if (group.gameObject.activeSelf) Rows(group.gameObject, items);
+			} else if (menu != null) {
+				oneLine = !(menu is ConcertHallMenu);
+				Rows(menu.gameObject, items);
+			}
+
+			if (now != screen) {
+				if (screen != "" && (now == "" || screen.Contains(" menu]"))) Print(screen.Replace("]", " closed]"));
+				screen = now;
+				screenTitle = "";
+			}
+			// A screen's items are read while it waits for the player: not before it has started, nor while it changes.
+			ButtonGroup listed = menu != null ? menu : save == null ? options : null;
+			if (now == "" || (listed != null && !listed.IsActive())) return;
+			if (title != screenTitle || items.Count != screenItems.Count || items.Where((item, i) => item.Key != screenItems[i].Key).Any()) {
+				if (oneLine) {
+					Print(title + (items.Count > 0 ? " " + string.Join(" | ", items.Select(item => item.Value)) : ""));
+				} else {
+					Print(title);
+					foreach (var item in items) Print("  " + item.Value);
+				}
+			} else {
+				for (int i = 0; i < items.Count; i++)
+					if (items[i].Value != screenItems[i].Value) Print("  " + items[i].Value);
+			}
+			screenTitle = title;
+			screenItems = items;
+
+			if (save != null) ObserveSlot();
+			if (menu is ConcertHallMenu) {
+				string now_playing = GameObject.Find("PlayingBGMText").GetComponent<TextMeshProUGUI>().text;
+				if (now_playing != playing) Print(now_playing != "" ? "[playing] " + now_playing : "[stopped]");
+				playing = now_playing;
+				GameObject image = GameObject.Find("MainImage");
+				string now_lyrics = image.GetComponent<TweenDispControl>().is_disp() ? image.GetComponent<Image>().sprite.name : "";
+				if (now_lyrics != lyrics) Print(now_lyrics != "" ? "[lyrics] " + now_lyrics : "[lyrics closed]");
+				lyrics = now_lyrics;
+			}
+		}
+
+		/// <summary>The save menu's selected slot: its info (title and date) or empty, printed as the selection moves.</summary>
+		void ObserveSlot()
+		{
+			GameObject g = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+			string now = "";
+			if (g != null && g.transform.parent != null && g.transform.parent.name.StartsWith("saveslot")) {
+				string info = (Text(GameObject.Find("Info_Title").transform, "") + "  " + Text(GameObject.Find("Info_Datetime").transform, "")).Trim();
+				now = "[" + g.transform.parent.name.Replace("saveslot", "slot ") + "] " + (info != "" ? info : "(empty)");
+			}
+			if (now != slot && now != "") Print("  " + now);
+			slot = now;
+		}
+
+		/// <summary>The screen's settings and buttons in their order, each with its label and value; none of the caption bar's, none without text.</summary>
+		static void Rows(GameObject root, List<KeyValuePair<GameObject, string>> rows)
+		{
+			foreach (Selectable s in root.GetComponentsInChildren<Selectable>()) {
+				if (s.GetComponentInParent<ButtonCaptionUI>() != null) continue;
+				string label = s.transform.Find("LabelText") != null ? Text(s.transform, "LabelText") : "";
+				string value;
+				if (s is MenuItemSlider) value = Mathf.RoundToInt(((MenuItemSlider)s).value * 100) + "%";
+				else if (s is MenuItemSelect) value = Text(s.transform, "Text") + (s.interactable ? "" : " (locked)");
+				else if (s is MenuItemTab) value = TabValue(s.gameObject);
+				else value = (Text(s.transform, "TextNo") + " " + Label(s.gameObject)).Trim();	// a song: its number and title
+				if (value != "") rows.Add(new KeyValuePair<GameObject, string>(s.gameObject, label != "" ? label + ": " + value : value));
+			}
+		}
+
+		/// <summary>A tab's value: its chosen item's label, or each toggle's label with on or off.</summary>
+		static string TabValue(GameObject tab)
+		{
+			var toggles = new List<string>();
+			string chosen = "";
+			for (int i = 0; tab.transform.Find("Item" + i) != null; i++) {
+				Transform item = tab.transform.Find("Item" + i);
+				Transform toggle = item.Find("Text_toggle");
+				if (toggle != null) toggles.Add(Text(item, "Text") + (toggle.GetComponent<TextMeshProUGUI>().enabled ? " on" : " off"));
+				else if (item.Find("Text2").GetComponent<TextMeshProUGUI>().enabled) chosen = Text(item, "Text");
+			}
+			return toggles.Count > 0 ? string.Join(", ", toggles) : chosen;
+		}
+
+		/// <summary>The plain text of a child's label ("" for the object's own), "" when it has none.</summary>
+		static string Text(Transform parent, string child)
+		{
+			Transform t = child != "" ? parent.Find(child) : parent;
+			TextMeshProUGUI text = t != null ? t.GetComponent<TextMeshProUGUI>() : null;
+			return text != null ? Plain(text.text).Trim() : "";
 		}
 
 		/// <summary>The page of text once it is shown in full and the script waits on it.</summary>
@@ -191,7 +313,7 @@ namespace Player
 		{
 			EventSystem events = EventSystem.current;
 			GameObject g = events != null ? events.currentSelectedGameObject : null;
-			string now = g != null ? Label(g) : "";
+			string now = g == null ? "" : g.GetComponent<MenuItemTab>() != null && g.transform.Find("LabelText") == null ? TabValue(g) : Label(g);
 			if (now != selected && now != "") Print("> " + now);
 			selected = now;
 		}
@@ -225,9 +347,11 @@ namespace Player
 			return string.Join(numbered ? "\n" : " | ", items);
 		}
 
+		/// <summary>What names an item: its "LabelText", else its first text.</summary>
 		static string Label(GameObject g)
 		{
-			TextMeshProUGUI text = g.GetComponentInChildren<TextMeshProUGUI>();
+			Transform label = g.transform.Find("LabelText");
+			TextMeshProUGUI text = label != null ? label.GetComponent<TextMeshProUGUI>() : g.GetComponentInChildren<TextMeshProUGUI>();
 			return text != null ? Plain(text.text).Trim() : g.name;
 		}
 

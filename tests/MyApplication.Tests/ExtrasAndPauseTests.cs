@@ -8,6 +8,8 @@ using TMPro;
 using Xunit;
 using static MyApplication.Tests.MenuScreenBuilder;
 using static Player.Prefabs;
+using static Player.Scenes;
+using static Player.Session;
 
 namespace MyApplication.Tests
 {
@@ -25,69 +27,34 @@ namespace MyApplication.Tests
 			return UserData.Instance.GetNovelFlag(key);
 		}
 
-		// A data manager named after its class, its tables set before it wakes.
-		static void DataManager<T>(string table) where T : Component
+		// A screen's data manager as the player makes it, awake before the screen.
+		static void Tables<T>(string table) where T : Component
 		{
-			GameObject obj = Root(typeof(T).Name);
-			typeof(T).GetField("csv_files").SetValue(obj.AddComponent<T>(), Player.Boot.Tables(table));
-			obj.SetActive(true);
+			DataManager<T>(table);
+			WakeRoots();
 		}
 
 		//----------------------------------------------------------------------
 		// Extras
 		//----------------------------------------------------------------------
 
-		static GameObject BuildExtraMenu<T>() where T : ButtonGroup
-		{
-			GameObject root = Root("ExtraMenu");
-			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
-			Picture(Obj(root, "RootCanvas"), "TitleImage");
-			Button(root, "ConcertHall");
-			Button(root, "ArtGallery");
-			if (typeof(T) == typeof(ExtraMenuRoot))
-			{
-				Button(root, "Main");
-				Button(root, "ToTitle");
-				Button(root, "VoiceCollection");
-			}
-			Video(root);
-			root.AddComponent<T>();
-			return Wake(root, 10);
-		}
-
-		[Theory]
-		[InlineData("ConcertHall", "ConcertHallScene")]
-		[InlineData("ArtGallery", null)]
-		[InlineData(null, "TitleMenuSeventhIndependent")]
-		public void ExtraMenuSeventh_ConcertHallArtGalleryAndBack(string button, string scene)
+		// (The extras' Concert Hall and Back: PlayerTests' boot through the player.)
+		[Fact]
+		public void ExtraMenuSeventh_ArtGalleryPlaysTheSideStory()
 		{
 			Boot();
-			GameObject root = BuildExtraMenu<ExtraMenuSeventh>();
+			Load("ExtraMenu", 10);
 			Assert.Equal(Label.BGM.SMILING_CYNIC_IF_IT_WAS_NOW, PlayingBGM());
 
-			if (button != null)
-			{
-				EventSystem.current.SetSelectedGameObject(root.transform.Find(button).gameObject);
-				Key("enter");
-			}
-			else
-			{
-				Key("escape");
-			}
+			EventSystem.current.SetSelectedGameObject(GameObject.Find("ArtGallery"));
+			Key("enter");
 			StandIn.Engine.Frames(60);
 
-			if (scene != null)
-			{
-				Assert.Equal(new[] { scene }, StandIn.Engine.LoadedScenes.ToArray());
-			}
-			else
-			{
-				// the art gallery button plays the ss19 script of the side stories
-				Assert.Equal(new[] { "NovelScene" }, StandIn.Engine.LoadedScenes.ToArray());
-				Assert.Equal("ss19", TransitionManager.Instance.novelscene_init_data_.script_name);
-				Assert.Equal("scenario_ss/", ScriptRoot());
-				Assert.Equal(Label.BGM.INVALID, PlayingBGM());
-			}
+			// the art gallery button plays the ss19 script of the side stories
+			Assert.Equal(new[] { "NovelScene" }, StandIn.Engine.LoadedScenes.ToArray());
+			Assert.Equal("ss19", TransitionManager.Instance.novelscene_init_data_.script_name);
+			Assert.Equal("scenario_ss/", ScriptRoot());
+			Assert.Equal(Label.BGM.INVALID, PlayingBGM());
 			NoErrors();
 		}
 
@@ -99,7 +66,7 @@ namespace MyApplication.Tests
 		public void ExtraMenuRoot_EachButtonReachesItsScreen(string button, string scene)
 		{
 			Boot();
-			GameObject root = BuildExtraMenu<ExtraMenuRoot>();
+			GameObject root = Wake(Extras<ExtraMenuRoot>(), 10);
 			Assert.Equal(Label.BGM.ルチオレ, PlayingBGM());
 			Assert.False(root.transform.Find("VoiceCollection").gameObject.activeSelf);
 
@@ -123,39 +90,11 @@ namespace MyApplication.Tests
 		// Concert hall
 		//----------------------------------------------------------------------
 
-		static GameObject BuildConcertHall()
-		{
-			DataManager<ConcertHallDataManager>("ConcertHallData_Seventh");
-			GameObject root = Root("ConcertHallMenu");
-			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
-			Picture(root, "TitleImage");
-			Obj(root, "PlayingBGMText", typeof(TextMeshProUGUI));
-			Panel(root, "MainImage", typeof(Image));
-			Tab(root, "PageTab", 9);
-			GameObject buttons = Tab(root, "ButtonList", 4);		// repeat, previous, play/stop, next
-			foreach (Transform item in buttons.transform)
-			{
-				item.gameObject.AddComponent<Image>();
-				item.gameObject.AddComponent<SpriteHolder>().sprite_list = new Sprite[4];	// play, its shine, stop, its shine
-			}
-			for (int i = 0; i < 18; i++)
-			{
-				GameObject b = Button(root, "ConcertHallTextButton (" + i + ")");
-				Obj(b, "TextNo", typeof(TextMeshProUGUI));
-				Obj(b, "TextNo2", typeof(TextMeshProUGUI));
-				Obj(b, "Image_lyric", typeof(Image));
-				Obj(b, "Image_note", typeof(Image));
-			}
-			Video(root);
-			root.AddComponent<ConcertHallMenu>();
-			return Wake(root, 10);
-		}
-
 		[Fact]
 		public void ConcertHall_PickPlayStopNextPreviousLyricsAndBack()
 		{
 			Boot();
-			GameObject root = BuildConcertHall();
+			Load("ConcertHallScene", 10);
 			Assert.True(NovelFlag("sf.enterConcertHall"));
 
 			// pick the first song
@@ -205,7 +144,7 @@ namespace MyApplication.Tests
 
 		static GameObject BuildArtGallery()
 		{
-			DataManager<ArtGalleryDataManager>("ArtGalleryData");
+			Tables<ArtGalleryDataManager>("ArtGalleryData");
 			GameObject root = Root("ArtGalleryMenu", typeof(Animator));
 			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
 			Picture(Obj(root, "SaveModeBG"), "Image");
@@ -287,7 +226,7 @@ namespace MyApplication.Tests
 
 		static ChapterMenu BuildChapterMenu()
 		{
-			DataManager<ChapterMenuDataManager>("ChapterMenuData");
+			Tables<ChapterMenuDataManager>("ChapterMenuData");
 			GameObject root = Root("ChapterMenu");
 			Obj(root, "ButtonCaption", typeof(ButtonCaptionUI));
 			foreach (string side in new[] { "Left", "Right" })
@@ -321,9 +260,9 @@ namespace MyApplication.Tests
 			Click(GameObject.Find("ButtonLeft"));
 			StandIn.Engine.Frames(200);
 			Assert.Equal(new[] { "NovelScene" }, StandIn.Engine.LoadedScenes.ToArray());
-			Assert.Equal("demo", TransitionManager.Instance.novelscene_init_data_.script_name);
+			Assert.Equal("seventh_scenario", TransitionManager.Instance.novelscene_init_data_.script_name);
 			Assert.Equal("*crossroads", TransitionManager.Instance.novelscene_init_data_.jump_target);
-			Assert.Equal("scenario/", ScriptRoot());
+			Assert.Equal("scenarioFD/", ScriptRoot());
 			NoErrors();
 		}
 
@@ -352,14 +291,12 @@ namespace MyApplication.Tests
 		// The novel scene (the player's), voice save and the backlog's voice buttons
 		//----------------------------------------------------------------------
 
-		// Boots as the player does and plays the demo script up to its first message.
+		// Boots as the player does and plays the start script (the demo) up to its first message.
 		static Player.Session StartDemo()
 		{
 			StandIn.Engine.Reset();
 			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("novel").FullName);
-			var session = new Player.Session(TextWriter.Null, "demo");
-			session.Boot();
-			return session;
+			return StartGame(TextWriter.Null);
 		}
 
 		static string SlotText(int y)
@@ -483,7 +420,7 @@ namespace MyApplication.Tests
 			Choose(PauseItem(4));
 			StandIn.Engine.Frames(120);
 			Assert.Equal("TitleMenuSeventhIndependent", StandIn.Engine.LoadedScenes[StandIn.Engine.LoadedScenes.Count - 1]);
-			Assert.Equal(Label.BGM.INVALID, PlayingBGM());
+			Assert.Equal(Label.BGM.SACKJO22___NON_MI_RICORDO, PlayingBGM());	// the title's own, the story's stopped
 			ReloadSavedSystemData();
 			Assert.True(UserData.Instance.GetNovelFlag("sf.demo_runs"));	// set by the script, saved on the way out
 			NoErrors();

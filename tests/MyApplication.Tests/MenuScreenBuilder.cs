@@ -1,6 +1,6 @@
-// Builds what the menu screens look up by name (the scene objects, which are not written here; the
-// player's Prefabs give the menu prefabs and their parts) on the managers the player makes, and drives
-// them with keys and clicks. Shared by the menu tests.
+// Boots the managers as the player makes them, builds the screens this build never loads (the scenes
+// the player loads and the prefabs and parts it builds come from player/), starts the game through
+// the player, and drives the screens with keys and clicks. Shared by the tests.
 using System;
 using System.IO;
 using MyApplication;
@@ -13,8 +13,8 @@ namespace MyApplication.Tests
 {
 	public static class MenuScreenBuilder
 	{
-		/// <summary>The managers as the player makes them (with its menu prefabs), saves in a fresh HOME; the
-		/// novel scene loads empty.</summary>
+		/// <summary>The managers as the player makes them (with its scenes and menu prefabs), saves in a fresh
+		/// HOME; the novel scene loads empty.</summary>
 		public static void Boot()
 		{
 			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("menus").FullName);
@@ -34,54 +34,48 @@ namespace MyApplication.Tests
 			return obj;
 		}
 
-		/// <summary>Wakes the root and runs frames until its screen has started and faded in.</summary>
+		/// <summary>Wakes the root (or the roots the player's builders made) and runs frames until its screen has started and faded in.</summary>
 		public static GameObject Wake(GameObject root, int frames = 40)
 		{
-			root.SetActive(true);
+			if (root != null) root.SetActive(true);
+			Player.Scenes.WakeRoots();
 			StandIn.Engine.Frames(frames);
 			return root;
 		}
 
-		public static GameObject Obj(GameObject parent, string name, params Type[] components)
+		/// <summary>Loads a scene as the game does (TransitionManager.LoadScene, built by the player) and runs frames
+		/// until its screen has started; the scenes loaded from then on are those it leads to.</summary>
+		public static void Load(string scene, int frames = 40)
 		{
-			return Player.Scenes.Obj(parent, name, components);
+			TransitionManager.LoadScene(scene);
+			StandIn.Engine.Frames(frames);
+			StandIn.Engine.LoadedScenes.Clear();
 		}
 
-		/// <summary>A label: a TextMeshProUGUI with the SystemMessageSetter the screens retarget.</summary>
-		public static GameObject TextLabel(GameObject parent, string name)
+		/// <summary>
+		/// Boots the player, Decides on the first-language menu when it shows and presses the title's Start,
+		/// which plays the start script.
+		/// </summary>
+		public static Player.Session StartGame(TextWriter output)
 		{
-			return Obj(parent, name, typeof(TextMeshProUGUI), typeof(SystemMessageSetter));
+			var session = new Player.Session(output);
+			session.Boot();
+			if (StandIn.Engine.ActiveScene == "FirstLangSelect") session.Key("");
+			session.Key("");
+			return session;
 		}
 
-		/// <summary>A MyButton with its two labels "Text" and "Text2".</summary>
-		public static GameObject Button(GameObject parent, string name)
+		/// <summary>A copy of the Resources whose start script is the text given (the macro files kept); made the engine's.</summary>
+		public static string StartScript(string text)
 		{
-			GameObject b = Obj(parent, name, typeof(Image), typeof(MyButton));
-			TextLabel(b, "Text");
-			TextLabel(b, "Text2");
-			return b;
-		}
-
-		/// <summary>A panel shown and hidden by TweenDispControl (its alpha tween and CanvasGroup).</summary>
-		public static GameObject Panel(GameObject parent, string name, params Type[] components)
-		{
-			GameObject p = parent == null ? Root(name) : Obj(parent, name);
-			p.AddComponent<CanvasGroup>();
-			p.AddComponent<uTools.uTweenAlpha>();
-			p.AddComponent<TweenDispControl>();
-			foreach (Type t in components) p.AddComponent(t);
-			return p;
-		}
-
-		/// <summary>The scene's "CommonDialog": the "text" label and the No and Yes buttons.</summary>
-		public static GameObject Dialog()
-		{
-			GameObject dialog = Panel(null, "CommonDialog", typeof(CommonDialog));
-			Obj(dialog, "text", typeof(TextMeshProUGUI));
-			Button(dialog, "ButtonNo");
-			Button(dialog, "ButtonYes");
-			dialog.SetActive(true);
-			return dialog;
+			string resources = Directory.CreateTempSubdirectory("resources").FullName;
+			string macros = Path.Combine(StandIn.Engine.ResourcesFolder, "data/scenario/ks_jp");
+			Directory.CreateDirectory(Path.Combine(resources, "data/scenario/ks_jp"));
+			Directory.CreateDirectory(Path.Combine(resources, "data/scenarioFD/ks_en"));
+			foreach (string f in Directory.GetFiles(macros))
+				File.Copy(f, Path.Combine(resources, "data/scenario/ks_jp", Path.GetFileName(f)));
+			File.WriteAllText(Path.Combine(resources, "data/scenarioFD/ks_en/seventh_scenario.txt"), text);
+			return StandIn.Engine.ResourcesFolder = resources;
 		}
 
 		/// <summary>Holds a key for one frame and lets the screens react.</summary>
@@ -99,14 +93,6 @@ namespace MyApplication.Tests
 		{
 			EventSystem.current.SetSelectedGameObject(obj);
 			Key("enter");
-		}
-
-		/// <summary>A mouse click on a button.</summary>
-		public static void Click(GameObject button)
-		{
-			foreach (IPointerClickHandler h in button.GetComponents<IPointerClickHandler>())
-				h.OnPointerClick(new PointerEventData(EventSystem.current));
-			StandIn.Engine.Frame();
 		}
 
 		public static bool RunUntil(Func<bool> done, int frames = 600)

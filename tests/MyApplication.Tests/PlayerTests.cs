@@ -19,34 +19,27 @@ namespace MyApplication.Tests
 			return home;
 		}
 
-		// Boots on a fresh engine, presses the keys ("" is Enter) and returns what was printed.
-		static List<string> Play(string script, Action setup, params string[] keys)
+		// Boots on a fresh engine, goes through the language menu (on a first run) and the title's Start,
+		// presses the keys ("" is Enter) and returns what was printed.
+		static List<string> Play(Action setup, params string[] keys)
 		{
 			StandIn.Engine.Reset();
 			if (setup != null) setup();
 			var output = new StringWriter();
-			var session = new Player.Session(output, script);
-			session.Boot();
+			Player.Session session = MenuScreenBuilder.StartGame(output);
 			foreach (string key in keys) Assert.True(session.Key(key), key);
 			return output.ToString().Split(Environment.NewLine).ToList();
 		}
 
 		static List<string> Demo(params string[] keys)
 		{
-			return Play("demo", null, keys);
+			return Play(null, keys);
 		}
 
-		// A script of its own in a Resources folder that also holds the macro files.
+		// A start script of its own, beside the macro files.
 		static Action Script(string text)
 		{
-			string resources = Directory.CreateTempSubdirectory("resources").FullName;
-			string macros = Path.Combine(StandIn.Engine.ResourcesFolder, "data/scenario/ks_jp");
-			Directory.CreateDirectory(Path.Combine(resources, "data/scenario/ks_jp"));
-			Directory.CreateDirectory(Path.Combine(resources, "data/scenario/ks_en"));
-			foreach (string f in Directory.GetFiles(macros))
-				File.Copy(f, Path.Combine(resources, "data/scenario/ks_jp", Path.GetFileName(f)));
-			File.WriteAllText(Path.Combine(resources, "data/scenario/ks_en/test.txt"), text);
-			return () => StandIn.Engine.ResourcesFolder = resources;
+			return () => MenuScreenBuilder.StartScript(text);
 		}
 
 		static int Index(List<string> lines, string line)
@@ -57,12 +50,47 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void Boot_LanguageMenuTitleOptionsExtrasConcertHallAndQuit()
+		{
+			Home();
+			StandIn.Engine.Reset();
+			var output = new StringWriter();
+			var session = new Player.Session(output);
+			session.Boot();
+			// The story's ending was seen before: the title shows Extras.
+			UserData.Instance.SetNovelFlag("sf.sevenend", 1);
+			UserData.Instance.SetNovelFlag("sf.sevenend_title", 1);
+			foreach (string key in new[] { "", "down", "", "down", "", "escape", "down", "down", "down", "down", "", "right", "", "escape", "escape",
+				"down", "down", "down", "down", "down", "" })
+				Assert.True(session.Key(key), key);
+			Assert.True(session.Quit);
+			string[] title = { "[scene] TitleMenuSeventhIndependent", "[title] Start | Royaume | Options | Load | Extras | Quit", "> Start" };
+			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...",
+				"[scene] FirstLangSelect", "[language select] Language: English | Decide", "> Decide" }
+				.Concat(title).Concat(new[] { "> Royaume", "[url] https://studio.example/royaume_en/royaume.html", "> Options",
+				"[scene] OptionMenuScene", "[options] Sound", "  Music: 100%", "  Sound Effects: 100%" })
+				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras",
+				"[scene] ExtraMenuSeventh", "[extras] Concert Hall | Side Story", "> Concert Hall",
+				"[scene] ConcertHallScene", "[concert hall]", "  00. Twilight", "  01. Desolate",
+				"[scene] ExtraMenuSeventh", "[extras] Concert Hall | Side Story" })
+				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras", "> Quit", "[quit]" }),
+				output.ToString().Split(Environment.NewLine).Where(l => !l.StartsWith("[bgm]") && l != ""));
+
+			// The language was saved: the next run goes straight to the title.
+			StandIn.Engine.Reset();
+			output = new StringWriter();
+			new Player.Session(output).Boot();
+			Assert.Equal(new[] { "[scene] SplashScene", "[scene] TitleMenuSeventhIndependent" },
+				output.ToString().Split(Environment.NewLine).Where(l => l.StartsWith("[scene]")));
+		}
+
+		[Fact]
 		public void MessageText_PagesWaitsSpeakersRubyStylesAndCentring()
 		{
 			Home();
 			var lines = Demo("", "", "", "", "", "", "");
-			// First boot: the system data is written, the language scene (not built) starts the script.
-			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...", "[scene] FirstLangSelect", "[scene] NovelScene" },
+			// First boot: the system data is written, then the language menu and the title, whose Start plays the start script.
+			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...", "[scene] FirstLangSelect", "[scene] TitleMenuSeventhIndependent", "[scene] NovelScene" },
 				lines.Where(l => l.StartsWith("[scene]") || l.StartsWith("[dialog]")).ToArray());
 			int hello = Index(lines, "Alice: Hello! I am Alice.");
 			Assert.Equal("  I will show you around.", lines[hello + 1]);
@@ -93,14 +121,15 @@ namespace MyApplication.Tests
 		public void Flow_JumpCallReturnIfOnVariablesMacrosAndLoadScene()
 		{
 			Home();
-			string[] keys = { "", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "" };
+			string[] keys = { "", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "" };
 			var lines = Demo(keys);
 			Index(lines, "Welcome to the demo. This is your first visit.");
 			Index(lines, "The river murmurs beside the path.");
 			Index(lines, "Alice: The river path was calm.");
 			Assert.Equal(2, lines.Count(l => l == "This lesson is told by a subroutine."));
 			Index(lines, "Alice: Petals are falling. That is all for this demo.");
-			Assert.Equal("[scene] TitleMenuSeventhIndependent", lines.Last(l => l != ""));
+			Assert.Equal("[scene] TitleMenuSeventhIndependent", lines.Last(l => l.StartsWith("[scene]")));
+			Assert.True(Index(lines, "Alice: Petals are falling. That is all for this demo.") < lines.LastIndexOf("[title] Start | Royaume | Options | Load | Quit"));
 			Assert.Single(lines, "[scene] NovelScene");
 			// sf. flags live on in the system data: the next boot takes the second branch.
 			lines = Demo("");
@@ -111,7 +140,7 @@ namespace MyApplication.Tests
 		public void Flow_ScriptMacroWithDefaultsAndElse()
 		{
 			Home();
-			var lines = Play("test", Script(
+			var lines = Play(Script(
 				"[macro name=say]\n[setspeaker name=%who|Bob ]\n[endmacro]\n" +
 				"[eval exp=\"f.n=3\"]\n[if exp=\"f.n<2\"]\nsmall[p][cm]\n[elsif exp=\"f.n==2\"]\ntwo[p][cm]\n[else]\nbig[p][cm]\n[endif]\n" +
 				"[say]\nHi.[p][cm]\n[say who=Eve]\nHello.[p][cm]\n"), "", "");
@@ -126,20 +155,25 @@ namespace MyApplication.Tests
 		{
 			Home();
 			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "");
-			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate" }, lines.Where(l => l.StartsWith("[bgm]")).ToArray());
+			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate" }, Bgm(lines));
 			// [playse storage=click buf=1 loop=true] on the river road.
 			Index(lines, "The river murmurs beside the path.");
 			Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.loop && s.clip.name == "click");
-			lines = Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "");
-			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate", "[bgm] (none)", "[bgm] SCM1", "[bgm] (none)" },
-				lines.Where(l => l.StartsWith("[bgm]")).ToArray());
+			lines = Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "");
+			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate", "[bgm] (none)", "[bgm] SCM1", "[bgm] (none)", "[bgm] PennRo17_-_Non_Mi_Ricordo" }, Bgm(lines));
+		}
+
+		// The BGM changes from the novel scene on (the title's before it).
+		static string[] Bgm(List<string> lines)
+		{
+			return lines.Skip(Index(lines, "[scene] NovelScene")).Where(l => l.StartsWith("[bgm]")).ToArray();
 		}
 
 		[Fact]
 		public void Images_CharactersTransitionsQuakeAndPetals()
 		{
 			Home();
-			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "down", "", "", "", "", "", "", "", "", "");
+			var lines = Demo("", "", "", "", "", "", "", "", "", "down", "down", "", "", "", "", "", "", "", "");
 			var images = lines.Where(l => l.StartsWith("[images]")).ToArray();
 			Assert.Equal(new[] {
 				"[images] bg_room",
@@ -184,7 +218,7 @@ namespace MyApplication.Tests
 			Assert.Equal("[skip]", lines.Last(l => l != ""));
 			// Read to the end (the read labels are saved with the system data), then T on the next boot
 			// runs through the read text up to the choice.
-			Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "", "");
+			Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "");
 			lines = Demo("t");
 			int skip = Index(lines, "[skip]");
 			Assert.True(Index(lines, "A letter lies on the table.") > skip);
@@ -218,7 +252,7 @@ namespace MyApplication.Tests
 		public void Achievement_ReachesSteamThroughUserData()
 		{
 			Home();
-			var lines = Play("test", Script("[set_achievement name=FIRST_STEP]\nDone.[p]\n"));
+			var lines = Play(Script("[set_achievement name=FIRST_STEP]\nDone.[p]\n"));
 			Index(lines, "Done.");
 			Index(lines, "[achievement] FIRST_STEP");
 			Assert.Contains("FIRST_STEP", Steamworks.SteamUserStats.Achievements);

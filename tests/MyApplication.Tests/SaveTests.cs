@@ -55,19 +55,21 @@ namespace MyApplication.Tests
 		Player.Session session;
 		StringWriter seen;
 
-		// Saves in a fresh HOME, and a copy of the Resources holding the scripts above (alice is
+		// Rewinds: 35 pages, each after a jump.
+		static string RewindScript()
+		{
+			string pages = "*start\n[eval exp=\"f.n=1\"]\n";
+			for (int i = 1; i <= 35; i++) pages += "*p" + i + "\nPage [emb exp=\"f.n\"].[p][cm]\n[eval exp=\"f.n=f.n+1\"]\n[jump target=*p" + (i + 1) + "]\n";
+			return pages + "[s]\n";
+		}
+
+		// Saves in a fresh HOME, and a copy of the Resources whose start script PlayScript sets (alice is
 		// registered in the shipped sprite macros, as characters must be before a save is loaded).
 		void Fresh()
 		{
 			home = Directory.CreateTempSubdirectory("saves").FullName;
 			Environment.SetEnvironmentVariable("HOME", home);
-			string res = Copy(StandIn.Engine.ResourcesFolder, "Resources");
-			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/savetest.txt"), Script);
-			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/autotest.txt"), AutoScript);
-			string pages = "*start\n[eval exp=\"f.n=1\"]\n";
-			for (int i = 1; i <= 35; i++) pages += "*p" + i + "\nPage [emb exp=\"f.n\"].[p][cm]\n[eval exp=\"f.n=f.n+1\"]\n[jump target=*p" + (i + 1) + "]\n";
-			File.WriteAllText(Path.Combine(res, "data/scenario/ks_en/rewindtest.txt"), pages + "[s]\n");
-			StandIn.Engine.ResourcesFolder = res;
+			StandIn.Engine.ResourcesFolder = Copy(StandIn.Engine.ResourcesFolder, "Resources");
 			NewRun();
 		}
 
@@ -98,14 +100,15 @@ namespace MyApplication.Tests
 		// Boots through the splash into the script, then presses the keys.
 		void Play(params string[] keys)
 		{
-			PlayScript("savetest", keys);
+			PlayScript(Script, keys);
 		}
 
+		// Boots with the script as the start script, through the language menu and the title's Start.
 		void PlayScript(string script, params string[] keys)
 		{
+			File.WriteAllText(Path.Combine(home, "Resources/data/scenarioFD/ks_en/seventh_scenario.txt"), script);
 			seen = new StringWriter();
-			session = new Player.Session(seen, script);
-			session.Boot();
+			session = MenuScreenBuilder.StartGame(seen);
 			Keys(keys);
 		}
 
@@ -310,7 +313,7 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Fresh();
-			PlayScript("autotest");
+			PlayScript(AutoScript);
 			UserData.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, true);
 			UserData.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, true);
 			Keys("", "", "");
@@ -331,14 +334,14 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Fresh();
-			PlayScript("rewindtest", Enumerable.Repeat("", 34).ToArray());
+			PlayScript(RewindScript(), Enumerable.Repeat("", 34).ToArray());
 			Assert.Contains("Page 35.", Seen);
 			Assert.Equal(30, TransitionManager.Instance.back_target_stack_.Count);	// one snapshot per jump, the oldest dropped
 
 			// right after a jump the back skip passes over the jump's own snapshot to the one before
-			Keys("up");	// the playback bar
-			GameObject.Find("UI_Playback_Root/ButtonBackSkip").GetComponent<MyButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-			StandIn.Engine.Frames(300);
+			Keys("up");	// the playback bar; its back skip has no key, the player clicks it
+			Assert.False(session.Key("click ButtonNowhere"));
+			Assert.True(session.Key("click ButtonBackSkip"));
 			Assert.Equal("Page 33.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
 			Assert.Equal("*p33", GameObject.Find("EventScriptParser").GetComponent<MyApplication.Event.EventScriptParser>().CurrentTag);
 			Assert.Equal(28, TransitionManager.Instance.back_target_stack_.Count);

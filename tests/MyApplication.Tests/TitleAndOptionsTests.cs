@@ -8,6 +8,8 @@ using TMPro;
 using Xunit;
 using static MyApplication.Tests.MenuScreenBuilder;
 using static Player.Prefabs;
+using static Player.Scenes;
+using static Player.Session;
 
 namespace MyApplication.Tests
 {
@@ -32,12 +34,7 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Boot();
-			GameObject root = Root("FirstLangSelectMenu");
-			Select(root, "LanguageSelect");
-			Button(root, "DecideButton");
-			Picture(root, "TitleImage");
-			root.AddComponent<FirstLangSelectMenu>();
-			Wake(root);
+			Load("FirstLangSelect");
 			Assert.Equal("English", Text("LanguageSelect"));
 			Assert.Equal("Decide", Text("DecideButton"));
 
@@ -59,31 +56,19 @@ namespace MyApplication.Tests
 		// Titles
 		//----------------------------------------------------------------------
 
-		/// <summary>A title screen: the menu of buttons (under "Canvas") with the background image it swaps,
-		/// the background images it shows per button, the caption bar and the ending list.</summary>
+		/// <summary>A title screen of another build, as the player builds its own.</summary>
 		static GameObject BuildTitle<T>(params string[] buttons) where T : ButtonGroup
 		{
-			GameObject canvas = Root("Canvas");
-			GameObject menu = Obj(canvas, "TitleMenu");
-			foreach (string name in buttons) Button(menu, name);
-			Picture(canvas, "MainBGImage", typeof(SpriteHolder)).GetComponent<SpriteHolder>().sprite_list =
-				new[] { (Sprite)StandIn.BlankAssets.Create(typeof(Sprite), "title_cleared") };
-			GameObject images = Obj(canvas, "BGImages");
-			Panel(images, "Default");
-			Panel(images, "MainTitle");
-			Obj(canvas, "ButtonCaption", typeof(ButtonCaptionUI));
-			GameObject list = Panel(canvas, "EndingListUI");
-			Picture(list, "Title");
-			GameObject texts = Panel(list, "EndingTexts");
-			for (int i = 1; i <= 8; i++) TextLabel(texts, "EndingText" + i);
-			menu.AddComponent<T>();
-			Wake(canvas);
+			GameObject menu = Title<T>(buttons);
+			Wake(null);
 			return menu;
 		}
 
+		/// <summary>This build's title, loaded as the game loads it.</summary>
 		static GameObject BuildSeventhIndependent()
 		{
-			return BuildTitle<TitleMenuSeventhIndependent>("Start", "Royaume", "Config", "Load", "Extras", "Quit");
+			Load("TitleMenuScene");
+			return GameObject.Find("TitleMenu");
 		}
 
 		static void SetFlags(string flags)
@@ -131,25 +116,6 @@ namespace MyApplication.Tests
 		{
 			Choose(GameObject.Find(button));
 			StandIn.Engine.Frames(70);
-		}
-
-		[Theory]
-		[InlineData("Start", "script seventh_scenario scenarioFD/")]
-		[InlineData("Config", "OptionMenuScene")]
-		[InlineData("Load", "load")]
-		[InlineData("Extras", "ExtraMenuSeventh")]
-		[InlineData("Quit", "quit")]
-		public void SeventhIndependent_EachButtonReachesItsScreen(string button, string outcome)
-		{
-			StandIn.Engine.Reset();
-			Boot();
-			SetFlags("sf.sevenend sf.sevenend_title");
-			BuildSeventhIndependent();
-
-			Press(button);
-
-			AssertOutcome(outcome);
-			NoErrors();
 		}
 
 		[Fact]
@@ -201,8 +167,6 @@ namespace MyApplication.Tests
 			GameObject menu = BuildSeventhIndependent();
 			Assert.Equal(MyApplication.Label.BGM.SACKJO22___NON_MI_RICORDO, PlayingBGM());
 			Assert.False(menu.transform.Find("Extras").gameObject.activeSelf);
-			Object.Destroy(menu.transform.parent.gameObject);
-			StandIn.Engine.Frame();
 
 			// the first visit after the ending: Extras appear once the reveal has played
 			SetFlags("sf.sevenend");
@@ -403,7 +367,7 @@ namespace MyApplication.Tests
 			StandIn.Engine.Reset();
 			Boot();
 			TrophyManager.allowTrophyAwarding = false;
-			Dialog();
+			CommonDialog();
 			GameObject root = Root("QuizMenu");
 			Picture(Obj(root, "RootCanvas"), "TitleImage");
 			root.AddComponent<TitleMenuQuiz>();
@@ -430,12 +394,9 @@ namespace MyApplication.Tests
 		// Options
 		//----------------------------------------------------------------------
 
-		static GameObject BuildOptions()
+		static void BuildOptions()
 		{
-			Dialog();
-			GameObject root = Root("OptionMenuRoot");
-			BuildOptionMenuRoot(root);
-			return Wake(root, 60);
+			Load("OptionMenuScene", 60);
 		}
 
 		/// <summary>Selects a setting and presses keys on it.</summary>
@@ -553,7 +514,8 @@ namespace MyApplication.Tests
 		{
 			StandIn.Engine.Reset();
 			Boot();
-			Dialog();
+			CommonDialog();
+			WakeRoots();
 			SoundManager.Instance.PlayBGM(MyApplication.Label.BGM.TWILIGHT, SoundManager.BGM_LAYER.FIELD_DEFAULT);
 			// as the pause menu opens it
 			GameObject obj = Object.Instantiate(Resources.Load<GameObject>("OptionMenuRoot"));

@@ -86,7 +86,12 @@ namespace StandIn
 
 		static object CloneValue(object v, Dictionary<object, object> map, bool engineType)
 		{
-			if (v == null || v is string || v.GetType().IsValueType) return v;
+			if (v == null || v is string) return v;
+			if (v.GetType().IsValueType) {
+				// An engine struct (a Navigation, say) is copied with its references pointed at the copies.
+				if (v.GetType().Assembly == stubs && !v.GetType().IsEnum) CopyFields(v, v, v.GetType(), map);
+				return v;
+			}
 			object mapped;
 			if (map.TryGetValue(v, out mapped)) return mapped;
 			if (v is UnityEngine.Object) return v;
