@@ -60,12 +60,14 @@ namespace Player
 			printed = true;
 		}
 
-		/// <summary>A scene was loaded: printed, and its screens are new.</summary>
+		/// <summary>A scene was loaded: printed, and all on screen is new.</summary>
 		public void Scene(string name)
 		{
 			Print("[scene] " + name);
-			screen = screenTitle = slot = playing = lyrics = "";
+			page = speaker = choices = pauseMenu = images = screen = screenTitle = slot = playing = lyrics = "";
 			screenItems.Clear();
+			backlog = windowSeen = auto = skip = quake = petals = false;
+			windowShown = true;
 		}
 
 		/// <summary>Prints what changed on screen since the last call; true when anything was printed.</summary>
@@ -201,6 +203,17 @@ namespace Player
 				screen = now;
 				screenTitle = "";
 			}
+			if (save != null) ObserveSlot();
+			if (menu is ConcertHallMenu) {
+				string now_playing = GameObject.Find("PlayingBGMText").GetComponent<TextMeshProUGUI>().text;
+				if (now_playing != playing) Print(now_playing != "" ? "[playing] " + now_playing : "[stopped]");
+				playing = now_playing;
+				GameObject image = GameObject.Find("MainImage");
+				string now_lyrics = image.GetComponent<TweenDispControl>().is_disp() ? image.GetComponent<Image>().sprite.name : "";
+				if (now_lyrics != lyrics) Print(now_lyrics != "" ? "[lyrics] " + now_lyrics : "[lyrics closed]");
+				lyrics = now_lyrics;
+			}
+
 			// A screen's items are read while it waits for the player: not before it has started, nor while it changes.
 			ButtonGroup listed = menu != null ? menu : save == null ? options : null;
 			if (now == "" || (listed != null && !listed.IsActive())) return;
@@ -217,17 +230,6 @@ namespace Player
 			}
 			screenTitle = title;
 			screenItems = items;
-
-			if (save != null) ObserveSlot();
-			if (menu is ConcertHallMenu) {
-				string now_playing = GameObject.Find("PlayingBGMText").GetComponent<TextMeshProUGUI>().text;
-				if (now_playing != playing) Print(now_playing != "" ? "[playing] " + now_playing : "[stopped]");
-				playing = now_playing;
-				GameObject image = GameObject.Find("MainImage");
-				string now_lyrics = image.GetComponent<TweenDispControl>().is_disp() ? image.GetComponent<Image>().sprite.name : "";
-				if (now_lyrics != lyrics) Print(now_lyrics != "" ? "[lyrics] " + now_lyrics : "[lyrics closed]");
-				lyrics = now_lyrics;
-			}
 		}
 
 		/// <summary>The save menu's selected slot: its info (title and date) or empty, printed as the selection moves.</summary>

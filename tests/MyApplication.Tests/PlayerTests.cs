@@ -57,23 +57,27 @@ namespace MyApplication.Tests
 			var output = new StringWriter();
 			var session = new Player.Session(output);
 			session.Boot();
-			// The story's ending was seen before: the title shows Extras.
+			// The story's ending was seen before: the title shows Extras. (Keys: Decide; Royaume; Options, Music down,
+			// back; Extras; Concert Hall, play, lyrics and close, back; Side Story's page; back; Quit.)
 			UserData.Instance.SetNovelFlag("sf.sevenend", 1);
 			UserData.Instance.SetNovelFlag("sf.sevenend_title", 1);
-			foreach (string key in new[] { "", "down", "", "down", "", "escape", "down", "down", "down", "down", "", "right", "", "escape", "escape",
-				"down", "down", "down", "down", "down", "" })
+			foreach (string key in new[] { "", "down", "", "down", "", "down", "down", "left", "escape", "down", "down", "down", "down", "",
+				"right", "", "down", "", "b", "", "escape", "right", "right", "", "", "escape", "down", "down", "down", "down", "down", "" })
 				Assert.True(session.Key(key), key);
 			Assert.True(session.Quit);
 			string[] title = { "[scene] TitleMenuSeventhIndependent", "[title] Start | Royaume | Options | Load | Extras | Quit", "> Start" };
+			string[] extras = { "[scene] ExtraMenuSeventh", "[extras] Concert Hall | Side Story" };
 			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...",
 				"[scene] FirstLangSelect", "[language select] Language: English | Decide", "> Decide" }
 				.Concat(title).Concat(new[] { "> Royaume", "[url] https://studio.example/royaume_en/royaume.html", "> Options",
-				"[scene] OptionMenuScene", "[options] Sound", "  Music: 100%", "  Sound Effects: 100%" })
-				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras",
-				"[scene] ExtraMenuSeventh", "[extras] Concert Hall | Side Story", "> Concert Hall",
-				"[scene] ConcertHallScene", "[concert hall]", "  00. Twilight", "  01. Desolate",
-				"[scene] ExtraMenuSeventh", "[extras] Concert Hall | Side Story" })
-				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras", "> Quit", "[quit]" }),
+				"[scene] OptionMenuScene", "[options] Sound", "  Music: 100%", "  Sound Effects: 100%", "> Sound", "> Music", "  Music: 90%" })
+				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras" })
+				.Concat(extras).Concat(new[] { "> Concert Hall",
+				"[scene] ConcertHallScene", "[concert hall]", "  00. Twilight", "  01. Desolate", "> Twilight",
+				"[playing] 00. Twilight", "[lyrics] lyric_twilight", "[lyrics closed]", "> Twilight" })
+				.Concat(extras).Concat(new[] { "> Concert Hall", "> Side Story",
+				"[scene] NovelScene", "[images] bg_room", "A side story. Alice writes a letter by the window." })
+				.Concat(extras).Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras", "> Quit", "[quit]" }),
 				output.ToString().Split(Environment.NewLine).Where(l => !l.StartsWith("[bgm]") && l != ""));
 
 			// The language was saved: the next run goes straight to the title.

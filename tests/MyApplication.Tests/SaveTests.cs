@@ -254,6 +254,16 @@ namespace MyApplication.Tests
 			StandIn.Engine.Frames(300);
 			Assert.Equal("Route 1, first page.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
 			Assert.Equal(BGM.TWILIGHT, SoundManager.Instance.GetPlayingBGM(SoundManager.BGM_LAYER.FIELD_DEFAULT));
+
+			// The next run: the title's Load, the arrows to the slot (its info shown), Enter resumes the game.
+			NewRun();
+			seen = new StringWriter();
+			session = new Player.Session(seen);
+			session.Boot();
+			Keys("down", "down", "down", "", "right", "right", "right", "right");
+			Assert.Contains("[load menu]\n  [slot 00] (empty)\n  [slot 01] (empty)\n  [slot 02] (empty)\n  [slot 03] 003. Chapter One  " + DateTime.Now.ToString("yyyy / MM / dd"), Seen.Replace("\r", ""));
+			Keys("");
+			Assert.EndsWith("[scene] NovelScene\n[bgm] Twilight\n[images] bg_room, alice_a01, alice_f01\nRoute 1, first page.\n", Seen.Replace("\r", ""));
 		}
 
 		[Fact]
