@@ -1,6 +1,7 @@
 /*
  * Plays BGM on layers, SE on buffers and one voice, each on an AudioSource of its own object.
- * A source plays at its own level (faded over unscaled time in Update) x master_volume x UserData's volume.
+ * A source plays at its own level (faded over unscaled time in Update) x master_volume, the level the
+ * options set for its kind and the system data keeps.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -398,10 +399,9 @@ namespace MyApplication
 
 		float KindVolume(Kind kind)
 		{
-			UserData user = SingletonMonoBehaviour<UserData>.Instance;
 			switch( kind ) {
-			case Kind.BGM:	return master_volume.BGM * (user != null ? user.BgmVolume : 1.0f);
-			case Kind.SE:	return master_volume.SE * (user != null ? user.SeVolume : 1.0f);
+			case Kind.BGM:	return master_volume.BGM;
+			case Kind.SE:	return master_volume.SE;
 			default:		return master_volume.Voice;
 			}
 		}

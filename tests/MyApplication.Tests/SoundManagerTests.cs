@@ -96,17 +96,18 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
-		public void Volumes_FollowMasterAndUserData_SeKeepsTheLevelItStartedWith()
+		public void Volumes_FollowMasterVolume_SeKeepsTheLevelItStartedWith()
 		{
 			SoundManager sm = Build();
+			// the BGM slider at 0.5 sets both master_volume.BGM and UserData's BgmVolume: half the BGM's own level
 			UserData.Instance.BgmVolume = 0.5f;
 			sm.master_volume.BGM = 0.5f;
 			sm.PlayBGM(BGM.M_6, Layer, 0.8f);
 			StandIn.Engine.Frame();
-			Assert.Equal(0.2f, Source(sm, BGMLabel.GetFileName(BGM.M_6)).volume, 3);
+			Assert.Equal(0.4f, Source(sm, BGMLabel.GetFileName(BGM.M_6)).volume, 3);
 			sm.master_volume.BGM = 1.0f;
 			StandIn.Engine.Frame();
-			Assert.Equal(0.4f, Source(sm, BGMLabel.GetFileName(BGM.M_6)).volume, 3);
+			Assert.Equal(0.8f, Source(sm, BGMLabel.GetFileName(BGM.M_6)).volume, 3);
 
 			// ButtonGroup silences the select sound by zeroing master SE around the call
 			sm.master_volume.SE = 0;

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using MyApplication;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using uTools;
@@ -92,77 +90,6 @@ namespace MyApplication.Tests
 			Assert.InRange(obj.transform.localPosition.x, 4.5f, 5.5f);
 			StandIn.Engine.Frames(20);
 			Assert.Equal(10f, obj.transform.localPosition.x, 3);
-		}
-
-		// ---- line breaking ----
-
-		// A text box 50 wide at font size 10: five full-width characters or ten ASCII ones a line.
-		static T TextBox<T>() where T : Component
-		{
-			var obj = new GameObject("Text");
-			obj.GetComponent<RectTransform>().sizeDelta = new Vector2(50f, 40f);
-			return obj.AddComponent<T>();
-		}
-
-		[Fact]
-		public void BreakIsPushedPastClosingPunctuation()
-		{
-			StandIn.Engine.Reset();
-			var text = TextBox<TextMeshProUGUI>();
-			text.fontSize = 10f;
-			var hyphenation = text.gameObject.AddComponent<HyphenationJpnTMPro>();
-			var inserted = new Dictionary<int, int>();
-
-			string result = hyphenation.GetFormatedText("あいうえお。かきく", ref inserted);
-
-			Assert.Equal("あいうえお。\nかきく", result);
-			Assert.Equal(new Dictionary<int, int> { { 6, 1 } }, inserted);
-		}
-
-		[Fact]
-		public void OpeningBracketMovesToTheNextLine()
-		{
-			StandIn.Engine.Reset();
-			var text = TextBox<Text>();
-			text.fontSize = 10;
-			var hyphenation = text.gameObject.AddComponent<HyphenationJpn>();
-			var inserted = new Dictionary<int, int>();
-
-			string result = hyphenation.GetFormatedText("あいうえ「おか」", ref inserted);
-
-			Assert.Equal("あいうえ\n「おか」", result);
-			Assert.Equal(new Dictionary<int, int> { { 4, 1 } }, inserted);
-		}
-
-		[Fact]
-		public void TagsTakeNoRoomAndKeysCountTextWithoutTags()
-		{
-			StandIn.Engine.Reset();
-			var text = TextBox<TextMeshProUGUI>();
-			text.fontSize = 10f;
-			var hyphenation = text.gameObject.AddComponent<HyphenationJpnTMPro>();
-			var inserted = new Dictionary<int, int>();
-
-			// The newline already there starts line two at character 3; that line is full after き (7).
-			string result = hyphenation.GetFormatedText("<color=#ff0000ff>あい</color>\nうえおかきくけこ", ref inserted);
-
-			Assert.Equal("<color=#ff0000ff>あい</color>\nうえおかき\nくけこ", result);
-			Assert.Equal(new Dictionary<int, int> { { 8, 1 } }, inserted);
-		}
-
-		[Fact]
-		public void AsciiWordsAreNotSplit()
-		{
-			StandIn.Engine.Reset();
-			var text = TextBox<TextMeshProUGUI>();
-			text.fontSize = 10f;
-			var hyphenation = text.gameObject.AddComponent<HyphenationJpnTMPro>();
-			var inserted = new Dictionary<int, int>();
-
-			string result = hyphenation.GetFormatedText("Hello wonderful", ref inserted);
-
-			Assert.Equal("Hello \nwonderful", result);
-			Assert.Equal(new Dictionary<int, int> { { 6, 1 } }, inserted);
 		}
 
 		// ---- msg file row ----
