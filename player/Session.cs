@@ -113,6 +113,21 @@ namespace Player
 			return machine != null && machine.GetType().GetMethod("GetCurrentState").Invoke(machine, null).ToString() != "NONE" && fade.isChanging();
 		}
 
+		/// <summary>
+		/// A menu screen is changing (a tab turning, the title's first reveal, a way out): it is not active,
+		/// and no dialog, menu opened over it or the concert hall's lyrics wait for the player instead.
+		/// </summary>
+		static bool Changing()
+		{
+			string name;
+			ButtonGroup menu = UnityEngine.Object.FindObjectOfType<OptionMenuRoot>();
+			if (menu == null) menu = View.SceneMenu(out name);
+			if (menu == null || menu.IsActive() || Asking()) return false;
+			if (UnityEngine.Object.FindObjectOfType<SaveMenu>() != null || UnityEngine.Object.FindObjectOfType<VoiceSave>() != null) return false;
+			GameObject lyrics = GameObject.Find("MainImage");
+			return lyrics == null || !lyrics.GetComponent<TweenDispControl>().is_disp();
+		}
+
 		/// <summary>The CommonDialog's buttons wait for the player's answer.</summary>
 		static bool Asking()
 		{
@@ -122,7 +137,7 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The game is on its way without the player: a panel still fading in or out, or the novel scene's
+		/// The game is on its way without the player: a panel still fading in or out, a menu screen changing, or the novel scene's
 		/// script running a command that isn't a wait for a click or a choice, still putting text, or
 		/// turning the pages in auto or skip mode.
 		/// </summary>
@@ -130,6 +145,7 @@ namespace Player
 		{
 			foreach (uTools.uTweener tween in UnityEngine.Object.FindObjectsOfType<uTools.uTweener>())
 				if (tween.enabled) return true;
+			if (Changing()) return true;
 			GameObject p = GameObject.Find("EventScriptParser");
 			EventScriptParser parser = p != null ? p.GetComponent<EventScriptParser>() : null;
 			if (parser == null || parser.PauseFlag) return false;

@@ -183,10 +183,7 @@ namespace Player
 			if (save != null) now = save.transform.Find("SaveModeBG").gameObject.activeSelf ? "[save menu]" : "[load menu]";
 			else if (options != null) now = "[options]";
 			else if (UnityEngine.Object.FindObjectOfType<VoiceSave>() != null) now = "[voice save menu]";
-			else if ((menu = UnityEngine.Object.FindObjectOfType<FirstLangSelectMenu>()) != null) now = "[language select]";
-			else if ((menu = UnityEngine.Object.FindObjectOfType<TitleMenuSeventhIndependent>()) != null) now = "[title]";
-			else if ((menu = UnityEngine.Object.FindObjectOfType<ExtraMenuSeventh>()) != null) now = "[extras]";
-			else if ((menu = UnityEngine.Object.FindObjectOfType<ConcertHallMenu>()) != null) now = "[concert hall]";
+			else menu = SceneMenu(out now);
 			title = now;
 			if (options != null && save == null) {
 				oneLine = false;
@@ -230,6 +227,24 @@ namespace Player
 			}
 			screenTitle = title;
 			screenItems = items;
+		}
+
+		static readonly (Type type, string name)[] sceneMenus = {
+			(typeof(FirstLangSelectMenu), "[language select]"), (typeof(TitleMenuSeventhIndependent), "[title]"),
+			(typeof(ExtraMenuSeventh), "[extras]"), (typeof(ConcertHallMenu), "[concert hall]"),
+		};
+
+		/// <summary>The scene's own menu screen, with the name it is printed by: the first-language menu, the title, the extras or the concert hall.</summary>
+		internal static ButtonGroup SceneMenu(out string name)
+		{
+			foreach (ButtonGroup menu in UnityEngine.Object.FindObjectsOfType<ButtonGroup>())
+				foreach (var m in sceneMenus)
+					if (menu.GetType() == m.type) {
+						name = m.name;
+						return menu;
+					}
+			name = "";
+			return null;
 		}
 
 		/// <summary>The save menu's selected slot: its info (title and date) or empty, printed as the selection moves.</summary>

@@ -58,10 +58,10 @@ namespace MyApplication.Tests
 			var session = new Player.Session(output);
 			session.Boot();
 			// The story's ending was seen before: the title shows Extras. (Keys: Decide; Royaume; Options, Music down,
-			// back; Extras; Concert Hall, play, lyrics and close, back; Side Story's page; back; Quit.)
+			// two tabs on, back; Extras; Concert Hall, play, lyrics and close, back; Side Story's page; back; Quit.)
 			UserData.Instance.SetNovelFlag("sf.sevenend", 1);
 			UserData.Instance.SetNovelFlag("sf.sevenend_title", 1);
-			foreach (string key in new[] { "", "down", "", "down", "", "down", "down", "left", "escape", "down", "down", "down", "down", "",
+			foreach (string key in new[] { "", "down", "", "down", "", "down", "down", "left", "t", "t", "escape", "down", "down", "down", "down", "",
 				"right", "", "down", "", "b", "", "escape", "right", "right", "", "", "escape", "down", "down", "down", "down", "down", "" })
 				Assert.True(session.Key(key), key);
 			Assert.True(session.Quit);
@@ -70,7 +70,10 @@ namespace MyApplication.Tests
 			Assert.Equal(new[] { "[scene] SplashScene", "[dialog] Creating system data...",
 				"[scene] FirstLangSelect", "[language select] Language: English | Decide", "> Decide" }
 				.Concat(title).Concat(new[] { "> Royaume", "[url] https://studio.example/royaume_en/royaume.html", "> Options",
-				"[scene] OptionMenuScene", "[options] Sound", "  Music: 100%", "  Sound Effects: 100%", "> Sound", "> Music", "  Music: 90%" })
+				"[scene] OptionMenuScene", "[options] Sound", "  Music: 100%", "  Sound Effects: 100%", "> Sound", "> Music", "  Music: 90%",
+				"[options] Text", "  Text Speed: 50%", "  Auto Speed: 50%", "  Window Opacity: 80%", "  Skip: Read Text", "  Stop Skip at Choices: Off", "> Text",
+				"[options] System", "  Language: English", "  Button Layout: Confirm: bottom button (locked)", "  Resolution: 1920 x 1080", "  Full Screen: Off",
+				"  Auto Save: At Choices off, At Chapters off", "> System" })
 				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras" })
 				.Concat(extras).Concat(new[] { "> Concert Hall",
 				"[scene] ConcertHallScene", "[concert hall]", "  00. Twilight", "  01. Desolate", "> Twilight",
