@@ -1,6 +1,6 @@
 // The menu prefabs the screens load by Resources.Load ("SaveMenu", "VoiceSaveMenu", "OptionMenuRoot") and
-// the parts they are made of: the objects the scripts look up by name, with the components they get and
-// no layout values.
+// the parts they are made of: the objects the scripts look up by name, with the components they get, the
+// arrows' navigation and no layout values but the few positions the engine's automatic navigation goes by.
 using System;
 using System.Collections.Generic;
 using MyApplication;
@@ -26,7 +26,9 @@ namespace Player
 			var slots = new Selectable[spinners.Length];
 			for (int i = 0; i < spinners.Length; i++) {
 				GameObject slot = Scenes.Obj(g, "saveslot" + i.ToString("00"), typeof(CanvasGroup));
-				slots[i] = Text(Scenes.Obj(slot, "Button", typeof(MyButton)), "Text").transform.parent.GetComponent<MyButton>();
+				GameObject button = Scenes.Obj(slot, "Button", typeof(MyButton));
+				Text(button, "Text");
+				slots[i] = button.GetComponent<MyButton>();
 				foreach (string part in new[] { "Image", "NoData", "New", "Shine" }) Picture(slot, part);
 				spinners[i] = Picture(slot, "Spinner").GetComponent<Image>();
 			}
@@ -115,9 +117,11 @@ namespace Player
 			foreach (Transform group in groups.transform) {
 				var rows = new List<Selectable>();
 				int y = 0;
-				foreach (Transform row in group)
-					if (row.GetComponent<Selectable>() != null && Scenes.At(row.gameObject, 0, y -= 100) != null && row.name != "VoiceVolume" && row.name != "BGMAutoControll")	// hidden on this platform
-						rows.Add(row.GetComponent<Selectable>());
+				foreach (Transform row in group) {
+					if (row.GetComponent<Selectable>() == null) continue;
+					Scenes.At(row.gameObject, 0, y -= 100);
+					if (row.name != "VoiceVolume" && row.name != "BGMAutoControll") rows.Add(row.GetComponent<Selectable>());	// those two are hidden on this platform
+				}
 				if (rows.Count == 0) continue;
 				Scenes.Column(rows.ToArray());
 				Navigation nav = rows[0].navigation;

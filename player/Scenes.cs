@@ -1,6 +1,7 @@
 // The scenes the player builds: the objects the scripts look up by name (GameObject.Find,
 // transform.Find), with the components they get, the inspector data they read (labels' message
-// ids, tables) and no layout values. Each root is built inactive and woken at the end, as a
+// ids, tables, the arrows' navigation) and no layout values but the few positions the engine's
+// automatic navigation goes by. Each root is built inactive and woken at the end, as a
 // scene's objects wake together when it loads. The title and extras screens of other builds, which
 // this one never loads, are built by their tests through Title and Extras.
 using System;
