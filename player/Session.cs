@@ -119,9 +119,8 @@ namespace Player
 		/// </summary>
 		static bool Changing()
 		{
-			string name;
 			ButtonGroup menu = UnityEngine.Object.FindObjectOfType<OptionMenuRoot>();
-			if (menu == null) menu = View.SceneMenu(out name);
+			if (menu == null) menu = View.SceneMenu(out _);
 			if (menu == null || menu.IsActive() || Asking()) return false;
 			if (UnityEngine.Object.FindObjectOfType<SaveMenu>() != null || UnityEngine.Object.FindObjectOfType<VoiceSave>() != null) return false;
 			GameObject lyrics = GameObject.Find("MainImage");

@@ -330,7 +330,7 @@ namespace Player
 		{
 			EventSystem events = EventSystem.current;
 			GameObject g = events != null ? events.currentSelectedGameObject : null;
-			string now = g == null ? "" : g.GetComponent<MenuItemTab>() != null && g.transform.Find("LabelText") == null ? TabValue(g) : Label(g);
+			string now = g != null ? Label(g) : "";
 			if (now != selected && now != "") Print("> " + now);
 			selected = now;
 		}
@@ -364,10 +364,11 @@ namespace Player
 			return string.Join(numbered ? "\n" : " | ", items);
 		}
 
-		/// <summary>What names an item: its "LabelText", else its first text.</summary>
+		/// <summary>What names an item: its "LabelText", else a tab's chosen item, else its first text.</summary>
 		static string Label(GameObject g)
 		{
 			Transform label = g.transform.Find("LabelText");
+			if (label == null && g.GetComponent<MenuItemTab>() != null) return TabValue(g);
 			TextMeshProUGUI text = label != null ? label.GetComponent<TextMeshProUGUI>() : g.GetComponentInChildren<TextMeshProUGUI>();
 			return text != null ? Plain(text.text).Trim() : g.name;
 		}
