@@ -205,8 +205,10 @@ namespace Player
 			Obj(root, "PlayingBGMText", typeof(TextMeshProUGUI));
 			Panel(root, "MainImage", typeof(Image));
 			Prefabs.Tab(root, "PageTab", 9);
-			GameObject buttons = Prefabs.Tab(root, "ButtonList", 4);		// repeat, previous, play/stop, next
+			GameObject buttons = Prefabs.Tab(root, "ButtonList", 4);
+			string[] names = { "Repeat", "Previous", "Play/Stop", "Next" };	// icons in the game; named here as they are selected
 			foreach (Transform item in buttons.transform) {
+				item.Find("Text").GetComponent<TextMeshProUGUI>().text = names[item.GetSiblingIndex()];
 				item.gameObject.AddComponent<Image>();
 				item.gameObject.AddComponent<SpriteHolder>().sprite_list = new Sprite[4];	// play, its shine, stop, its shine
 			}

@@ -269,13 +269,13 @@ namespace Player
 				string value;
 				if (s is MenuItemSlider) value = Mathf.RoundToInt(((MenuItemSlider)s).value * 100) + "%";
 				else if (s is MenuItemSelect) value = Text(s.transform, "Text") + (s.interactable ? "" : " (locked)");
-				else if (s is MenuItemTab) value = TabValue(s.gameObject);
+				else if (s is MenuItemTab) value = label != "" ? TabValue(s.gameObject) : "";	// the concert hall's player buttons: named only as they are selected
 				else value = (Text(s.transform, "TextNo") + " " + Label(s.gameObject)).Trim();	// a song: its number and title
 				if (value != "") rows.Add(new KeyValuePair<GameObject, string>(s.gameObject, label != "" ? label + ": " + value : value));
 			}
 		}
 
-		/// <summary>A tab's value: its chosen item's label, or each toggle's label with on or off.</summary>
+		/// <summary>A tab's value: its chosen item's label (an icon's: the cursor's), or each toggle's label with on or off.</summary>
 		static string TabValue(GameObject tab)
 		{
 			var toggles = new List<string>();
@@ -284,7 +284,8 @@ namespace Player
 				Transform item = tab.transform.Find("Item" + i);
 				Transform toggle = item.Find("Text_toggle");
 				if (toggle != null) toggles.Add(Text(item, "Text") + (toggle.GetComponent<TextMeshProUGUI>().enabled ? " on" : " off"));
-				else if (item.Find("Text2").GetComponent<TextMeshProUGUI>().enabled) chosen = Text(item, "Text");
+				else if (Text(item, "Text2") != "" ? item.Find("Text2").GetComponent<TextMeshProUGUI>().enabled
+					: item.Find("Selected").GetComponent<Image>().color.a == 1) chosen = Text(item, "Text");	// icons (the concert hall's player buttons): the cursor's
 			}
 			return toggles.Count > 0 ? string.Join(", ", toggles) : chosen;
 		}

@@ -58,11 +58,11 @@ namespace MyApplication.Tests
 			var session = new Player.Session(output);
 			session.Boot();
 			// The story's ending was seen before: the title shows Extras. (Keys: Decide; Royaume; Options, Music down,
-			// two tabs on, back; Extras; Concert Hall, play, lyrics and close, back; Side Story's page; back; Quit.)
+			// two tabs on, back; Extras; Concert Hall, play, lyrics and close, Previous, back; Side Story's page; back; Quit.)
 			UserData.Instance.SetNovelFlag("sf.sevenend", 1);
 			UserData.Instance.SetNovelFlag("sf.sevenend_title", 1);
 			foreach (string key in new[] { "", "down", "", "down", "", "down", "down", "left", "t", "t", "escape", "down", "down", "down", "down", "",
-				"right", "", "down", "", "b", "", "escape", "right", "right", "", "", "escape", "down", "down", "down", "down", "down", "" })
+				"right", "", "down", "", "b", "", "up", "right", "", "escape", "right", "right", "", "", "escape", "down", "down", "down", "down", "down", "" })
 				Assert.True(session.Key(key), key);
 			Assert.True(session.Quit);
 			string[] title = { "[scene] TitleMenuSeventhIndependent", "[title] Start | Royaume | Options | Load | Extras | Quit", "> Start" };
@@ -77,7 +77,7 @@ namespace MyApplication.Tests
 				.Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras" })
 				.Concat(extras).Concat(new[] { "> Concert Hall",
 				"[scene] ConcertHallScene", "[concert hall]", "  00. Twilight", "  01. Desolate", "> Twilight",
-				"[playing] 00. Twilight", "[lyrics] lyric_twilight", "[lyrics closed]", "> Twilight" })
+				"[playing] 00. Twilight", "[lyrics] lyric_twilight", "[lyrics closed]", "> Twilight", "> Repeat", "> Previous", "[playing] 01. Desolate" })
 				.Concat(extras).Concat(new[] { "> Concert Hall", "> Side Story",
 				"[scene] NovelScene", "[images] bg_room", "A side story. Alice writes a letter by the window." })
 				.Concat(extras).Concat(title).Concat(new[] { "> Royaume", "> Options", "> Load", "> Extras", "> Quit", "[quit]" }),
@@ -129,14 +129,15 @@ namespace MyApplication.Tests
 		{
 			Home();
 			string[] keys = { "", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "" };
-			var lines = Demo(keys);
+			var lines = Demo(keys.Concat(new[] { "down", "down", "down", "down", "" }).ToArray());
 			Index(lines, "Welcome to the demo. This is your first visit.");
 			Index(lines, "The river murmurs beside the path.");
 			Index(lines, "Alice: The river path was calm.");
 			Assert.Equal(2, lines.Count(l => l == "This lesson is told by a subroutine."));
 			Index(lines, "Alice: Petals are falling. That is all for this demo.");
-			Assert.Equal("[scene] TitleMenuSeventhIndependent", lines.Last(l => l.StartsWith("[scene]")));
-			Assert.True(Index(lines, "Alice: Petals are falling. That is all for this demo.") < lines.LastIndexOf("[title] Start | Royaume | Options | Load | Quit"));
+			// The end sets sf.sevenend: the title that follows offers Extras, and they open.
+			Assert.True(Index(lines, "Alice: Petals are falling. That is all for this demo.") < Index(lines, "[title] Start | Royaume | Options | Load | Extras | Quit"));
+			Assert.Equal(new[] { "> Extras", "[scene] ExtraMenuSeventh" }, lines.Skip(lines.IndexOf("> Extras")).Take(2));
 			Assert.Single(lines, "[scene] NovelScene");
 			// sf. flags live on in the system data: the next boot takes the second branch.
 			lines = Demo("");
@@ -167,7 +168,7 @@ namespace MyApplication.Tests
 			Index(lines, "The river murmurs beside the path.");
 			Assert.Contains(SoundManager.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.loop && s.clip.name == "click");
 			lines = Demo("", "", "", "", "", "", "", "", "", "down", "", "", "", "", "", "", "", "");
-			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate", "[bgm] (none)", "[bgm] SCM1", "[bgm] (none)", "[bgm] PennRo17_-_Non_Mi_Ricordo" }, Bgm(lines));
+			Assert.Equal(new[] { "[bgm] Twilight", "[bgm] Desolate", "[bgm] (none)", "[bgm] SCM1", "[bgm] (none)", "[bgm] 5-7 Days in Sunshine (Cornfield Love)" }, Bgm(lines));
 		}
 
 		// The BGM changes from the novel scene on (the title's before it).
