@@ -100,6 +100,7 @@ public class BinarySerializer
 		// These two are set before the lookup, so they stay set even when the method returns
 		// false.
 		is_load	= true;
+		load_from_byte_array = false;
 		filename_ = filename;
 
 		byte[] byte_array = null;
@@ -187,6 +188,7 @@ public class BinarySerializer
 
 		/*! セーブフラグオフ */
 		is_load = false;
+		load_from_byte_array = false;
 
 		/*! 固定長バッファをクリア */
 		byte_array.Clear();

@@ -425,7 +425,7 @@ public class ConsoleSaveManager : MonoBehaviour
 		}
 
 
-		string path = MyApplication.NovelSceneMain.GetSaveDirName() + "/page"+liveSavePage.ToString()+".sav";
+		string path = MyApplication.NovelSceneMain.GetSaveDirName() + "/page"+slotIndex.ToString()+".sav";
 
 		if (File.Exists(path))
 		{

@@ -17,8 +17,9 @@ public class CoroutineStateMachine : MonoBehaviour
 		next_coroutine_ = routine;
 		if(current_coroutine_ == null)
 		{
-			StartCoroutine(this.StateCoroutine(routine));
+			current_coroutine_ = routine;
 			next_coroutine_ = null;
+			StartCoroutine(this.StateCoroutine(routine));
 		}
 	}
 	
@@ -39,8 +40,9 @@ public class CoroutineStateMachine : MonoBehaviour
 		
 		if(next_coroutine_ != null)
 		{
-			StartCoroutine(this.StateCoroutine(next_coroutine_));
+			current_coroutine_ = next_coroutine_;
 			next_coroutine_ = null;
+			StartCoroutine(this.StateCoroutine(current_coroutine_));
 		}
 	}
 }

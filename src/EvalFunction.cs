@@ -138,9 +138,10 @@ class EvalFunction {
 
 		//字句の中から括弧を探して計算
 		while (exp.IndexOf("(") != -1) {
-			// Evaluates the text between the first "(" and the first ")" and replaces the
-			// bracketed copy with its value, so "(a+1)>2" with a = 4 becomes "5>2".
-			string block_str = exp.Substring(exp.IndexOf("(") + 1, exp.IndexOf(")") - exp.IndexOf("(") - 1);
+			// Evaluates the text between the last "(" and the first ")" after it, the innermost
+			// pair, and replaces the bracketed copy with its value, so "(a+1)>2" with a = 4
+			// becomes "5>2".
+			string block_str = exp.Substring(exp.LastIndexOf("(") + 1, exp.IndexOf(")", exp.LastIndexOf("(")) - exp.LastIndexOf("(") - 1);
 			exp = exp.Replace("(" + block_str + ")", EvalSub(block_str, ref value_list));
 		}
 
@@ -225,7 +226,7 @@ class EvalFunction {
 
 		//字句の中から括弧を探して計算
 		while (exp.IndexOf("(") != -1) {
-			string block_str = exp.Substring(exp.IndexOf("(") + 1, exp.IndexOf(")") - exp.IndexOf("(") - 1);
+			string block_str = exp.Substring(exp.LastIndexOf("(") + 1, exp.IndexOf(")", exp.LastIndexOf("(")) - exp.LastIndexOf("(") - 1);
 			exp = exp.Replace("(" + block_str + ")", EvalSub(block_str, ref value_list));
 		}
 			

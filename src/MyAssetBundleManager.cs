@@ -73,8 +73,11 @@ public class MyAssetBundleManager : SingletonMonoBehaviour<MyAssetBundleManager>
 		// bundles are never loaded.
 		FileStream asset_bundle_file = new FileStream(Path.Combine(Application.streamingAssetsPath, "AssetBundles/" + PlatformPath + "/" + name), FileMode.Open);
 		AssetBundle asset_bundle = AssetBundle.LoadFromStream(asset_bundle_file);
-		// A stream that yields no bundle is skipped and never registered.
-		if (asset_bundle == null) return;
+		// A stream that yields no bundle is closed, skipped and never registered.
+		if (asset_bundle == null) {
+			asset_bundle_file.Close();
+			return;
+		}
 		// Add throws if a name repeats, which happens when two language tags are the same.
 		asset_bundle_list.Add(name, asset_bundle);
 	}

@@ -51,8 +51,8 @@ public class PS4InputModule : InputSystemUIInputModule
             };
             var specificBinding2 = new InputBinding
             {
-                path = "<Gamepad>/buttonEast",
-                overridePath = "<Gamepad>/buttonSouth"
+                path = "<Gamepad>/buttonSouth",
+                overridePath = "<Gamepad>/buttonEast"
             };
             isFirstSettingExec = true;
             isSwapped = swapped;

@@ -73,6 +73,9 @@ public class StateMachine<T> {
 
 		//State.Exit()
 		public void Exit() {
+			// Stopping the wrapper keeps an unfinished enter from clearing the flag of a later Enter;
+			// the enter coroutine itself runs on, as enters that set the next state and go on expect.
+			if (mCoroutine != null) mParent.StopCoroutine(mCoroutine);
 			mExitAct();
 		}
 	}

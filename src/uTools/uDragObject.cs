@@ -31,7 +31,7 @@ namespace uTools
 		public void OnDrag(PointerEventData eventData){
 			Vector3 from 	= cacheTarget.localPosition;
 			Vector3 to 		= from + new Vector3(eventData.delta.x, eventData.delta.y, 0);
-			uTweenPosition.Begin (this.gameObject, from, to, 0.02f, 0);
+			uTweenPosition.Begin (cacheTarget.gameObject, from, to, 0.02f, 0);
 		}
 	}
 }

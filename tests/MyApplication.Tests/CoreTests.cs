@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using uTools;
 using Xunit;
 
 namespace MyApplication.Tests
@@ -72,6 +76,36 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void Binary_AnInstanceThatLoadedFromMemory_SavesAndLoadsAFileAgain()
+		{
+			StandIn.Engine.Reset();
+			var first = new BinarySerializer();
+			first.BeginSave(3);
+			int five = 5;
+			first.Serialize(ref five);
+			first.EndSave(out byte[] memory);
+
+			var bin = new BinarySerializer();
+			int read = 0;
+			Assert.True(bin.BeginLoad(ref memory));
+			bin.Serialize(ref read);
+			bin.EndLoad();
+			bin.BeginSave(4);
+			int six = 6;
+			bin.Serialize(ref six);
+			bin.EndSave(out byte[] saved);
+			Assert.Equal(19, saved.Length);
+
+			ConsoleSaveManager.WriteVirtualFileData("test/sys_save", saved);
+			Assert.True(bin.BeginLoad(ref memory));
+			Assert.True(bin.BeginLoad("test/sys_save"));
+			bin.Serialize(ref read);
+			bin.EndLoad();
+			ConsoleSaveManager.systemSaveData = null;
+			Assert.Equal((4, 6), (bin.VersionCode, read));
+		}
+
+		[Fact]
 		public void Binary_LoadOfAMissingVirtualFile_Fails()
 		{
 			StandIn.Engine.Reset();
@@ -114,6 +148,8 @@ namespace MyApplication.Tests
 		[InlineData(" 2 + 2 ", 4)]
 		[InlineData("-5", -5)]
 		[InlineData("(2>1)+2", 3)]	// a bracketed comparison counts as 1 or 0
+		[InlineData("((1+2)*3)", 9)]
+		[InlineData("(2*(1+2))-(4/(1+1))", 4)]
 		public void EvalInt_Operators_AndPrecedence(string exp, int expected)
 		{
 			StandIn.Engine.Reset();
@@ -128,6 +164,7 @@ namespace MyApplication.Tests
 		[InlineData("1+1==2", true)]
 		[InlineData("1!=1", false)]
 		[InlineData("(1+1)*2==4", true)]
+		[InlineData("((1+1)*2)==4", true)]
 		[InlineData("1>2||2>1", true)]
 		[InlineData("1<2&&3>4", false)]
 		[InlineData("1<2||1>2&&1>2", false)]	// no precedence: read left to right
@@ -168,6 +205,132 @@ namespace MyApplication.Tests
 
 			Assert.Equal(new[] { "f.c=6", "sf.ok=1", "f.a=10" }, changed);
 			Assert.Equal((6, 1, 10), (vars["f.c"], vars["sf.ok"], vars["f.a"]));
+		}
+
+		// ---- CoroutineStateMachine, StateMachine ----
+
+		class StateRunner : CoroutineStateMachine
+		{
+			public List<string> log = new List<string>();
+			public void Go(string name, int frames) { SetNextState(Run(name, frames)); }
+			IEnumerator Run(string name, int frames)
+			{
+				log.Add(name + " starts");
+				for (int i = 0; i < frames; i++) yield return null;
+				log.Add(name + " ends");
+			}
+		}
+
+		[Fact]
+		public void CoroutineStateMachine_StartsANextStateWhenTheCurrentOneEnds()
+		{
+			StandIn.Engine.Reset();
+			var runner = new GameObject("Runner").AddComponent<StateRunner>();
+			runner.Go("a", 3);
+			runner.Go("b", 1);
+			Assert.Equal(new[] { "a starts" }, runner.log);
+			StandIn.Engine.Frames(10);
+			Assert.Equal(new[] { "a starts", "a ends", "b starts", "b ends" }, runner.log);
+		}
+
+		static IEnumerator WaitFrames(int frames)
+		{
+			for (int i = 0; i < frames; i++) yield return null;
+		}
+
+		[Fact]
+		public void StateMachine_ReenteredState_WaitsForItsNewEnter_NotTheOldOne()
+		{
+			StandIn.Engine.Reset();
+			var machine = new StateMachine<int>(new GameObject("Host").AddComponent<StateRunner>());
+			int updates = 0;
+			machine.Add(0, () => WaitFrames(10), () => updates++);
+			machine.Add(1);
+			Action frame = () => { StandIn.Engine.Frame(); machine.Update(); };
+
+			machine.SetNextState(0);
+			machine.Update();
+			for (int i = 0; i < 5; i++) frame();
+			machine.SetNextState(1);
+			machine.Update();
+			machine.SetNextState(0);
+			machine.Update();	// its first enter still runs
+			for (int i = 0; i < 8; i++) frame();
+			Assert.Equal(0, updates);
+			for (int i = 0; i < 5; i++) frame();
+			Assert.True(updates > 0);
+		}
+
+		// ---- PS4InputModule, VectorExtensions, uDragObject, ES2_RawTexture2D ----
+
+		// The gamepad button a UI action reads (the stand-in keeps bindings internal).
+		static string GamepadButton(PS4InputModule module, string action)
+		{
+			InputAction a = module.actionsAsset.FindAction(action);
+			var bindings = (IList)a.GetType().GetField("bindings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a);
+			foreach (InputBinding b in bindings)
+				if (b.path.StartsWith("<Gamepad>")) return b.overridePath ?? b.path;
+			return null;
+		}
+
+		[Fact]
+		public void PS4InputModule_SwapExchangesTheSubmitAndCancelButtons()
+		{
+			StandIn.Engine.Reset();
+			var module = new GameObject("EventSystem").AddComponent<PS4InputModule>();
+			module.SetSubmitSwapFlag(true);
+			Assert.Equal(("<Gamepad>/buttonSouth", "<Gamepad>/buttonEast"), (GamepadButton(module, "UI/Submit"), GamepadButton(module, "UI/Cancel")));
+			module.SetSubmitSwapFlag(false);
+			Assert.Equal(("<Gamepad>/buttonEast", "<Gamepad>/buttonSouth"), (GamepadButton(module, "UI/Submit"), GamepadButton(module, "UI/Cancel")));
+		}
+
+		[Fact]
+		public void VectorExtensions_ChangeTheCallersValue()
+		{
+			StandIn.Engine.Reset();
+			Vector3 v = new Vector3(1, 2, 3);
+			v.SetX(4);
+			v.AddY(5);
+			v.AddZ(-1);
+			Assert.Equal(new Vector3(4, 7, 2), v);
+			Color c = new Color(0.1f, 0.2f, 0.3f, 1f);
+			c.SetR(0.5f);
+			c.SetA(0f);
+			Assert.Equal(new Color(0.5f, 0.2f, 0.3f, 0f), c);
+		}
+
+		[Fact]
+		public void DragObject_MovesItsTarget_NotTheHandle()
+		{
+			StandIn.Engine.Reset();
+			var window = new GameObject("Window");
+			var handle = new GameObject("Handle");
+			handle.transform.SetParent(window.transform, false);
+			var drag = handle.AddComponent<uDragObject>();
+			drag.target = window.GetComponent<RectTransform>();
+			window.transform.localPosition = new Vector3(10, 0, 0);
+
+			drag.OnDrag(new PointerEventData(null) { delta = new Vector2(5, 3) });
+			StandIn.Engine.Frames(5);
+			Assert.Equal(new Vector3(15, 3, 0), window.transform.localPosition);
+			Assert.Equal(Vector3.zero, handle.transform.localPosition);
+		}
+
+		[Fact]
+		public void RawTexture2D_WriteThenRead_KeepsSizeFormatAndPixels()
+		{
+			StandIn.Engine.Reset();
+			var texture = new Texture2D(2, 3, TextureFormat.RGB24, false);
+			var pixels = new Color[6];
+			for (int i = 0; i < 6; i++) pixels[i] = new Color(i / 5f, 1f - i / 5f, 0f, 1f);
+			texture.SetPixels(pixels);
+			ES2Writer writer = ES2Writer.Create(new ES2Settings());
+			writer.Write(texture, "texture");
+			writer.Save();
+
+			var read = ES2Reader.Create(writer.stream.ReadAllBytes(), new ES2Settings()).Read<Texture2D>("texture");
+			Assert.Equal((2, 3, TextureFormat.RGB24), (read.width, read.height, read.format));
+			Assert.Equal(texture.GetPixels(), read.GetPixels());
 		}
 	}
 }

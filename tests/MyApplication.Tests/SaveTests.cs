@@ -420,5 +420,21 @@ namespace MyApplication.Tests
 			Assert.Equal("There is no quick save.", Dialog());
 			Assert.Equal("Route 1, first page.", GameObject.Find("MessageWindow").GetComponent<CommonMesWin>().get_text());
 		}
+
+		// ---- ConsoleSaveManager ----
+
+		[Fact]
+		public void EraseSaveSlot_DeletesThatPagesFile_NotTheLivePages()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Directory.CreateDirectory(NovelSceneMain.GetSaveDirName());
+			ConsoleSaveManager.LoadLiveSavePageData(3);	// no file: page 3 is live and empty
+			File.WriteAllBytes(SavePath("page2.sav"), new byte[] { 1 });
+			File.WriteAllBytes(SavePath("page3.sav"), new byte[] { 1 });
+			ConsoleSaveManager.EraseSaveSlot(2);
+			Assert.False(File.Exists(SavePath("page2.sav")));
+			Assert.True(File.Exists(SavePath("page3.sav")));
+		}
 	}
 }

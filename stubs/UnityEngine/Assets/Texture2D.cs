@@ -91,6 +91,14 @@ namespace UnityEngine
 			for (int i = 0; i < pixels.Length; i++) pixels[i] = Stored(colors[i]);
 		}
 
+		/// <summary>New size and format, every pixel blank.</summary>
+		public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
+		{
+			this.format = format;
+			Resize(width, height);
+			return true;
+		}
+
 		/// <summary>Sends the pixels to the graphics card: nothing to do here, the pixels are kept as they are.</summary>
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
