@@ -151,39 +151,38 @@ class MyInput : SingletonMonoBehaviour<MyInput>
 			}
 
 			//keyboardのチェック
-			if (Keyboard.current != null) {
-				switch (label) {
-				case "Vertical":
-					is_press |= is_positive ? Keyboard.current.upArrowKey.isPressed : Keyboard.current.downArrowKey.isPressed;
-					break;
-				case "Horizontal":
-					is_press |= is_positive ? Keyboard.current.rightArrowKey.isPressed : Keyboard.current.leftArrowKey.isPressed;
-					break;
-				case "Square":
-					is_press |= Keyboard.current.sKey.isPressed;
-					break;
-				case "Triangle":
-					is_press |= Keyboard.current.bKey.isPressed;
-					break;
-				case "L1":
-					is_press |= Keyboard.current.yKey.isPressed;
-					break;
-				case "R1":
-					is_press |= Keyboard.current.tKey.isPressed;
-					break;
-				case "Start":
-					is_press |= Keyboard.current.spaceKey.isPressed;
-					break;
-				case "Select":
-					is_press |= Keyboard.current.leftCtrlKey.isPressed;
-					break;
-				case "Submit":
-					is_press |= Keyboard.current.enterKey.isPressed;
-					break;
-				case "Cancel":
-					is_press |= Keyboard.current.escapeKey.isPressed;
-					break;
-				}
+			if (Keyboard.current == null) return is_press;
+			switch (label) {
+			case "Vertical":
+				is_press |= is_positive ? Keyboard.current.upArrowKey.isPressed : Keyboard.current.downArrowKey.isPressed;
+				break;
+			case "Horizontal":
+				is_press |= is_positive ? Keyboard.current.rightArrowKey.isPressed : Keyboard.current.leftArrowKey.isPressed;
+				break;
+			case "Square":
+				is_press |= Keyboard.current.sKey.isPressed;
+				break;
+			case "Triangle":
+				is_press |= Keyboard.current.bKey.isPressed;
+				break;
+			case "L1":
+				is_press |= Keyboard.current.yKey.isPressed;
+				break;
+			case "R1":
+				is_press |= Keyboard.current.tKey.isPressed;
+				break;
+			case "Start":
+				is_press |= Keyboard.current.spaceKey.isPressed;
+				break;
+			case "Select":
+				is_press |= Keyboard.current.leftCtrlKey.isPressed;
+				break;
+			case "Submit":
+				is_press |= Keyboard.current.enterKey.isPressed;
+				break;
+			case "Cancel":
+				is_press |= Keyboard.current.escapeKey.isPressed;
+				break;
 			}
 
 			return is_press;
