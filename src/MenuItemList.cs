@@ -28,6 +28,8 @@ public class MenuItemList : Selectable, SelectableInterface
 
     private bool pos_reset_flag = true;
 
+    private bool selection_cleared_ = false;
+
     private bool select_se_enabled_ = true;
 
     private OnScrollCallBack on_scroll_ = null;
@@ -121,6 +123,7 @@ public class MenuItemList : Selectable, SelectableInterface
 
         if(state == SelectionState.Highlighted || state == SelectionState.Selected )
         {
+            selection_cleared_ = false;
             temp_select_x_ = select_x_;
             temp_select_y_ = select_y_;
         }
@@ -130,6 +133,7 @@ public class MenuItemList : Selectable, SelectableInterface
             {
                 temp_select_x_ = -1;
                 temp_select_y_ = -1;
+                selection_cleared_ = true;
             }
         }
         RefleshDisp();
@@ -140,7 +144,7 @@ public class MenuItemList : Selectable, SelectableInterface
     {
         RefleshDisp();
 
-        if (MyInput.GetButtonDown(MyInput.Label.Submit))
+        if (MyInput.GetButtonDown(MyInput.Label.Submit) && currentSelectionState == SelectionState.Selected)
         {
             DecideExec();
         }
@@ -281,6 +285,7 @@ public class MenuItemList : Selectable, SelectableInterface
 
     public void SelectItem( int x, int y )
     {
+        selection_cleared_ = false;
         temp_select_x_ = x;
         temp_select_y_ = y;
 
@@ -293,7 +298,9 @@ public class MenuItemList : Selectable, SelectableInterface
 
     protected void RefleshDisp()
     {
-        if (on_scroll_ != null)
+        // Cleared when the list lost focus: back at the first item, shown unselected, and nothing scrolls
+        bool cleared = pos_reset_flag && selection_cleared_;
+        if (on_scroll_ != null && !cleared)
         {
             if (temp_select_x_ < 0)
             {
@@ -328,7 +335,7 @@ public class MenuItemList : Selectable, SelectableInterface
                     Transform highlight = item.transform.Find("Text");
                     Transform glow = item.transform.Find("Text2");
 
-                    if ((j == select_x_) && (k == select_y_))
+                    if ((j == select_x_) && (k == select_y_) && !cleared)
                     {
                         if (selected && selected.GetComponent<UnityEngine.UI.Image>())
                         {
@@ -374,7 +381,7 @@ public class MenuItemList : Selectable, SelectableInterface
 
                     if (glow)
                     {
-                        if (j == select_x_ && k == select_y_)
+                        if (j == select_x_ && k == select_y_ && !cleared)
                         {
                             glow.GetComponent<TextMeshProUGUI>().enabled = true;
                         }

@@ -40,8 +40,12 @@ public class MenuItemSelect : Selectable, SelectableInterface
         right_arrow_ = transform.Find("RightArrow").gameObject;
         left_arrow_ = transform.Find("LeftArrow").gameObject;
         label_text_ = transform.Find("LabelText").gameObject;
+        text_color_ = gameObject.FindChildObjectRecursive("Text").GetComponent<TMPro.TextMeshProUGUI>().color;
+        text2_enabled_ = gameObject.FindChildObjectRecursive("Text2").GetComponent<TMPro.TextMeshProUGUI>().enabled;
     }
 
+    Color text_color_;
+    bool text2_enabled_;
     GameObject right_arrow_;
     GameObject left_arrow_;
     GameObject label_text_;
@@ -111,6 +115,11 @@ public class MenuItemSelect : Selectable, SelectableInterface
         {
             gameObject.FindChildObjectRecursive("Text").GetComponent<TMPro.TextMeshProUGUI>().color = new Color(0.3f, 0.3f, 0.3f);
             gameObject.FindChildObjectRecursive("Text2").GetComponent<TMPro.TextMeshProUGUI>().enabled = false;
+        }
+        else
+        {
+            gameObject.FindChildObjectRecursive("Text").GetComponent<TMPro.TextMeshProUGUI>().color = text_color_;
+            gameObject.FindChildObjectRecursive("Text2").GetComponent<TMPro.TextMeshProUGUI>().enabled = text2_enabled_;
         }
     }
 
@@ -207,7 +216,7 @@ public class MenuItemSelect : Selectable, SelectableInterface
         label_index_--;
         if (label_index_ < 0)
         {
-            label_index_ = label_list_.Count - 1;
+            label_index_ = Math.Max(label_list_.Count - 1, 0);
         }
 
         SetLabelText();

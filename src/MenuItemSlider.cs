@@ -186,7 +186,7 @@ public class MenuItemSlider : Slider, SelectableInterface
 
         foreach (var g in Graphics)
         {
-            if (!g || g.name != "Text")
+            if (g && g.name != "Text")
             {
                 g.CrossFadeColor(targetColor, instant ? 0f : colors.fadeDuration, true, true);
             }

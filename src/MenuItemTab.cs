@@ -305,6 +305,10 @@ public class MenuItemTab : Selectable, SelectableInterface
         SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
 
         temp_select_index_++;
+        if (temp_select_index_ > item_list_.Count - 1)
+        {
+            temp_select_index_ = 0;
+        }
         while (disabled_item_index.Contains(temp_select_index_))
         {
             //次のIndexへ
@@ -314,10 +318,6 @@ public class MenuItemTab : Selectable, SelectableInterface
                 temp_select_index_ = 0;
             }
         }
-        if (temp_select_index_ > item_list_.Count - 1)
-        {
-            temp_select_index_ = 0;
-        }
         RefleshDisp();
     }
 
@@ -326,6 +326,11 @@ public class MenuItemTab : Selectable, SelectableInterface
         SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON);
 
         temp_select_index_--;
+        if (temp_select_index_ < 0)
+        {
+            temp_select_index_ = item_list_.Count - 1;
+        }
+
         while (disabled_item_index.Contains(temp_select_index_))
         {
             //次のIndexへ
@@ -334,11 +339,6 @@ public class MenuItemTab : Selectable, SelectableInterface
             {
                 temp_select_index_ = item_list_.Count - 1;
             }
-        }
-
-        if (temp_select_index_ < 0)
-        {
-            temp_select_index_ = item_list_.Count - 1;
         }
 
         RefleshDisp();

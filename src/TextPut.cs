@@ -135,7 +135,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		
 		var close_tag_list = new Dictionary<int, string>();
 		
-		// タグを閉じる
+		// タグを閉じる（閉じタグは正のキーで開始の遅い順、開き直しは負のキーで開始の早い順に並ぶ）
 		if ( italic_tag_last >= 0 )
 		{
 			close_tag_list.Add((italic_tag_last+1) *   100 +   2, "</I>");
@@ -143,7 +143,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 			{
 				if ( (italic_info.ContainsKey(index) == false) || (italic_info[index] == true) )
 				{
-					close_tag_list.Add((italic_tag_last+1)*10, "<I>");
+					close_tag_list.Add(-((italic_tag_last+1)*10+2), "<I>");
 				}
 			}
 		}
@@ -152,7 +152,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 			close_tag_list.Add((fontsize_tag_last+1) * 100 +   1, "</size>");
 			if ((fontsize_info.ContainsKey(index) == false) && (force_close == false))
 			{
-				close_tag_list.Add((fontsize_tag_last+1)*10+1, "<size="+fontsize_info[fontsize_tag_last].ToString()+">");
+				close_tag_list.Add(-((fontsize_tag_last+1)*10+1), "<size="+fontsize_info[fontsize_tag_last].ToString()+">");
 			}
 		}
 		if ( color_tag_last >= 0 )
@@ -161,7 +161,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 			if ((color_info.ContainsKey(index) == false) && (force_close == false))
 			{
 				var c = color_info[color_tag_last];
-				close_tag_list.Add((color_tag_last+1)*10+2, "<color=#"+((int)(255*c.r)).ToString("x2")+((int)(255*c.g)).ToString("x2")+((int)(255*c.b)).ToString("x2")+((int)(255*c.a)).ToString("x2")+">");
+				close_tag_list.Add(-((color_tag_last+1)*10), "<color=#"+((int)(255*c.r)).ToString("x2")+((int)(255*c.g)).ToString("x2")+((int)(255*c.b)).ToString("x2")+((int)(255*c.a)).ToString("x2")+">");
 			}
 		}
 
@@ -260,7 +260,10 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		var color_code_matches = new System.Text.RegularExpressions.Regex(@"<.*?>").Matches(new_message);
 		for (var i = 0; i < color_code_matches.Count; i++)
 		{
-			timer_delay_data[color_code_matches[i].Index] = -color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+			if (timer_delay_data.ContainsKey(color_code_matches[i].Index))
+				timer_delay_data[color_code_matches[i].Index] -= color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+			else
+				timer_delay_data[color_code_matches[i].Index] = -color_code_matches[i].Length * TextPut.PUT_INTERVAL;
 		}
 		
 

@@ -111,6 +111,8 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         base.Awake();
         // CommonMesWin.Start clears this text, which may run before this Start.
         _textMesh = GetComponent<TextMeshProUGUI>();
+        // Update reads the character count before the first SetText or ClearText caches it.
+        _textInfo = _textMesh.textInfo;
     }
 
     // Start is called before the first frame update
@@ -245,10 +247,10 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
     /// Finds, for each attribute, the last recorded change before index, and adds closing tags for
     /// it plus tags that reopen attributes that do not change at index. Italic counts as open only
     /// if its last change turned it on. The sort keys are (key+1)*100 plus 0, 1 or 2 for color,
-    /// size and italic closes, and (key+1)*10 plus 0, 1 or 2 for italic, size and color reopens.
-    /// For italic turned on at 3, the close key is 402 and the reopen key is 40. Tags are appended
-    /// in ascending key order. When force_close is set, only closing tags are added, and an entry
-    /// is created even if none existed.
+    /// size and italic closes, and (key+1)*10 plus 5, 6 or 7 for italic, size and color reopens,
+    /// so no reopen key equals a close key. For italic turned on at 3, the close key is 402 and the
+    /// reopen key is 45. Tags are appended in ascending key order. When force_close is set, only
+    /// closing tags are added, and an entry is created even if none existed.
     /// </summary>
     private void AddCloseTag( int index, ref Dictionary<int,string> tag_list, bool force_close=false )
     {
@@ -285,14 +287,14 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             close_tag_list.Add((italic_key+1)*100+2, "</I>");
             if ( ! force_close ) {
                 if (! italic_info.ContainsKey( index ) || italic_info[index]) {
-                    close_tag_list.Add((italic_key+1)*10, "<I>");
+                    close_tag_list.Add((italic_key+1)*10+5, "<I>");
                 }
             }
         }
         if (fontsize_key >= 0) {
             close_tag_list.Add((fontsize_key+1)*100+1, "</size>");
             if ( ! fontsize_info.ContainsKey( index ) && ! force_close) {
-                close_tag_list.Add((fontsize_key+1)*10+1, "<size=" + fontsize_info[fontsize_key].ToString() + ">");
+                close_tag_list.Add((fontsize_key+1)*10+6, "<size=" + fontsize_info[fontsize_key].ToString() + ">");
             }
         }
         if ( color_key >= 0 ) {
@@ -301,7 +303,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
                 Color color = color_info[color_key];
                 // Each channel is scaled from 0 to 1 to 0 to 255 and written as two hex digits in
                 // RGBA order; for example, r = 0.5 gives 127, written as 7f.
-                close_tag_list.Add((color_key+1)*10+2, "<color=#"
+                close_tag_list.Add((color_key+1)*10+7, "<color=#"
                     + ((int)(255.0f*color.r)).ToString("x2")
                     + ((int)(255.0f*color.g)).ToString("x2")
                     + ((int)(255.0f*color.b)).ToString("x2")
@@ -318,7 +320,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
                 max_index = pair.Key;
             }
         }
-        for ( int i=0 ; i<max_index ; i++ ) {
+        for ( int i=0 ; i<=max_index ; i++ ) {
 
             foreach( var pair in close_tag_list )
             {
@@ -397,7 +399,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             }
         }
 
-        for ( int i=0 ; i<max_index ; i++ ) {
+        for ( int i=0 ; i<=max_index ; i++ ) {
             foreach( var pair in tag_list )
             {
                 if ( pair.Key == i ) {
@@ -621,7 +623,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
                     // bottom-right, so this point is the middle of the glyph's bottom edge. Vertex
                     // 3's x minus vertex 0's x gives the glyph width.
                     Vector3 pos = (vertices[vertexIndex] + vertices[vertexIndex+3]) / 2.0f;
-                    pos.y = _characterInfo[i-linebreak_num].baseLine + offsety_size;
+                    pos.y = _characterInfo[i].baseLine + offsety_size;
                     ruby_position_callback[i-linebreak_num].Invoke(pos, color0, vertices[vertexIndex+3].x-vertices[vertexIndex].x);
                 }
 

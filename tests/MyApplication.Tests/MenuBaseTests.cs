@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using MyApplication;
 using UnityEngine;
@@ -155,6 +156,60 @@ namespace MyApplication.Tests
 			Assert.Same(target, TransformExtensions.FindChildObjectRecursive(b, "Target"));
 			Assert.Null(a.FindChildObjectRecursive("Target"));
 			Assert.Null(root.FindChildObjectRecursive("Root"));
+		}
+
+		// A MenuItemList of one column of two items, each with its "Text".
+		static MenuItemList List(string name)
+		{
+			var root = new GameObject(name);
+			for (int y = 0; y < 2; y++) Child(Child(root, "Item0_" + y), "Text").AddComponent<TextMeshProUGUI>();
+			return root.AddComponent<MenuItemList>();
+		}
+
+		[Fact]
+		public void MenuItemList_LosingFocusClearsTheSelectionWithoutScrolling()
+		{
+			StandIn.Engine.Reset();
+			BuildInput();
+			MenuItemList list = List("ListA");
+			MenuItemList other = List("ListB");
+			var scrolls = new List<MoveDirection>();
+			list.SetScrollCallback(dir => scrolls.Add(dir));
+			StandIn.Engine.Frame();
+
+			list.Select();
+			Key("downArrow");
+			Assert.Equal(1, list.GetSelectY());
+			other.Select();
+			StandIn.Engine.Frame();
+			Assert.Empty(scrolls);
+			Assert.Equal(0, list.GetSelectY());	// the position is reset, no item shown selected
+			Assert.Equal(Color.gray, list.GetItemObject(0, 0).transform.Find("Text").GetComponent<TextMeshProUGUI>().color);
+
+			// focused again, it starts at the first item
+			list.Select();
+			StandIn.Engine.Frame();
+			Assert.Empty(scrolls);
+			Assert.Equal(0, list.GetSelectY());
+			Assert.Equal(Color.white, list.GetItemObject(0, 0).transform.Find("Text").GetComponent<TextMeshProUGUI>().color);
+		}
+
+		[Fact]
+		public void MenuItemList_SubmitDecidesOnlyTheFocusedList()
+		{
+			StandIn.Engine.Reset();
+			BuildInput();
+			var decided = new List<string>();
+			foreach (string name in new[] { "ListA", "ListB" }) {
+				MenuItemList list = List(name);
+				list.SetNoPosReset();
+				list.SetOnDecideCallback((x, y) => decided.Add(name));
+			}
+			StandIn.Engine.Frame();
+
+			GameObject.Find("ListA").GetComponent<MenuItemList>().Select();
+			Key("enter");
+			Assert.Equal(new[] { "ListA" }, decided);
 		}
 	}
 }

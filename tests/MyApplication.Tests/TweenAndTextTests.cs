@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Linq;
 using MyApplication;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using uTools;
@@ -124,6 +127,88 @@ namespace MyApplication.Tests
 			BuildStrings((int)defs.LangIndex.JP);
 
 			Assert.Equal("I read it twice before I understood.", SingletonMonoBehaviour<NovelStringManager>.Instance.GetString("NovelStringData", 2));
+		}
+
+		// ---- message text (TextPutTMPro in the player's message window) ----
+
+		// Boots the player on a start script of its own and presses Start: the game waits on the first page.
+		static Player.Session PlayScript(string script, StringWriter output)
+		{
+			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("text").FullName);
+			StandIn.Engine.Reset();
+			MenuScreenBuilder.StartScript(script);
+			return MenuScreenBuilder.StartGame(output);
+		}
+
+		[Theory]
+		// colour at 0 and italic at 9: their close and reopen tags once took the same place in the order
+		[InlineData("[font color=0xff8000]Some text[font italic=true]slanted and[font size=27] more.",
+			"<color=#ff8000>Some text</color><color=#ff8000><i>slanted and</i></color><color=#ff8000><i><size=75> more.</size></i></color>", " more.</color></I></size>")]
+		// italic turned on twice, then off: each reopened italic is closed again
+		[InlineData("A [font italic=true]b [font italic=true]c [font italic=false]d.", "A <i>b c </i>d.", "</I></I>d.")]
+		public void StyleChangesAreClosedAndReopenedInTheShownPage(string page, string shown, string end)
+		{
+			var output = new StringWriter();
+			PlayScript("[narr]\n" + page + "[p][cm]\nNext.[p][cm]\n", output);
+
+			Assert.Contains(shown, output.ToString().Split(Environment.NewLine));
+			Assert.DoesNotContain(StandIn.Engine.Log, l => l.StartsWith("Exception"));
+			// nothing is left open at the end of the message
+			Assert.EndsWith(end,
+				GameObject.Find("MessageWindow").transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+		}
+
+		[Fact]
+		public void RubyAfterAnInsertedLineBreakSitsOverTheSecondLine()
+		{
+			var output = new StringWriter();
+			Player.Session session = PlayScript("[narr]\nHi.[p][cm]\n[ruby text=x]first word [ruby text=y]second.[p][cm]\nEnd.[p][cm]\n", output);
+			var text = GameObject.Find("MessageWindow").transform.Find("Text").GetComponent<TextMeshProUGUI>();
+			text.GetComponent<RectTransform>().sizeDelta = new Vector2(text.fontSize * 5, 400);	// ten narrow characters a line
+			session.Key("");
+
+			Assert.Contains("  second.", output.ToString().Split(Environment.NewLine));	// the page broke before "second."
+			Transform rubies = GameObject.Find("MessageWindow").transform.Find("Ruby");
+			float line_height = text.fontSize * (1f + text.lineSpacing * 0.01f);
+			Assert.Equal(line_height, rubies.GetChild(0).localPosition.y - rubies.GetChild(1).localPosition.y, 3);
+		}
+
+		[Fact]
+		public void TextPutRunsFramesBeforeAnyText()
+		{
+			StandIn.Engine.Reset();
+			new GameObject("UserData").AddComponent<UserData>();
+			var obj = new GameObject("Text");
+			obj.AddComponent<TextMeshProUGUI>();
+			var put = obj.AddComponent<TextPutTMPro>();
+			obj.AddComponent<HyphenationJpnTMPro>();
+
+			StandIn.Engine.Frames(20);
+			Assert.DoesNotContain(StandIn.Engine.Log, l => l.StartsWith("Exception"));
+			Assert.True(put.IsTextPutEnd());
+		}
+
+		[Fact]
+		public void TextPutClosesAndReopensStylesInNestedOrder()
+		{
+			StandIn.Engine.Reset();
+			new GameObject("UserData").AddComponent<UserData>().LanguageIndex = (int)defs.LangIndex.EN;	// no line breaking
+			var obj = new GameObject("Text");
+			obj.AddComponent<Text>();
+			var put = obj.AddComponent<TextPut>();
+			obj.AddComponent<HyphenationJpn>();
+
+			// colour at 0, italic at 9, then a size change
+			put.SetColorInfo(new Color(1f, 0f, 0f));
+			put.AddText("Some text");
+			put.SetItalicInfo(true);
+			put.AddText("slanted");
+			put.SetSizeInfo(30);
+			put.AddText(" more.");
+			put.GenerateNewText();
+
+			Assert.Equal("<color=#ff0000ff>Some text</color><color=#ff0000ff><I>slanted</I></color><color=#ff0000ff><I><size=30> more.</size></I></color>",
+				obj.GetComponent<Text>().text);
 		}
 	}
 }
