@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using MyApplication.Event;
@@ -102,6 +103,7 @@ namespace MyApplication.Tests
 		[InlineData("@jump target=*a", "")]
 		[InlineData("*start[p]", "CheckPoint(*start[p])")]
 		[InlineData("@iscript\n[p]\n@endscript\nafter", "Message(after)")]
+		[InlineData("[hc]Hi[/hc]", "HcBegin | Message(Hi) | HcEnd")]
 		public void Lines_SplitIntoTextAndTags_WithCommentsAndLabels(string script, string expected)
 		{
 			EventScriptParser parser = NewParser();
@@ -146,6 +148,79 @@ namespace MyApplication.Tests
 			Parse(parser, "[m quiet]");
 			Assert.False(vars.ContainsKey("mp.loud"));
 			Assert.Equal(1, vars["mp.quiet"]);
+		}
+
+		[Fact]
+		public void MacroCall_DefaultRightBeforeTheBracket_GivesWayToTheCallersValue()
+		{
+			EventScriptParser parser = NewParser();
+			List<object> commands = Parse(parser, "[macro name=say][setspeaker name=%who|Nobody][ch text=%text][endmacro]\n[say text=Hi who=Ann]\n[say text=Yo]");
+			Assert.Equal("SetSpeaker(Ann) | Message(Hi)", Expansion(commands[0]));
+			Assert.Equal("SetSpeaker(Nobody) | Message(Yo)", Expansion(commands[1]));
+		}
+
+		[Fact]
+		public void Motion_AZeroTimeFirstStep_IsItsValueAtTimeZero()
+		{
+			NewParser();
+			var motion = new LayerMotionData();
+			motion.Init("hop", "", "(10,0,0),(30,150,0)", 1, -1, -1);
+			Assert.Equal(10f, motion.GetPosition(0f).y);
+		}
+
+		// Plays the script as the start script through the player, pressing the keys ("" is Enter).
+		static Player.Session Play(string script, params string[] keys)
+		{
+			StandIn.Engine.Reset();
+			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("parser").FullName);
+			MenuScreenBuilder.StartScript(script);
+			NovelSceneMain.is_quick_saving_or_loading = false;
+			Player.Session session = MenuScreenBuilder.StartGame(TextWriter.Null);
+			foreach (string key in keys) Assert.True(session.Key(key), key);
+			return session;
+		}
+
+		static GammaShader Gamma(int layer) { return NovelUtil.GetStillObject(layer, "fore").GetComponent<GammaShader>(); }
+
+		[Fact]
+		public void CharErase_OfSeveralNames_PassesOverAnUnknownOne()
+		{
+			Player.Session session = Play("[image storage=bg_room layer=base page=fore]\n[alice storage=\"a01 f01\" posx=center]\nA.[p][cm]\n" +
+				"[char_erase name=\"bob alice\"]\nB.[p][cm]\n[s]\n", "");
+			var lines = session.View.Lines.ToList();
+			Assert.Equal("[images] bg_room", lines.Take(lines.IndexOf("B.")).Last(l => l.StartsWith("[images]")));
+		}
+
+		[Fact]
+		public void CharDisp_NamingAnUnregisteredCharacter_GoesOn()
+		{
+			Player.Session session = Play("[alice storage=\"a01 f01\" posx=center popupchars=bob]\n[char_motion_start name=bob motion=hop]\nA.[p][cm]\n[s]\n");
+			Assert.Contains("A.", session.View.Lines);
+		}
+
+		[Fact]
+		public void ImageGamma_ChangesOnAnImageThatHasIt_AndComesBackAfterTheDefault()
+		{
+			Play("[image storage=bg_room layer=base page=fore rgamma=0.5]\nA.[p][cm]\n[image storage=bg_room layer=base page=fore rgamma=0.8]\nB.[p][cm]\n" +
+				"[image storage=bg_room layer=base page=fore]\n[image storage=bg_room layer=base page=fore ggamma=0.6]\nC.[p][cm]\n[s]\n", "");
+			Assert.Equal(new Vector3(0.8f, 1f, 1f), Gamma(-1).gamma);
+			MenuScreenBuilder.Key("enter");
+			StandIn.Engine.Frames(60);
+			GammaShader shader = Gamma(-1);
+			Assert.True(shader.enabled);
+			Assert.Same(NovelUtil.GetStillObject(-1, "fore").GetComponent<UnityEngine.UI.Image>().material, shader.mat);
+			Assert.Equal(new Vector3(1f, 0.6f, 1f), shader.gamma);
+		}
+
+		[Fact]
+		public void QuickLoad_RestoresEachImagesGamma_AndNoneWhereThereWasNone()
+		{
+			Player.Session session = Play("*start\n[image storage=bg_room layer=base page=fore rgamma=0.5]\n[image storage=item_letter layer=1 page=fore]\n*one\nOne.[p][cm]\n[s]\n",
+				"space", "", "ctrl", "left", "");
+			StandIn.Engine.Frames(300);
+			Assert.Equal(2, StandIn.Engine.LoadedScenes.FindAll(n => n == "NovelScene").Count);
+			Assert.Equal(new Vector3(0.5f, 1f, 1f), Gamma(-1).gamma);
+			Assert.Null(Gamma(1));
 		}
 	}
 }

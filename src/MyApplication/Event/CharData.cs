@@ -302,7 +302,7 @@ namespace MyApplication.Event
                 Vector2 target = relpos.TargetVector;
                 relpos.Vector = motion_pos + target;
                 OnChangeDispPos(movetime, alignaccel);
-                relpos.RequestMove(lastpos_vector.x + target.x, lastpos_vector.y + target.y, movetime / 1000.0f, alignaccel);
+                relpos.RequestMove(lastpos_vector.x + target.x, lastpos_vector.y + target.y, movetime, alignaccel);
                 OnChangeDispPos(movetime, alignaccel);
             }
 

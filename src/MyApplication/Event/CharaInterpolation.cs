@@ -107,7 +107,7 @@ namespace MyApplication.Event
 				valwidth -= vals_[idx - 1].relval;
 			}
 
-			float ratio = (reltick - pretickwidth) / tickwidth;
+			float ratio = tickwidth > 0.0f ? (reltick - pretickwidth) / tickwidth : 1.0f;
 
             // アクセル値を調べて、ratioの算出方式を変える
             if (valdata.accel > 0.0f)

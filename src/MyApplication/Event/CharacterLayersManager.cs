@@ -110,6 +110,10 @@ namespace MyApplication.Event
         {
             var chara_data = chara_datas.getCharData(name);
             bool new_flag = false;
+            if (chara_data == null)
+            {
+                return;
+            }
             if (chara_data.LayerID == -1)
             {
                 chara_data.PosOrder = -1;//座標の入れ替えが起こらないように一時的に-1に
@@ -488,12 +492,12 @@ namespace MyApplication.Event
                 var chara_data = chara_datas.getCharData(name);
                 if (chara_data == null)
                 {
-                    return;
+                    continue;
                 }
 
                 if (chara_data.LayerID == -1)
                 {
-                    return;
+                    continue;
                 }
 
                 string chara_name = chara_data.Name;
@@ -692,7 +696,7 @@ namespace MyApplication.Event
         {
             var chara_data = chara_datas.getCharData(name);
 
-            if (chara_data.LayerID == -1)
+            if ((chara_data == null) || (chara_data.LayerID == -1))
             {
                 return;
             }
@@ -705,7 +709,7 @@ namespace MyApplication.Event
 
             var chara_data = chara_datas.getCharData(name);
 
-            if (chara_data.LayerID == -1)
+            if ((chara_data == null) || (chara_data.LayerID == -1))
             {
                 return;
             }
@@ -719,7 +723,7 @@ namespace MyApplication.Event
             {
                 if (item.Value.LayerID != -1)
                 {
-                    item.Value.StopMotion(lastpos, motion_data_list, aligntime_,alignaccel_);
+                    item.Value.StopMotion(lastpos, motion_data_list, aligntime_ / 1000.0f,alignaccel_);
                 }
             }
         }
@@ -743,7 +747,7 @@ namespace MyApplication.Event
 
             var chara_data = chara_datas.getCharData(name);
 
-            if (chara_data.LayerID == -1)
+            if ((chara_data == null) || (chara_data.LayerID == -1))
             {
                 return;
             }
@@ -774,7 +778,7 @@ namespace MyApplication.Event
 
             var chara_data = chara_datas.getCharData(name);
 
-            if (chara_data.LayerID == -1)
+            if ((chara_data == null) || (chara_data.LayerID == -1))
             {
                 return false;
             }
@@ -786,7 +790,7 @@ namespace MyApplication.Event
         {
             var chara_data = chara_datas.getCharData(name);
 
-            if (chara_data.LayerID == -1)
+            if ((chara_data == null) || (chara_data.LayerID == -1))
             {
                 return false;
             }
@@ -798,6 +802,10 @@ namespace MyApplication.Event
         internal void PopUp(string name)
         {
             var chara_data = chara_datas.getCharData(name);
+            if (chara_data == null)
+            {
+                return;
+            }
 
             images_rewrite(chara_data, false, false,false,false, Color.white);
         }
@@ -818,6 +826,10 @@ namespace MyApplication.Event
         internal void PopDown(string name)
         {
             var chara_data = chara_datas.getCharData(name);
+            if (chara_data == null)
+            {
+                return;
+            }
 
             images_rewrite(chara_data, false, false, false, false,popdowncolor);
         }

@@ -353,9 +353,9 @@ namespace MyApplication.Event
 				serializer.Serialize(ref is_current_if_nest_executed);
 			}
 			if( serializer.IsLoad ) {
+				JumpScript("",current_tag, true);
 				for( int i=0; i< key_count; ++i ) {
 					string key = "";
-					JumpScript("",current_tag, true);
 					int value = 0;
 					serializer.Serialize(ref key );
 					serializer.Serialize(ref value );
@@ -1377,7 +1377,7 @@ namespace MyApplication.Event
 		{
 			public string disp_text;
 
-			public const string tag = "/Hc";
+			public const string tag = "/hc";
 			public HcEndCommand( string str )
 			{
 			}
@@ -2096,7 +2096,7 @@ namespace MyApplication.Event
 						string param = getParam( orig_str, param_name , true);
 						if( param != "" ) {
 							if( def_param_pos == param_end_pos+1) {
-								int param_def_end = newline.IndexOf(" ", def_param_pos );
+								int param_def_end = newline.IndexOfAny(new char[]{' ',']'}, def_param_pos );
 								newline = newline.Remove( def_param_pos, param_def_end - def_param_pos);
 							}
 							newline = newline.Replace("%"+param_name, param);
@@ -2471,7 +2471,7 @@ namespace MyApplication.Event
 
 			public WCCommand( string str )
 			{
-				int.TryParse(getParam(str, "time", true), out time);
+				getParamInt( ref time, str, "time" );
 			}
 			public override IEnumerator exec( EventScriptParser script )
 			{

@@ -214,6 +214,10 @@ namespace MyApplication.Event
 					{
 						is_grayscale = true;
 					}
+					if (child.GetComponent<GammaShader>() && child.GetComponent<GammaShader>().enabled)
+					{
+						gamma = child.GetComponent<GammaShader>().gamma;
+					}
 				}
 				serializer.Serialize(ref sprite_name);
 				serializer.Serialize(ref prefix_objname);
@@ -230,7 +234,7 @@ namespace MyApplication.Event
 				if (serializer.IsLoad)
 				{
 					NovelUtil.StillDispSub(sprite_name, layer.ToString(), is_fore ? "fore" : "back", prefix_objname, is_fgimg, offset, false, local_scale.x < 0f);
-					NovelUtil.StillSetColor(layer.ToString(), is_fore ? "fore" : "back", prefix_objname, true, new Color?(new Color(color_rgb.x, color_rgb.y, color_rgb.z)), new Vector3?(gamma), is_grayscale);
+					NovelUtil.StillSetColor(layer.ToString(), is_fore ? "fore" : "back", prefix_objname, true, new Color?(new Color(color_rgb.x, color_rgb.y, color_rgb.z)), gamma != Vector3.one ? new Vector3?(gamma) : null, is_grayscale);
 				}
 			}
 		}
@@ -289,16 +293,20 @@ namespace MyApplication.Event
 					if (!image_object.GetComponent<GammaShader>())
 					{
 						image_object.AddComponent<GammaShader>();
-						image_object.GetComponent<GammaShader>().SetMaterial(image_object.GetComponent<Image>().material);
-						if (gamma!=null)
-						{
-							image_object.GetComponent<GammaShader>().gamma = gamma.Value;
-						}
-						else
-						{
-							image_object.GetComponent<GammaShader>().gamma = Vector3.one;
-						}
 					}
+					image_object.GetComponent<GammaShader>().enabled = true;
+					image_object.GetComponent<GammaShader>().SetMaterial(image_object.GetComponent<Image>().material);
+				}
+			}
+			if (shaderType != NovelUtil.ShaderType.DEFAULT)
+			{
+				if (gamma!=null)
+				{
+					image_object.GetComponent<GammaShader>().gamma = gamma.Value;
+				}
+				else
+				{
+					image_object.GetComponent<GammaShader>().gamma = Vector3.one;
 				}
 			}
 		}
