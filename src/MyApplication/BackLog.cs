@@ -200,6 +200,7 @@ namespace MyApplication
                     if (last_current_focused_obj != inputModule.CurrentFocusd() && active_voice_button != button)
                     {
                         SoundManager.Instance.PlaySE(Label.SE.BUTTON);
+                        button_select_jump_num += voice_buttons.IndexOf(button) - voice_buttons.IndexOf(active_voice_button);
                         active_voice_button.obj.GetComponent<Image>().overrideSprite = null;
                         active_voice_button = button;
                         active_voice_button.obj.GetComponent<Image>().overrideSprite = voice_active_sprite;
@@ -341,6 +342,7 @@ namespace MyApplication
 
             bool before_active_button_exists = active_voice_button != null;
             active_voice_button = null;
+            button_select_jump_num = 0;
 
             var backlog_disp = transform.Find("mask");
             var text = backlog_disp.transform.Find("LogText").GetComponent<TextMeshProUGUI>();
@@ -374,7 +376,7 @@ namespace MyApplication
 
             }
 
-            max_scroll_ = line_count - MAX_DISP_LINE;
+            max_scroll_ = Mathf.Max(0, line_count - MAX_DISP_LINE);
 
             text.text = "";
             var lines = disp_text.Split('\n');
@@ -386,7 +388,7 @@ namespace MyApplication
 
                 if (italic_start > italic_end)
                     isLastItalic = true;
-                else if (italic_end > 0)
+                else if (italic_end >= 0)
                     isLastItalic = false;
 
                 text.text += line + "\n";
@@ -397,7 +399,7 @@ namespace MyApplication
             //リセットでイタリックが最初できれてなかったら強制差し込み
             int start = disp_text.IndexOf("<I>");
             int end = disp_text.IndexOf("</I>");
-            if (end > 0 && (start == -1 || start > end))
+            if (end >= 0 && (start == -1 || start > end))
             {
                 text.text = "<I>" + text.text;
             }
@@ -439,7 +441,7 @@ namespace MyApplication
             //日本語版だと選択肢より先に表示されるのでまずはこっち
             if (constructing_button != null)
             {
-                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*>", ""); ;
+                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*?>", ""); ;
                 constructing_button = null;
             }
 
@@ -497,7 +499,7 @@ namespace MyApplication
 
                     if (CountKeyWord(voice_text, '\n') > 2)
                         voice_text = "";
-                    voice_text = Regex.Replace(new_line, "<.*>", "") + "\n" + voice_text;
+                    voice_text = Regex.Replace(new_line, "<.*?>", "") + "\n" + voice_text;
                 }
                 else
                 {

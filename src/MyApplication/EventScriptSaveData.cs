@@ -42,7 +42,7 @@ namespace MyApplication {
 		public void BeginSave(int savedata_index) {
 
 			// バージョンを設定する
-			BeginSave( CURRENT_VERSION );
+			base.BeginSave( CURRENT_VERSION );
 		}
 	}
 }

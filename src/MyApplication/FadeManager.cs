@@ -336,6 +336,7 @@ namespace MyApplication{
 				
 				//元のを破棄する
 				render_texture_old.Release();
+				Destroy(render_texture_old);
 			}
 		}
 		

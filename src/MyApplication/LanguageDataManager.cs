@@ -48,10 +48,10 @@ namespace MyApplication
                 lang_data.name = csv_array["LanguageData"].getValue(row, col++);
                 lang_data.language_tag = csv_array["LanguageData"].getValue(row, col++);
                 lang_data.movie_dir_name = csv_array["LanguageData"].getValue(row, col++);
-                lang_data.ruby_font_size = float.Parse(csv_array["LanguageData"].getValue(row, col++));
-                lang_data.ruby_y_offset = float.Parse(csv_array["LanguageData"].getValue(row, col++));
-                lang_data.backlog_line_spacing = float.Parse(csv_array["LanguageData"].getValue(row, col++));
-                lang_data.backlog_oneline_height = float.Parse(csv_array["LanguageData"].getValue(row, col++));
+                lang_data.ruby_font_size = float.Parse(csv_array["LanguageData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                lang_data.ruby_y_offset = float.Parse(csv_array["LanguageData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                lang_data.backlog_line_spacing = float.Parse(csv_array["LanguageData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                lang_data.backlog_oneline_height = float.Parse(csv_array["LanguageData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
 
                 lang_data_list.Add(lang_data);
 

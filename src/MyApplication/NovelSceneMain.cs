@@ -311,14 +311,14 @@ namespace MyApplication
             Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, true);
             Color[] rpixels = new Color[targetWidth * targetHeight];
 
-            int ratio = source.width / targetWidth;
+            float ratio = (float)source.width / targetWidth;
 
             for (int y_ = 0; y_ < targetHeight; y_++)
             {
                 int offset_rpixel = y_ * targetWidth;
                 for (int x_ = 0; x_ < targetWidth; x_++)
                 {
-                    rpixels[offset_rpixel + x_] = source.GetPixel(x_ * ratio, y_ * ratio);
+                    rpixels[offset_rpixel + x_] = source.GetPixel((int)(x_ * ratio), (int)(y_ * ratio));
                 }
             }
             result.SetPixels(rpixels, 0);
@@ -344,7 +344,9 @@ namespace MyApplication
             RenderTexture.active = fore_page_texture;
             tex.ReadPixels(new Rect(0, 0, fore_page_texture.width, (int)(fore_page_texture.width / NovelUtil.aspect_16_9)), 0, 0);
             tex.Apply();
-            png_bytes = ScaleTexture(tex, 320, 180).EncodeToPNG();
+            Texture2D thumb = ScaleTexture(tex, 320, 180);
+            png_bytes = thumb.EncodeToPNG();
+            Destroy(thumb);
             Destroy(tex);
 
             BinarySerializer save_info_serializer = new BinarySerializer();
@@ -1429,10 +1431,12 @@ namespace MyApplication
             if (page00texture != null)
             {
                 page00texture.Release();
+                Destroy(page00texture);
             }
             if (page01texture != null)
             {
                 page01texture.Release();
+                Destroy(page01texture);
             }
 
             float x = NovelUtil.resolution_x;

@@ -811,7 +811,7 @@ namespace MyApplication
 
 			yield return new WaitForSecondsRealtime (0.2f);
 			yield return new WaitForEndOfFrame ();
-			while (animator_.GetCurrentAnimatorStateInfo (0).normalizedTime <= animator_.GetCurrentAnimatorStateInfo (0).length) {
+			while (animator_.GetCurrentAnimatorStateInfo (0).normalizedTime < 1.0f) {
 				yield return null;
 			}
 			ChangeTab(index);

@@ -325,6 +325,7 @@ namespace MyApplication
                     button_obj.GetComponent<MyButton>().enabled = false;
                     button_obj.GetComponent<MyButton>().SetUnselectableFlag(true);
                     button_obj.transform.Find("Image (1)").GetComponent<UnityEngine.UI.Image>().enabled = false;
+                    button_obj.transform.Find("Image").GetComponent<UnityEngine.UI.Image>().enabled = false;
                 }
             }
         }

@@ -32,6 +32,7 @@ namespace MyApplication
         private GameObject[] save_slot_objects;
 
         private Sprite sprite_black;
+        private Sprite[] thumb_sprites = new Sprite[PAGE_IMAGE_NUM];   //スロットごとに作ったサムネイル
         
         //Async mode
         private bool refreshing_textures_async = false;
@@ -496,7 +497,7 @@ namespace MyApplication
                     Component nodata = save_slot.transform.Find("NoData");
 
                     image.GetComponent<Image>().enabled = true;
-                    image.GetComponent<Image>().sprite = Sprite.Create(thumb_texture, new Rect(0.0f, 0.0f, thumb_texture.width, thumb_texture.height), Vector2.zero);
+                    image.GetComponent<Image>().sprite = this.CreateThumbSprite(i, thumb_texture);
 					image.GetComponent<Image>().color = Color.white;
 					image.GetComponent<Image>().raycastTarget = false;
 
@@ -611,7 +612,7 @@ namespace MyApplication
 
 				Component image = save_slot_objects[indices_with_thumbs[i]].transform.Find("Image");
 
-                image.GetComponent<Image>().sprite = Sprite.Create(thumb_texture2, new Rect(0.0f, 0.0f, thumb_texture2.width, thumb_texture2.height), Vector2.zero);
+                image.GetComponent<Image>().sprite = this.CreateThumbSprite(indices_with_thumbs[i], thumb_texture2);
 				image.GetComponent<Image>().color = Color.white;
                 spinners[indices_with_thumbs[i]].enabled = false;
 
@@ -656,6 +657,20 @@ namespace MyApplication
 
             return (texture);
         
+        }
+
+        //-------------------------------------------------------------------------
+        //スロットの前のサムネイルを破棄して、新しいテクスチャのスプライトを作ります。
+        //-------------------------------------------------------------------------
+        private Sprite CreateThumbSprite(int slot_index, Texture2D texture)
+        {
+            if (thumb_sprites[slot_index] != null)
+            {
+                Destroy(thumb_sprites[slot_index].texture);
+                Destroy(thumb_sprites[slot_index]);
+            }
+            thumb_sprites[slot_index] = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
+            return thumb_sprites[slot_index];
         }
 
         //-------------------------------------------------------------------------

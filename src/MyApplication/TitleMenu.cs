@@ -506,6 +506,11 @@ namespace MyApplication{
             heaven_obj.GetComponent<RectTransform>().SetLocalPositionY(button_y -= BUTTON_DIFF);
             // 例によって最下部へ
             ToTitle_obj.GetComponent<RectTransform>().SetLocalPositionY(button_y - BUTTON_DIFF);
+
+            if (!is_open_fragment)
+            {
+                return;
+            }
             
             var heaven_obj_text = heaven_obj.transform.Find("Text");
             heaven_obj_text.GetComponent<SystemMessageSetter>().message_id = Label.SystemMessage.SEV_TITLE_HEAVEN;

@@ -251,7 +251,7 @@ public class VideoPlayerControl : MonoBehaviour
 	
 	public void StopMovie( float fade_duration = 0f ) {
 		
-		this.fade_duration_ = fade_duration;
+		this.fadeout_duration_ = fade_duration;
 		
 		//フェードアウトの透過度
 		this.fadeout_start_alpha_ = movie_image.color.a;
@@ -322,6 +322,14 @@ public class VideoPlayerControl : MonoBehaviour
 		return is_preparing_;
 	}
 	
+
+	void OnDestroy()
+	{
+		if ( render_texture != null ) {
+			render_texture.Release();
+			Destroy(render_texture);
+		}
+	}
 
 	internal bool IsDisp()
 	{

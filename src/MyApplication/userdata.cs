@@ -427,11 +427,11 @@ namespace MyApplication
       }
       else if(flags_[(int)Flags.LANG_JP_] == true)
       {
-        lang_index = 1;
+        lang_index = 0;
       }
       else
       {
-        lang_index = 0;
+        lang_index = 1;
       }
       CheckDisableLangChange();
 

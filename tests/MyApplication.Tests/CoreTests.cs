@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -72,6 +73,19 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void EventScriptSaveData_BeginSave_WritesTheCurrentVersion()
+		{
+			StandIn.Engine.Reset();
+			var save = new EventScriptSaveData();
+			save.BeginSave(3);
+			save.EndSave(out byte[] bytes);
+
+			var load = new BinarySerializer();
+			Assert.True(load.BeginLoad(ref bytes));
+			Assert.Equal(EventScriptSaveData.CURRENT_VERSION, load.VersionCode);
+		}
+
+		[Fact]
 		public void Binary_LoadOfAMissingVirtualFile_Fails()
 		{
 			StandIn.Engine.Reset();
@@ -89,6 +103,31 @@ namespace MyApplication.Tests
 			Assert.Equal(new[] { "Hello, world", "x", "a,b,c", "" },
 				new[] { csv.getValue(0, 1), csv.getValue(0, 2), csv.getValue(1, 1), csv.getValue(1, 2) });
 			Assert.Equal(3, csv.getColNum());
+		}
+
+		[Fact]
+		public void LanguageData_DecimalsReadAlikeWhereTheCultureWritesAComma()
+		{
+			StandIn.Engine.Reset();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				var languages = new GameObject("Languages");
+				languages.SetActive(false);
+				string row = ",movie_fullHD,18.5,1.25,-2.5,50.5\n";
+				languages.AddComponent<LanguageDataManager>().csv_files = new[] { new TextAsset(
+					"name,language_tag,movie_dir_name,ruby_font_size,ruby_y_offset,backlog_line_spacing,backlog_oneline_height\n" +
+					"Japanese,jp" + row + "English,en" + row) { name = "LanguageData" } };
+				languages.SetActive(true);
+				MenuScreenBuilder.Boot();
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			LanguageDataManager data = LanguageDataManager.Instance;
+			Assert.Equal((18.5f, 1.25f, -2.5f, 50.5f), (data.GetRubyFontSize(), data.GetRubyYOffset(), data.GetBackLogLineSpacing(), data.GetBackLogOneLineHeight()));
 		}
 
 		[Fact]

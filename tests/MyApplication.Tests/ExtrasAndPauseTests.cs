@@ -337,6 +337,25 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void BackLog_VoiceSaveKeepsTheWordsBetweenTagsInTheTextAndTheSpeaker()
+		{
+			StandIn.Engine.Reset();
+			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("novel").FullName);
+			StartScript("*start\n[setspeaker name=\"<color=#ff8000>Alice</color>\"]\n[voice file=1_click]\nHello! I am Alice.[r]\n" +
+				"Words can be [font italic=true]slanted[font italic=false] or [font color=0xff8000]orange[resetfont] too.[p][cm]\n[narr]\nThe end.[p][cm]\n");
+			StartGame(TextWriter.Null).Key("");
+			Key("b");
+			StandIn.Engine.Frames(60);
+			Key("s");
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<VoiceSave>() != null && UnityEngine.Object.FindObjectOfType<VoiceSave>().IsActive()));
+			Key("s");
+			StandIn.Engine.Frames(120);
+			Assert.Contains("Hello! I am Alice.\nWords can be slanted or orange too.", UserData.Instance.voice_info_list[0].message);
+			Assert.Equal("- Alice -", UserData.Instance.voice_info_list[0].speaker);
+			NoErrors();
+		}
+
+		[Fact]
 		public void VoiceCollection_SavedVoiceIsListedReplayedAndEscapeLeaves()
 		{
 			Boot();

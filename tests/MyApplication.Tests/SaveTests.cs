@@ -267,6 +267,30 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void SaveMenu_PageFlipsDestroyTheThumbnailsTheyReplace()
+		{
+			StandIn.Engine.Reset();
+			Fresh();
+			Play();
+			SaveMenu menu = OpenSaveMenu(0);
+			menu.OnClick(SlotButton(3));
+			Keys("left", "", "");	// Yes
+			Image thumb = GameObject.Find("saveslot03").transform.Find("Image").GetComponent<Image>();
+			Sprite saved = thumb.sprite;
+			Texture2D texture = saved.texture;
+
+			foreach (string page in new[] { "t", "y" })	// the next page and back
+			{
+				Keys(page);
+				StandIn.Engine.Frames(120);
+			}
+			Assert.True(thumb.enabled);
+			Assert.Equal(320, thumb.sprite.texture.width);
+			Assert.True(saved == null);
+			Assert.True(texture == null);
+		}
+
+		[Fact]
 		public void SaveMenu_RefusesTheQuickAndAutoPages()
 		{
 			StandIn.Engine.Reset();

@@ -289,6 +289,24 @@ namespace MyApplication.Tests
 		}
 
 		[Fact]
+		public void TitleMenuSeventh_FragmentStaysLockedBeforeTheRouteIsCleared()
+		{
+			StandIn.Engine.Reset();
+			Boot();
+			GameObject menu = Title<TitleMenuSeventh>("Main", "Fragment", "ToTitle");
+			Transform fragment = menu.transform.Find("Fragment");
+			fragment.Find("Text").GetComponent<TextMeshProUGUI>().text = "????";	// locked, as the scene has it
+			fragment.GetComponent<MyButton>().SetUnselectableFlag(true);
+			Wake(null);
+			Assert.Equal("????", fragment.Find("Text").GetComponent<TextMeshProUGUI>().text);
+
+			Press("Fragment");
+
+			AssertOutcome("none");
+			NoErrors();
+		}
+
+		[Fact]
 		public void Honpen_FirstVisitAfterTheEndingOpensThePrologueAndTheListShowsEndingsByFlag()
 		{
 			StandIn.Engine.Reset();
