@@ -61,14 +61,14 @@ namespace MyApplication
 
                 MesWinData new_mes_win_data = new MesWinData();
 
-                new_mes_win_data.width = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.height = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.text_width = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.text_height = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.pos_y = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.text_pos_y = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.line_spacing = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
-                new_mes_win_data.letter_spacing = float.Parse(csv_array["MesWinFontData"].getValue(row, col++));
+                new_mes_win_data.width = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.height = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.text_width = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.text_height = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.pos_y = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.text_pos_y = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.line_spacing = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_mes_win_data.letter_spacing = float.Parse(csv_array["MesWinFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
                 new_mes_win_data.font_size = int.Parse(csv_array["MesWinFontData"].getValue(row, col++));
                 new_mes_win_data.font_name = csv_array["MesWinFontData"].getValue(row, col++);
 
@@ -90,9 +90,9 @@ namespace MyApplication
 
                 NameTagData new_nametag_data = new NameTagData();
 
-                new_nametag_data.text_width = float.Parse(csv_array["NameTagFontData"].getValue(row, col++));
-                new_nametag_data.text_pos_y = float.Parse(csv_array["NameTagFontData"].getValue(row, col++));
-                new_nametag_data.letter_spacing = float.Parse(csv_array["NameTagFontData"].getValue(row, col++));
+                new_nametag_data.text_width = float.Parse(csv_array["NameTagFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_nametag_data.text_pos_y = float.Parse(csv_array["NameTagFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
+                new_nametag_data.letter_spacing = float.Parse(csv_array["NameTagFontData"].getValue(row, col++), System.Globalization.CultureInfo.InvariantCulture);
                 new_nametag_data.font_size = int.Parse(csv_array["NameTagFontData"].getValue(row, col++));
                 new_nametag_data.font_name = csv_array["NameTagFontData"].getValue(row, col++);
 

@@ -1232,7 +1232,7 @@ namespace MyApplication.Event
 				string str_data = getParam(str, param_name).Replace("\"", "");
 				float backup = out_data;
 
-				if( str_data != "" && !(float.TryParse(str_data, out out_data)) ) {
+				if( str_data != "" && !(float.TryParse(str_data, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out out_data)) ) {
 					out_data = backup;
 				}
 			}
@@ -1242,7 +1242,7 @@ namespace MyApplication.Event
 				int count = 0;
 				foreach( var conponent in array ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, out result ) ) {
+					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
@@ -1254,7 +1254,7 @@ namespace MyApplication.Event
 				int count = 0;
 				foreach( var conponent in array ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, out result ) ) {
+					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
