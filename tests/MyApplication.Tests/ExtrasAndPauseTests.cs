@@ -339,11 +339,8 @@ namespace MyApplication.Tests
 		[Fact]
 		public void BackLog_VoiceSaveKeepsTheWordsBetweenTagsInTheTextAndTheSpeaker()
 		{
-			StandIn.Engine.Reset();
-			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("novel").FullName);
-			StartScript("*start\n[setspeaker name=\"<color=#ff8000>Alice</color>\"]\n[voice file=1_click]\nHello! I am Alice.[r]\n" +
-				"Words can be [font italic=true]slanted[font italic=false] or [font color=0xff8000]orange[resetfont] too.[p][cm]\n[narr]\nThe end.[p][cm]\n");
-			StartGame(TextWriter.Null).Key("");
+			PlayScript("*start\n[setspeaker name=\"<color=#ff8000>Alice</color>\"]\n[voice file=1_click]\nHello! I am Alice.[r]\n" +
+				"Words can be [font italic=true]slanted[font italic=false] or [font color=0xff8000]orange[resetfont] too.[p][cm]\n[narr]\nThe end.[p][cm]\n", TextWriter.Null).Key("");
 			Key("b");
 			StandIn.Engine.Frames(60);
 			Key("s");

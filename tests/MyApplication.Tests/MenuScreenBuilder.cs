@@ -65,6 +65,16 @@ namespace MyApplication.Tests
 			return session;
 		}
 
+		/// <summary>A fresh engine and HOME whose start script is the text given, played as StartGame does.</summary>
+		public static Player.Session PlayScript(string script, TextWriter output)
+		{
+			StandIn.Engine.Reset();
+			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("script").FullName);
+			StartScript(script);
+			MyApplication.NovelSceneMain.is_quick_saving_or_loading = false;	// static: forget the last test's
+			return StartGame(output);
+		}
+
 		/// <summary>A copy of the Resources whose start script is the text given (the macro files kept); made the engine's.</summary>
 		public static string StartScript(string text)
 		{

@@ -171,11 +171,7 @@ namespace MyApplication.Tests
 		// Plays the script as the start script through the player, pressing the keys ("" is Enter).
 		static Player.Session Play(string script, params string[] keys)
 		{
-			StandIn.Engine.Reset();
-			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("parser").FullName);
-			MenuScreenBuilder.StartScript(script);
-			NovelSceneMain.is_quick_saving_or_loading = false;
-			Player.Session session = MenuScreenBuilder.StartGame(TextWriter.Null);
+			Player.Session session = MenuScreenBuilder.PlayScript(script, TextWriter.Null);
 			foreach (string key in keys) Assert.True(session.Key(key), key);
 			return session;
 		}

@@ -131,15 +131,6 @@ namespace MyApplication.Tests
 
 		// ---- message text (TextPutTMPro in the player's message window) ----
 
-		// Boots the player on a start script of its own and presses Start: the game waits on the first page.
-		static Player.Session PlayScript(string script, StringWriter output)
-		{
-			Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("text").FullName);
-			StandIn.Engine.Reset();
-			MenuScreenBuilder.StartScript(script);
-			return MenuScreenBuilder.StartGame(output);
-		}
-
 		[Theory]
 		// colour at 0 and italic at 9: their close and reopen tags once took the same place in the order
 		[InlineData("[font color=0xff8000]Some text[font italic=true]slanted and[font size=27] more.",
@@ -149,7 +140,7 @@ namespace MyApplication.Tests
 		public void StyleChangesAreClosedAndReopenedInTheShownPage(string page, string shown, string end)
 		{
 			var output = new StringWriter();
-			PlayScript("[narr]\n" + page + "[p][cm]\nNext.[p][cm]\n", output);
+			MenuScreenBuilder.PlayScript("[narr]\n" + page + "[p][cm]\nNext.[p][cm]\n", output);
 
 			Assert.Contains(shown, output.ToString().Split(Environment.NewLine));
 			Assert.DoesNotContain(StandIn.Engine.Log, l => l.StartsWith("Exception"));
@@ -162,7 +153,7 @@ namespace MyApplication.Tests
 		public void RubyAfterAnInsertedLineBreakSitsOverTheSecondLine()
 		{
 			var output = new StringWriter();
-			Player.Session session = PlayScript("[narr]\nHi.[p][cm]\n[ruby text=x]first word [ruby text=y]second.[p][cm]\nEnd.[p][cm]\n", output);
+			Player.Session session = MenuScreenBuilder.PlayScript("[narr]\nHi.[p][cm]\n[ruby text=x]first word [ruby text=y]second.[p][cm]\nEnd.[p][cm]\n", output);
 			var text = GameObject.Find("MessageWindow").transform.Find("Text").GetComponent<TextMeshProUGUI>();
 			text.GetComponent<RectTransform>().sizeDelta = new Vector2(text.fontSize * 5, 400);	// ten narrow characters a line
 			session.Key("");
