@@ -103,12 +103,12 @@ public class BinarySerializer
 		load_from_byte_array = false;
 		filename_ = filename;
 
-		byte[] byte_array = null;
+		byte[] file_bytes = null;
 
-		if(! ConsoleSaveManager.GetVirtualFileData(filename, ref byte_array))
+		if(! ConsoleSaveManager.GetVirtualFileData(filename, ref file_bytes))
 			return false; // 仮想セーブデータの上限を超えていたら終了する。
 
-		ms = new MemoryStream(byte_array);
+		ms = new MemoryStream(file_bytes);
 
 		/*! バージョンチェック */
 		string version = "";
