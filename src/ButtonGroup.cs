@@ -118,7 +118,7 @@ public class ButtonGroup : MonoBehaviour
 		if (!force_exec)
 			return;
 
-		float mute_value = MyApplication.SoundManager.Instance.master_volume.SE;
+		float saved_se_volume = MyApplication.SoundManager.Instance.master_volume.SE;
 		if (mute_se)
         {
 			MyApplication.SoundManager.Instance.master_volume.SE = 0;
@@ -149,7 +149,7 @@ public class ButtonGroup : MonoBehaviour
 				button.Select();
 			button.SetAutoControl();
 		}
-		MyApplication.SoundManager.Instance.master_volume.SE = mute_value;
+		MyApplication.SoundManager.Instance.master_volume.SE = saved_se_volume;
 	}
 
 	internal void OnMouseClick(SelectableInterface menuItemTab)
@@ -165,7 +165,7 @@ public class ButtonGroup : MonoBehaviour
     /// </summary>
     public void SelectItem(int select_index, bool play_se = true)
     {
-        float mute_value = MyApplication.SoundManager.Instance.master_volume.SE;
+        float saved_se_volume = MyApplication.SoundManager.Instance.master_volume.SE;
 		active_button_ = null;
 		if (active_button_ == null)
 		{
