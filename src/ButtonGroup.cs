@@ -430,8 +430,8 @@ public class ButtonGroup : MonoBehaviour
 			{
 				var label = message_label_list[select.GetObject().name];
 
-				var test = select.GetObject().GetComponentsInChildren<TMPro.TextMeshProUGUI>();
-				foreach (var text in test)
+				var texts = select.GetObject().GetComponentsInChildren<TMPro.TextMeshProUGUI>();
+				foreach (var text in texts)
 				{
 					text.text = MyApplication.SystemMessageDataManager.Instance.GetMessage(label, MyApplication.UserData.Instance.LanguageIndex);
 				}
