@@ -152,7 +152,7 @@ public class ButtonGroup : MonoBehaviour
 		MyApplication.SoundManager.Instance.master_volume.SE = saved_se_volume;
 	}
 
-	internal void OnMouseClick(SelectableInterface menuItemTab)
+	internal void OnMouseClick(SelectableInterface button)
 	{
 		Debug.Log("OnMouseClick");
 		GameObject.Find("EventSystem").GetComponent<EventSystem>().SetSelectedGameObject(null);
