@@ -42,10 +42,10 @@ public class CommonMesWin : TweenDispControl
 	public override void Start()
 	{
 		base.Start();
-		text = transform.Find("Text").gameObject as GameObject;
+		text = transform.Find("Text").gameObject;
 		hide();
 
-		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject as GameObject;
+		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject;
 		speaker_win.GetComponent<TweenDispControl>().hide();
 
 		TextMeshProUGUI speaker_text = speaker_win.transform.Find("Text").gameObject.GetComponent<TextMeshProUGUI>();
@@ -250,7 +250,7 @@ public class CommonMesWin : TweenDispControl
 
 	public void clear_speaker_delay()
 	{
-		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject as GameObject;
+		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject;
 
 		if (speaker_win.GetComponent<TweenDispControl>().is_disp())
 		{
@@ -281,7 +281,7 @@ public class CommonMesWin : TweenDispControl
 
 	public void disp_speaker(string name)
 	{
-		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject as GameObject;
+		GameObject speaker_win = transform.parent.Find("SpeakerWindow").gameObject;
 
 		// An empty name hides the window; any other string, even a space, shows it.
 		if (name != "")
