@@ -208,7 +208,6 @@ public class CommonMesWin : TweenDispControl
 
 	public void textput_set_end()
 	{
-		int length = text.GetComponent<TextMeshProUGUI>().text.Length;
 		text.GetComponent<TextPutTMPro>().SetTimerEnd();
 	}
 
@@ -219,7 +218,6 @@ public class CommonMesWin : TweenDispControl
 
 	public bool is_textput_end()
 	{
-		int length = text.GetComponent<TextMeshProUGUI>().text.Length;
 		return text.GetComponent<TextPutTMPro>().IsTextPutEnd();
 	}
 
