@@ -358,10 +358,9 @@ public class CommonMesWin : TweenDispControl
 	{
 		string root_name = "HONPEN";
 
-		var roots = MyApplication.Event.NovelUtil.script_root_path;
 		// Picks the frame set from the current script root: FD, GENDAI, or HONPEN for any other
 		// path.
-		switch(roots)
+		switch(MyApplication.Event.NovelUtil.script_root_path)
 		{
 			case "scenarioFD/":
 			root_name="FD";
