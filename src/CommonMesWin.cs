@@ -371,18 +371,18 @@ public class CommonMesWin : TweenDispControl
 			break;
 		}
 
-		string file_name = SingletonMonoBehaviour<MessWinDataManager>.Instance.GetWindowFilename(frame, root_name);
-		string file_name_name = SingletonMonoBehaviour<MessWinDataManager>.Instance.GetNameFilename(frame, root_name);
-		Sprite texture = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", file_name);
-		Sprite texture_name = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", file_name_name);
+		string window_file_name = SingletonMonoBehaviour<MessWinDataManager>.Instance.GetWindowFilename(frame, root_name);
+		string name_file_name = SingletonMonoBehaviour<MessWinDataManager>.Instance.GetNameFilename(frame, root_name);
+		Sprite window_sprite = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", window_file_name);
+		Sprite name_sprite = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", name_file_name);
 
 		// The outgoing sprite moves to the clone and the incoming one goes on the main image,
 		// which Update then fades in.
 		MessWinImage_Swapped.sprite = MessWinImage.sprite; //base
-		MessWinImage.sprite = texture; //overlay
+		MessWinImage.sprite = window_sprite; //overlay
 
 
-		transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite = texture;
+		transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite = window_sprite;
 
 		// A nonzero fade_time starts a fade of that length, with the new frame at 0 and the old
 		// frame at the current opacity. A zero fade_time swaps the sprites at once and leaves
@@ -402,7 +402,7 @@ public class CommonMesWin : TweenDispControl
 
 
 		// The name plate takes the matching name-frame sprite from the same set.
-		GameObject.Find ("SpeakerWindow").transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite = texture_name;
+		GameObject.Find ("SpeakerWindow").transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite = name_sprite;
 	}
 
 	internal MyApplication.FaceImageControl GetFaceImageCtrl()
