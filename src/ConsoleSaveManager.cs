@@ -38,7 +38,7 @@ public class ConsoleSaveManager : MonoBehaviour
 
 
 
-	static VitaSavePage[] vitaVirtualPages = new VitaSavePage[8];
+	static VitaSavePage[] vitaVirtualPages = new VitaSavePage[kSlotCount];
 
 	static int liveSavePage = -1;
 
