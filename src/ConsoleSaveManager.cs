@@ -353,9 +353,7 @@ public class ConsoleSaveManager : MonoBehaviour
 
 	public static int GetSaveGameSlotFromSavePath(string path)
 	{
-		int save_id = int.Parse(path.Replace(MyApplication.NovelSceneMain.GetSaveDirName(), "").Replace("/saveImage", "").Replace("/saveInfo", "").Replace("/save", "")) / 20;
-
-		return save_id;
+		return int.Parse(path.Replace(MyApplication.NovelSceneMain.GetSaveDirName(), "").Replace("/saveImage", "").Replace("/saveInfo", "").Replace("/save", "")) / 20;
 	}
 	
 	
