@@ -23,11 +23,11 @@ public class CsvParser{
 
 			//パース
 			string[] subs = line.Split('"');
-			bool flag = false;
+			bool in_quotes = false;
 			line = "";
 			for( var i = 0; i < subs.Length; i++ ){
-				if( flag )	subs[i] = subs[i].Replace(",", "[cmm]");
-				flag = !flag;
+				if( in_quotes )	subs[i] = subs[i].Replace(",", "[cmm]");
+				in_quotes = !in_quotes;
 				line += subs[i];
 			}
 			
