@@ -32,10 +32,10 @@ public sealed class ES2_GameObject : ES2Type
         int counter = reader.Read<int>();
         for (int i = 0; i < counter; i++)
         {
-            ES2Type hash = ES2TypeManager.GetES2Type(reader.Read<int>());
-            Component comp = go.GetComponent(hash.type);
-            if (comp == null) { comp = go.AddComponent(hash.type); }
-            reader.Read<object>(hash, comp);
+            ES2Type type = ES2TypeManager.GetES2Type(reader.Read<int>());
+            Component comp = go.GetComponent(type.type);
+            if (comp == null) { comp = go.AddComponent(type.type); }
+            reader.Read<object>(type, comp);
         }
     }
 
