@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 public class EffectAlpha : MonoBehaviour {
-	private float alpha = (float)1.0f;
+	private float alpha = 1.0f;
 	private const float fade_time = 0.8f;
 	private bool fade_out = false;
 
