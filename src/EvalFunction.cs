@@ -282,11 +282,9 @@ class EvalFunction {
 		//乱数使用の場合
 		if(exp.IndexOf("RANDOM") == 0)
 		{
-			int _ranint = 0;
 			// "RANDOM6" draws from 0 to 5, because integer Random.Range excludes its upper bound.
 			// A suffix that is not a number makes int.Parse throw.
-			_ranint = UnityEngine.Random.Range(0, int.Parse(exp.Substring(6)));
-			return _ranint;
+			return UnityEngine.Random.Range(0, int.Parse(exp.Substring(6)));
 		}
 		
 		Debug.LogWarning ("不明な識別子です. : " + exp);
