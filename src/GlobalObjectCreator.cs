@@ -23,11 +23,11 @@ public class GlobalObjectCreator : MonoBehaviour {
 
 		foreach (string prefab_name in globals)
 				if (!GameObject.Find(prefab_name)) {
-					GameObject prefabs = GameObject.Instantiate (Resources.Load ("Prefabs/" + prefab_name)) as GameObject;
+					GameObject global_object = GameObject.Instantiate (Resources.Load ("Prefabs/" + prefab_name)) as GameObject;
 					// Instantiate adds "(Clone)" to the name, so the rename lets later Find calls
 					// match.
-					prefabs.name = prefab_name;
-					DontDestroyOnLoad (prefabs);
+					global_object.name = prefab_name;
+					DontDestroyOnLoad (global_object);
 				} else {
 					DontDestroyOnLoad (GameObject.Find (prefab_name));
 				}
