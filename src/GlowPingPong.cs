@@ -11,7 +11,7 @@ public class GlowPingPong : MonoBehaviour
 	private void Update()
 	{
 		Color col = GetComponent<TextMeshProUGUI> ().color;
-		col.a = (float)GetComponent<uTools.uTweenAlpha> ().alpha;
+		col.a = GetComponent<uTools.uTweenAlpha> ().alpha;
 		GetComponent<TextMeshProUGUI> ().color = col;
 	}
 }
