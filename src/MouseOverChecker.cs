@@ -8,12 +8,10 @@ public class MouseOverChecker
 {
 	public static bool IsMouseInScreen()
 	{
-		var result = Input.mousePosition.y < Screen.height
+		return Input.mousePosition.y < Screen.height
 			&& Input.mousePosition.y > 0
 			&& Input.mousePosition.x < Screen.width
 			&& Input.mousePosition.x > 0;
-
-		return result;
 	}
 
 	public static bool IsMouseNearTop()
