@@ -112,9 +112,7 @@ public class MyAssetBundleManager : SingletonMonoBehaviour<MyAssetBundleManager>
 			return null;
 		}
 
-		Sprite obj = asset_bundle_list[path].LoadAsset<Sprite>(name);
-
-		return obj;
+		return asset_bundle_list[path].LoadAsset<Sprite>(name);
 	}
 
 	/// <summary>
@@ -135,9 +133,7 @@ public class MyAssetBundleManager : SingletonMonoBehaviour<MyAssetBundleManager>
 			return null;
 		}
 
-		UnityEngine.Object obj = asset_bundle_list[path].LoadAsset(name);
-
-		return obj;
+		return asset_bundle_list[path].LoadAsset(name);
 	}
 
 	/// <summary>
@@ -156,8 +152,6 @@ public class MyAssetBundleManager : SingletonMonoBehaviour<MyAssetBundleManager>
 		}
 
 		// The caller polls the returned request for completion and the Sprite.
-		AssetBundleRequest obj = asset_bundle_list[path].LoadAssetAsync<Sprite>(name);
-
-		return obj;
+		return asset_bundle_list[path].LoadAssetAsync<Sprite>(name);
 	}
 }
