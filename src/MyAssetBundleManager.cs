@@ -44,13 +44,13 @@ public class MyAssetBundleManager : SingletonMonoBehaviour<MyAssetBundleManager>
 		}
 
 		// 言語依存ファイル
-		foreach (string name_ in ASSETBUNDLE_LANG_NAMES)
+		foreach (string name_prefix in ASSETBUNDLE_LANG_NAMES)
 		{
 			for (int i = 0; i < MyApplication.LanguageDataManager.Instance.GetLanguageNum(); i++)
 			{
 				// A language bundle name is its prefix plus the language tag, for example
 				// "lyrics_" followed by each tag that LanguageDataManager reports.
-				string name = name_ + MyApplication.LanguageDataManager.Instance.GetLanguageTag(i);
+				string name = name_prefix + MyApplication.LanguageDataManager.Instance.GetLanguageTag(i);
 				LoadAssetBundle(name);
 			}
 		}
