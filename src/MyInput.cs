@@ -26,7 +26,7 @@ class MyInput : SingletonMonoBehaviour<MyInput>
 	public enum Label
 	{
 		/// <summary>
-		/// The order of these values must match nameStringList, because (int)label indexes it. Up
+		/// The order of these values must match button_info_list, because (int)label indexes it. Up
 		/// and Right read the positive axis, while Down and Left read the negative one.
 		/// </summary>
 		Up,
@@ -44,7 +44,7 @@ class MyInput : SingletonMonoBehaviour<MyInput>
 	}
 
 	//何を入力するかはButtonInfo.IsPressを見てください
-	private static readonly List<ButtonInfo> nameStringList = new List<ButtonInfo>{
+	private static readonly List<ButtonInfo> button_info_list = new List<ButtonInfo>{
 		new ButtonInfo ("Vertical",true),
 		new ButtonInfo ("Vertical",false),
 		new ButtonInfo ("Horizontal",false),
@@ -306,7 +306,7 @@ class MyInput : SingletonMonoBehaviour<MyInput>
 	}
 	public static bool GetButton (Label label)
 	{
-		return nameStringList [(int)label].IsPress ();
+		return button_info_list [(int)label].IsPress ();
 	}
 
 	public static void SetButtonDown (Label label)
