@@ -202,7 +202,7 @@ class MyInput : SingletonMonoBehaviour<MyInput>
 	{
 		repeat_infos_list.Clear ();
 
-		foreach (Label num in System.Enum.GetValues(typeof(Label)))
+		foreach (Label label in System.Enum.GetValues(typeof(Label)))
 		{
 			repeat_infos_list.Add(new RepeatInfo());
 			force_input_list.Add(false);
