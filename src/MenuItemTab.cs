@@ -140,7 +140,6 @@ public class MenuItemTab : Selectable, SelectableInterface
 
     public override void OnPointerEnter(UnityEngine.EventSystems.PointerEventData eventData)
     {
-        GameObject other_object = eventData.pointerCurrentRaycast.gameObject;
         GameObject select_obj = FindPointerObject(eventData);
 
         if (select_obj == null) return;
