@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class QuakeControlManager : SingletonMonoBehaviour<QuakeControlManager>
 {
-	private Dictionary<int, QuakeControl> quack_control_list_ = new Dictionary<int, QuakeControl>();
+	private Dictionary<int, QuakeControl> quake_control_list_ = new Dictionary<int, QuakeControl>();
 
 	public float vmax_ = 50f;	// 最大値（±）
 	public float hmax_ = 50f;	// 最大値（±）
@@ -31,7 +31,7 @@ public class QuakeControlManager : SingletonMonoBehaviour<QuakeControlManager>
 		float hcurrent = Mathf.Sin(hfreq * time_) * hmax_;
 		
 
-		foreach( var element in quack_control_list_ )
+		foreach( var element in quake_control_list_ )
 		{
 			element.Value.SetOffset(vcurrent, hcurrent);
 		}
@@ -39,12 +39,12 @@ public class QuakeControlManager : SingletonMonoBehaviour<QuakeControlManager>
 
 	internal void UnRegister(QuakeControl obj)
 	{
-		quack_control_list_.Remove(obj.gameObject.GetInstanceID());
+		quake_control_list_.Remove(obj.gameObject.GetInstanceID());
 	}
 
 	internal void Register(QuakeControl obj)
 	{
-		quack_control_list_.Add(obj.gameObject.GetInstanceID(), obj);
+		quake_control_list_.Add(obj.gameObject.GetInstanceID(), obj);
 	}
 
 	internal void Play(float time, float vmax, float hmax)
