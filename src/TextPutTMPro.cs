@@ -170,7 +170,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
     bool need_update = false;
     bool need_clear  = false;
 
-    private void ClearTTagInfo()
+    private void ClearTagInfo()
     {
         timer_delay_data.Clear();
         timer_delay_data_ext.Clear();
@@ -186,7 +186,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
     /// </summary>
     public void SetText( string str )
     {
-        ClearTTagInfo();
+        ClearTagInfo();
         put_interval = (SingletonMonoBehaviour<UserData>.Instance.TextPutDelay+1) / 1000.0f;
 
         if (nowait_flag_) {
@@ -235,7 +235,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         original_message = "";
 
         OnSetText();
-        ClearTTagInfo();
+        ClearTagInfo();
     }
 
     public int GetOrigMessageLength()
