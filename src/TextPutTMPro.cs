@@ -389,7 +389,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         AddCloseTag( original_message.Length, ref tag_list, true );
 
         // 出力順序に合わせて<tag>を直列化する
-        Dictionary<int, string> tmp_tag_list = new Dictionary<int, string>();
+        Dictionary<int, string> ordered_tag_list = new Dictionary<int, string>();
         int tag_num = 0;
         int max_index = 0;
         foreach( var pair in tag_list )
@@ -403,11 +403,11 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             foreach( var pair in tag_list )
             {
                 if ( pair.Key == i ) {
-                    tmp_tag_list.Add( pair.Key, pair.Value );
+                    ordered_tag_list.Add( pair.Key, pair.Value );
                 }
             }
         }
-        foreach( var pair in tmp_tag_list )
+        foreach( var pair in ordered_tag_list )
         {
             // Every earlier insertion shifts later positions by its length; for tags at 2 ("<I>")
             // and 5 ("</I>"), the second is inserted at 5 + 3 = 8.
