@@ -327,8 +327,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 
 	public bool IsTextPutEnd()
 	{
-		float MaxTime = GetMaxTime();
-		return timer >= (MaxTime - 0.00001f);
+		return timer >= (GetMaxTime() - 0.00001f);
 	}
 
 	public void ModifyMesh(Mesh mesh)

@@ -543,8 +543,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             }
         }
 
-        float max_time = put_interval * ( _textInfo.characterCount + FADE_TEXT_NUM ) + delay;
-        return max_time;
+        return put_interval * ( _textInfo.characterCount + FADE_TEXT_NUM ) + delay;
     }
 
     // すべての文字の表示が終了し、タイマー演出の終了を否か
