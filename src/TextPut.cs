@@ -257,13 +257,13 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		}
 
 
-		var color_code_matches = new System.Text.RegularExpressions.Regex(@"<.*?>").Matches(new_message);
-		for (var i = 0; i < color_code_matches.Count; i++)
+		var tag_matches = new System.Text.RegularExpressions.Regex(@"<.*?>").Matches(new_message);
+		for (var i = 0; i < tag_matches.Count; i++)
 		{
-			if (timer_delay_data.ContainsKey(color_code_matches[i].Index))
-				timer_delay_data[color_code_matches[i].Index] -= color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+			if (timer_delay_data.ContainsKey(tag_matches[i].Index))
+				timer_delay_data[tag_matches[i].Index] -= tag_matches[i].Length * TextPut.PUT_INTERVAL;
 			else
-				timer_delay_data[color_code_matches[i].Index] = -color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+				timer_delay_data[tag_matches[i].Index] = -tag_matches[i].Length * TextPut.PUT_INTERVAL;
 		}
 		
 
