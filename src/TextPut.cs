@@ -224,7 +224,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		
 
 
-		if ( SingletonMonoBehaviour<MyApplication.UserData>.Instance.LanguageIndex != 1 )
+		if ( SingletonMonoBehaviour<MyApplication.UserData>.Instance.LanguageIndex != (int)defs.LangIndex.EN )
 		{
 			new_message = GetComponent<HyphenationJpn>().GetFormatedText(new_message, ref hyphenationIndexMap);
 		}
