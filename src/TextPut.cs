@@ -387,7 +387,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 				var font_size = this.GetComponent<Text>().fontSize * 1.1f;
 				Vector3 position = (stream[i+3].position + stream[i+4].position) / 2;
 				position.y += font_size;
-				ruby_position_callback[char_index]((Vector2)position, vertex.color);
+				ruby_position_callback[char_index](position, vertex.color);
             }
             stream[i] = vertex;
 		}

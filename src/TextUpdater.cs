@@ -31,7 +31,7 @@ public class TextUpdater : MonoBehaviour
 
     public void SetColor(Color32 new_color)
     {
-        color = (Color)new_color;
+        color = new_color;
         need_update = true;
     }
 }
