@@ -116,9 +116,7 @@ public class UI_Playback : ButtonGroup
 			return;
 		}
 		
-		GameObject clicked_object = button.GetObject();
-
-		this.clicked_object = clicked_object;
+		clicked_object = button.GetObject();
 	}
 	
 	internal GameObject GetClickedObject()
