@@ -219,7 +219,6 @@ public class NovelPageManager : MonoBehaviour {
 	//Back側にForeの要素を乗せる
 	public void Backlay() {
 		for( int ii = backPage.transform.childCount - 1; ii >= 0; ii-- ) {
-			Image obj = backPage.transform.GetChild(ii).gameObject.GetComponent<Image>();
 			GameObject.DestroyImmediate(backPage.transform.GetChild(ii).gameObject);
 		}
 		for( int ii = 0; ii < forePage.transform.childCount; ii++ ) {
