@@ -223,14 +223,14 @@ public class NovelPageManager : MonoBehaviour {
 		}
 		for( int ii = 0; ii < forePage.transform.childCount; ii++ ) {
 			GameObject newobj = GameObject.Instantiate(forePage.transform.GetChild(ii).gameObject, backPage.transform);
-			Transform tmp = forePage.transform.GetChild(ii);
+			Transform fore_child = forePage.transform.GetChild(ii);
 
 			newobj.name = forePage.transform.GetChild(ii).gameObject.name;
 			newobj.layer = 5;
 
-			newobj.transform.localPosition = tmp.transform.localPosition;
-			newobj.GetComponent<RectTransform>().anchoredPosition = tmp.GetComponent<RectTransform>().anchoredPosition;
-			newobj.transform.localScale = tmp.transform.localScale;
+			newobj.transform.localPosition = fore_child.transform.localPosition;
+			newobj.GetComponent<RectTransform>().anchoredPosition = fore_child.GetComponent<RectTransform>().anchoredPosition;
+			newobj.transform.localScale = fore_child.transform.localScale;
 		}
 	}
 
