@@ -44,12 +44,12 @@ public class PS4InputModule : InputSystemUIInputModule
         {
             var submitAction = actionsAsset.FindAction("UI/Submit");
             var cancelAction = actionsAsset.FindAction("UI/Cancel");
-            var specificBinding = new InputBinding
+            var submitBinding = new InputBinding
             {
                 path = "<Gamepad>/buttonEast",
                 overridePath = "<Gamepad>/buttonSouth"
             };
-            var specificBinding2 = new InputBinding
+            var cancelBinding = new InputBinding
             {
                 path = "<Gamepad>/buttonSouth",
                 overridePath = "<Gamepad>/buttonEast"
@@ -58,13 +58,13 @@ public class PS4InputModule : InputSystemUIInputModule
             isSwapped = swapped;
             if (isSwapped)
             {
-                submitAction.ApplyBindingOverride(specificBinding);
-                cancelAction.ApplyBindingOverride(specificBinding2);
+                submitAction.ApplyBindingOverride(submitBinding);
+                cancelAction.ApplyBindingOverride(cancelBinding);
             }
             else
             {
-                submitAction.RemoveBindingOverride(specificBinding);
-                cancelAction.RemoveBindingOverride(specificBinding2);
+                submitAction.RemoveBindingOverride(submitBinding);
+                cancelAction.RemoveBindingOverride(cancelBinding);
             }
         }
     }
