@@ -156,12 +156,12 @@ public class VitaSavePage
 
     int GetLocalIndexFromString(string key)
     {
-        int tmp = int.Parse(key.Replace(MyApplication.NovelSceneMain.GetSaveDirName(), "").Replace("/saveImage", "").Replace("/saveInfo", "").Replace("/save", ""));
-        while (tmp >= 20)
+        int index = int.Parse(key.Replace(MyApplication.NovelSceneMain.GetSaveDirName(), "").Replace("/saveImage", "").Replace("/saveInfo", "").Replace("/save", ""));
+        while (index >= 20)
         {
-            tmp -= 20;
+            index -= 20;
         }
-        return tmp;
+        return index;
     }
     
     public bool ContainsKey(string keyCheck)
