@@ -219,19 +219,18 @@ public class NovelPageManager : MonoBehaviour {
 	//Back側にForeの要素を乗せる
 	public void Backlay() {
 		for( int ii = backPage.transform.childCount - 1; ii >= 0; ii-- ) {
-			Image obj = backPage.transform.GetChild(ii).gameObject.GetComponent<Image>();
 			GameObject.DestroyImmediate(backPage.transform.GetChild(ii).gameObject);
 		}
 		for( int ii = 0; ii < forePage.transform.childCount; ii++ ) {
 			GameObject newobj = GameObject.Instantiate(forePage.transform.GetChild(ii).gameObject, backPage.transform);
-			Transform tmp = forePage.transform.GetChild(ii);
+			Transform fore_child = forePage.transform.GetChild(ii);
 
 			newobj.name = forePage.transform.GetChild(ii).gameObject.name;
 			newobj.layer = 5;
 
-			newobj.transform.localPosition = tmp.transform.localPosition;
-			newobj.GetComponent<RectTransform>().anchoredPosition = tmp.GetComponent<RectTransform>().anchoredPosition;
-			newobj.transform.localScale = tmp.transform.localScale;
+			newobj.transform.localPosition = fore_child.transform.localPosition;
+			newobj.GetComponent<RectTransform>().anchoredPosition = fore_child.GetComponent<RectTransform>().anchoredPosition;
+			newobj.transform.localScale = fore_child.transform.localScale;
 		}
 	}
 

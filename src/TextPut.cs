@@ -224,7 +224,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		
 
 
-		if ( SingletonMonoBehaviour<MyApplication.UserData>.Instance.LanguageIndex != 1 )
+		if ( SingletonMonoBehaviour<MyApplication.UserData>.Instance.LanguageIndex != (int)defs.LangIndex.EN )
 		{
 			new_message = GetComponent<HyphenationJpn>().GetFormatedText(new_message, ref hyphenationIndexMap);
 		}
@@ -257,13 +257,13 @@ public class TextPut : UIBehaviour, IMeshModifier {
 		}
 
 
-		var color_code_matches = new System.Text.RegularExpressions.Regex(@"<.*?>").Matches(new_message);
-		for (var i = 0; i < color_code_matches.Count; i++)
+		var tag_matches = new System.Text.RegularExpressions.Regex(@"<.*?>").Matches(new_message);
+		for (var i = 0; i < tag_matches.Count; i++)
 		{
-			if (timer_delay_data.ContainsKey(color_code_matches[i].Index))
-				timer_delay_data[color_code_matches[i].Index] -= color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+			if (timer_delay_data.ContainsKey(tag_matches[i].Index))
+				timer_delay_data[tag_matches[i].Index] -= tag_matches[i].Length * TextPut.PUT_INTERVAL;
 			else
-				timer_delay_data[color_code_matches[i].Index] = -color_code_matches[i].Length * TextPut.PUT_INTERVAL;
+				timer_delay_data[tag_matches[i].Index] = -tag_matches[i].Length * TextPut.PUT_INTERVAL;
 		}
 		
 
@@ -327,8 +327,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 
 	public bool IsTextPutEnd()
 	{
-		float MaxTime = GetMaxTime();
-		return timer >= (MaxTime - 0.00001f);
+		return timer >= (GetMaxTime() - 0.00001f);
 	}
 
 	public void ModifyMesh(Mesh mesh)
@@ -388,7 +387,7 @@ public class TextPut : UIBehaviour, IMeshModifier {
 				var font_size = this.GetComponent<Text>().fontSize * 1.1f;
 				Vector3 position = (stream[i+3].position + stream[i+4].position) / 2;
 				position.y += font_size;
-				ruby_position_callback[char_index]((Vector2)position, vertex.color);
+				ruby_position_callback[char_index](position, vertex.color);
             }
             stream[i] = vertex;
 		}

@@ -170,7 +170,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
     bool need_update = false;
     bool need_clear  = false;
 
-    private void ClearTTagInfo()
+    private void ClearTagInfo()
     {
         timer_delay_data.Clear();
         timer_delay_data_ext.Clear();
@@ -186,7 +186,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
     /// </summary>
     public void SetText( string str )
     {
-        ClearTTagInfo();
+        ClearTagInfo();
         put_interval = (SingletonMonoBehaviour<UserData>.Instance.TextPutDelay+1) / 1000.0f;
 
         if (nowait_flag_) {
@@ -235,7 +235,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         original_message = "";
 
         OnSetText();
-        ClearTTagInfo();
+        ClearTagInfo();
     }
 
     public int GetOrigMessageLength()
@@ -389,7 +389,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
         AddCloseTag( original_message.Length, ref tag_list, true );
 
         // 出力順序に合わせて<tag>を直列化する
-        Dictionary<int, string> tmp_tag_list = new Dictionary<int, string>();
+        Dictionary<int, string> ordered_tag_list = new Dictionary<int, string>();
         int tag_num = 0;
         int max_index = 0;
         foreach( var pair in tag_list )
@@ -403,11 +403,11 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             foreach( var pair in tag_list )
             {
                 if ( pair.Key == i ) {
-                    tmp_tag_list.Add( pair.Key, pair.Value );
+                    ordered_tag_list.Add( pair.Key, pair.Value );
                 }
             }
         }
-        foreach( var pair in tmp_tag_list )
+        foreach( var pair in ordered_tag_list )
         {
             // Every earlier insertion shifts later positions by its length; for tags at 2 ("<I>")
             // and 5 ("</I>"), the second is inserted at 5 + 3 = 8.
@@ -543,8 +543,7 @@ public class TextPutTMPro : UnityEngine.EventSystems.UIBehaviour
             }
         }
 
-        float max_time = put_interval * ( _textInfo.characterCount + FADE_TEXT_NUM ) + delay;
-        return max_time;
+        return put_interval * ( _textInfo.characterCount + FADE_TEXT_NUM ) + delay;
     }
 
     // すべての文字の表示が終了し、タイマー演出の終了を否か
