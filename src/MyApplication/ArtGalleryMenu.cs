@@ -350,7 +350,7 @@ namespace MyApplication
 			int sum = 0;
 			int begin_page_num = 0;
 			ArtGalleryDataManager.TabGroupID tab_id = ArtGalleryDataManager.TabGroupID.NUM;
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < (int)ArtGalleryDataManager.TabGroupID.NUM; i++)
 			{
 				begin_page_num = page_index_ - sum;
 				sum += s_page_num_data[(ArtGalleryDataManager.TabGroupID)i];
@@ -497,7 +497,7 @@ namespace MyApplication
 			int sum = 0;
 			int begin_page_num = 0;
 			ArtGalleryDataManager.TabGroupID tab_id = ArtGalleryDataManager.TabGroupID.NUM;
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < (int)ArtGalleryDataManager.TabGroupID.NUM; i++)
 			{
 				begin_page_num = page_index_ - sum;
 
