@@ -615,11 +615,11 @@ namespace MyApplication
 			var rect = image_tween_object.GetComponent<RectTransform>().sizeDelta;
 
 			//アスペクト比で上下左右に振り分け
-			bool is_vertical_scroll = (float)sprite_image.rect.height / (float)sprite_image.rect.width > 9f / 16f;
+			bool is_vertical_scroll = sprite_image.rect.height / sprite_image.rect.width > 9f / 16f;
 
 			//縦を基準に拡大率を算出
 			rect.x = 1920f;
-			rect.y = 1920f * ((float)sprite_image.rect.height / (float)sprite_image.rect.width);
+			rect.y = 1920f * (sprite_image.rect.height / sprite_image.rect.width);
 
 			//switch用
 			float min_scroll_value = -(rect.y - 1080) / 2;
@@ -629,7 +629,7 @@ namespace MyApplication
 			if(!is_vertical_scroll)
 			{
 				//横画像の場合横で16:9と同じ大きさになるように拡大率を算出
-				rect.x = 1080f * ((float)sprite_image.rect.width / (float)sprite_image.rect.height);
+				rect.x = 1080f * (sprite_image.rect.width / sprite_image.rect.height);
 				rect.y = 1080f;
 
 				//switch用
@@ -689,13 +689,13 @@ namespace MyApplication
 
 			//縦を基準に拡大率を算出
 			rect_2.x = 1920f;
-			rect_2.y = 1920f * ((float)sprite_image.rect.height / (float)sprite_image.rect.width);
+			rect_2.y = 1920f * (sprite_image.rect.height / sprite_image.rect.width);
 
 			//RectTransfomは中央表示なので片方方向にしかスクロールしたくない場合の処理
 			if(!is_vertical_scroll)
 			{
 				//横画像の場合横で16:9と同じ大きさになるように拡大率を算出
-				rect_2.x = 1080f * ((float)sprite_image.rect.width / (float)sprite_image.rect.height);
+				rect_2.x = 1080f * (sprite_image.rect.width / sprite_image.rect.height);
 				rect_2.y = 1080f;
 			}
 
@@ -774,13 +774,13 @@ namespace MyApplication
 				if(Input.GetAxis("Vertical") < -0.05f)
 				{
 					auto_scroll = false;
-					scroll_value -= Time.deltaTime / 0.01666f * 4f * (float)Input.GetAxis("Vertical");
+					scroll_value -= Time.deltaTime / 0.01666f * 4f * Input.GetAxis("Vertical");
 				}
 				//下が0.05,つまり上の場合
 				else if(Input.GetAxis("Vertical") > 0.05f)
 				{
 					auto_scroll = false;
-					scroll_value -= Time.deltaTime / 0.01666f * 4f * (float)Input.GetAxis("Vertical");
+					scroll_value -= Time.deltaTime / 0.01666f * 4f * Input.GetAxis("Vertical");
 				}
 				//デジタル方向パッド処理  
 				else if((is_vertical_scroll && MyInput.GetButton(MyInput.Label.Down)) || (!is_vertical_scroll && MyInput.GetButton(MyInput.Label.Right)))
@@ -937,7 +937,7 @@ namespace MyApplication
 			float incX = ((1.0f / source.width) * ((float)source.width / targetWidth));
 			float incY = ((1.0f / source.height) * ((float)source.height / targetHeight));
 			for (int px = 0; px < rpixels.Length; px++) {
-				rpixels [px] = source.GetPixelBilinear (incX * ((float)px % targetWidth), incY * (float)Mathf.Floor (px / targetWidth));
+				rpixels [px] = source.GetPixelBilinear (incX * ((float)px % targetWidth), incY * Mathf.Floor (px / targetWidth));
 			}
 			result.SetPixels (rpixels, 0);
 			result.Apply ();
