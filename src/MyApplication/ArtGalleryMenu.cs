@@ -601,12 +601,11 @@ namespace MyApplication
 		//画像を参照するサブコルーチン
 		private IEnumerator DispImageCoroutineSub(string image_file_name, string dir_name, bool is_multi)
 		{
-			string disp_image_filename = image_file_name;
-			Sprite sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("bgimage", disp_image_filename);
+			Sprite sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("bgimage", image_file_name);
 
 			//CGフォルダ以外も存在しうるので、ロード対象を分ける。
 			if(!sprite_image)
-					sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", disp_image_filename);
+					sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", image_file_name);
 
 			GameObject image_tween_object = GameObject.Find("MainImage2");
 			var image_anim = image_tween_object.GetComponent<TweenDispControl>();
