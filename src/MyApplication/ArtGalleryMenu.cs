@@ -948,10 +948,10 @@ namespace MyApplication
 		private IEnumerator LoadCoroutine(int slot_index)
 		{
 			//指定したスロット番号の要素を取得
-			var new_obj = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
+			var slot_image = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
 
 			//サムネが表示されていなかったら無視
-			if(new_obj.GetComponent<Image>().enabled == false) yield break;
+			if(slot_image.GetComponent<Image>().enabled == false) yield break;
 
 			CommonDialog.DispMessageDialog("now loading...", 0f);
 
