@@ -460,12 +460,12 @@ namespace MyApplication
                     button.obj.transform.localPosition = voice_button_orig.transform.localPosition;
                     button.obj.transform.localScale = voice_button_orig.transform.localScale;
 
-                    var size_delta = button.obj.GetComponent<RectTransform>().anchoredPosition;
+                    var anchored_pos = button.obj.GetComponent<RectTransform>().anchoredPosition;
                     int offset = MAX_DISP_LINE - disp_line_count - 1 - Mathf.Max(0, MAX_DISP_LINE - total_line_num); //これだと3行までしかログがない場合にずれる
                     
                     float one_line_height = SingletonMonoBehaviour<LanguageDataManager>.Instance.GetBackLogOneLineHeight();
-                    size_delta.y = 340 - offset * one_line_height;
-                    button.obj.GetComponent<RectTransform>().anchoredPosition = size_delta;
+                    anchored_pos.y = 340 - offset * one_line_height;
+                    button.obj.GetComponent<RectTransform>().anchoredPosition = anchored_pos;
                     button.obj.name = voice_name;
 
                     //なるべく下から探して下から6行目にある奴をデフォルトにする
