@@ -422,11 +422,11 @@ namespace MyApplication
             }
 
             var scroll_size_delta = scroll_transform.GetComponent<RectTransform>().sizeDelta;
-            float orig_height = 1600.0f;
-            scroll_size_delta.y = bar_rate * orig_height;
+            float full_bar_height = 1600.0f;
+            scroll_size_delta.y = bar_rate * full_bar_height;
 
-            float min_y_pos = -56 - (orig_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
-            float max_y_pos = -56 + (orig_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
+            float min_y_pos = -56 - (full_bar_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
+            float max_y_pos = -56 + (full_bar_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
 
             scroll_transform.GetComponent<RectTransform>().sizeDelta = scroll_size_delta;
 
