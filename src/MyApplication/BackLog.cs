@@ -120,8 +120,6 @@ namespace MyApplication
             if (GetComponent<TweenDispControl>().is_disp() == false)
                 return;
 
-            var backlog_disp = transform.Find("mask");
-
             //前のページへ
             if (MyInput.GetButtonDownRepeat(MyInput.Label.Up) || Input.GetAxis("Mouse ScrollWheel") > 0)
             {
@@ -237,7 +235,6 @@ namespace MyApplication
                     float px_offset = (Input.mousePosition.y - start_mouse_y) * (1920.0f / Screen.width);
 
                     float one_box_offset = sizeDelta.y / MAX_DISP_LINE;
-                    float full_offset = (1600 - sizeDelta.y) / (max_scroll_ - MAX_DISP_LINE);
                     int scroll_cmd = (int)(px_offset / one_box_offset * (1.0f / 0.5f));
 
                     if (current_drag_scroll_y != scroll_cmd)
