@@ -438,7 +438,7 @@ namespace MyApplication
             //日本語版だと選択肢より先に表示されるのでまずはこっち
             if (constructing_button != null)
             {
-                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*?>", ""); ;
+                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*?>", "");
                 constructing_button = null;
             }
 
