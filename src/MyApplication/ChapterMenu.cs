@@ -349,8 +349,6 @@ namespace MyApplication
             {
                 leftbutton.GetComponent<MyButton>().SetUnselectableFlag(false);
             }
-           
-            int n = leftbutton.transform.Find("TitleLeft").GetComponent<TextMeshProUGUI>().text.IndexOf('\n');
 
             if(max_data_index_ >= (page_index_ * 2 + 1))
             {
@@ -365,7 +363,6 @@ namespace MyApplication
                 rightbutton.transform.Find("TitleRight").GetComponent<TextMeshProUGUI>().text = "";
             }
 
-			n = rightbutton.transform.Find("TitleRight").GetComponent<TextMeshProUGUI>().text.IndexOf('\n');
 			GameObject.Find("ButtonRight").transform.Find("TitleRight").GetComponent<RectTransform>().
 				SetLocalPositionY(titleright_orig_posy- page_index_* 2.5f);
 
