@@ -37,7 +37,7 @@ namespace MyApplication {
                 }
                 for(int j = 0; j < d.message_array.Length; ++j)
                 {
-                    d.message_array[j] = csv_array["ChapterMenuData"].getValue(i, j + 5 + 4);
+                    d.message_array[j] = csv_array["ChapterMenuData"].getValue(i, j + 5 + lang_num);
                     d.message_array[j] = d.message_array[j].Replace("[comma]", ",");
                     d.message_array[j] = d.message_array[j].Replace("\\n", "\n");
                 }
