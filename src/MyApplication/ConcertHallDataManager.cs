@@ -30,12 +30,12 @@ namespace MyApplication
             for ( int i = 1; i < csv_array[csv_name].getRowNum(); i++ )
             {
                 ConcertHallData data = new ConcertHallData();
-                data.disp_text = new string[8];
+                data.disp_text = new string[(int)defs.LangIndex.NUM];
 
                 data.lyric_filename = csv_array[csv_name].getValue( i, 1 );
                 data.bgm_file_name  = csv_array[csv_name].getValue( i, 0 );
 
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < (int)defs.LangIndex.NUM; j++)
                 {
                     if( j + 2 >= csv_array[csv_name].getColNum() )
                     {
