@@ -274,11 +274,11 @@ namespace MyApplication {
         }
 
         public override void OnButtonSelected(SelectableInterface button){
-            GameObject button2 = button.GetObject();
+            GameObject obj = button.GetObject();
 
-            if (button2.name.IndexOf("ConcertHallTextButton") != -1)
+            if (obj.name.IndexOf("ConcertHallTextButton") != -1)
             {
-                string name = button2.name.Replace("ConcertHallTextButton","");
+                string name = obj.name.Replace("ConcertHallTextButton","");
                 name = name.Replace(" (","");
                 name = name.Replace(")","");
                 selecting_index_ = int.Parse(name);
@@ -288,18 +288,18 @@ namespace MyApplication {
         override public void OnClick(SelectableInterface button){
             base.OnClick(button);
 
-            GameObject button2 = button.GetObject();
+            GameObject obj = button.GetObject();
 
             //戻る
-            if (button2.name == "Title") {
+            if (obj.name == "Title") {
                 StartMenuCoroutine(ExitMenuCoroutine());
                 return;
             }
 
             //リスト選択
-            if (button2.name.IndexOf("ConcertHallTextButton") != -1)
+            if (obj.name.IndexOf("ConcertHallTextButton") != -1)
             {
-                string name = button2.name.Replace("ConcertHallTextButton","");
+                string name = obj.name.Replace("ConcertHallTextButton","");
                 name = name.Replace(" (","");
                 name = name.Replace(")","");
                 int index = int.Parse(name);
@@ -310,13 +310,13 @@ namespace MyApplication {
             }
 
             //ページ切替
-            if (button2.name.IndexOf("PageTab") != -1)
+            if (obj.name.IndexOf("PageTab") != -1)
             {
-                MenuItemTab mit = button2.GetComponent<MenuItemTab>();
+                MenuItemTab mit = obj.GetComponent<MenuItemTab>();
                 int index = (int)mit.GetValue();
                 return;
             }
-            if (button2.name.IndexOf("LButton") != -1)
+            if (obj.name.IndexOf("LButton") != -1)
             {
                 if(page_index_ > 0)
                 {
@@ -335,7 +335,7 @@ namespace MyApplication {
                 return;
             }
 
-            if (button2.name.IndexOf("RButton") != -1)
+            if (obj.name.IndexOf("RButton") != -1)
             {
                 if(page_index_ < page_num_ - 1)
                 {
