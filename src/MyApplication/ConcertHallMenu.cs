@@ -37,7 +37,7 @@ namespace MyApplication {
             //ページ切替タブのイベント追加
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetOnChangedCallback((int index) => {
 
-                ChangePageCoroutine(index);
+                ChangePage(index);
             });
             //ボタン選択腕先のイベント追加
             MenuItemTab buttonlist = GameObject.Find("ButtonList").GetComponent<MenuItemTab>();
@@ -68,12 +68,12 @@ namespace MyApplication {
                 {
                         if (playing_index_ > 0)
                         {
-                            PlayBGMCoroutine(playing_index_ - 1);
+                            PlayBGM(playing_index_ - 1);
                         }
                         else if (playing_index_ == 0)
                         {
                             List<ConcertHallDataManager.ConcertHallData> data_array = data_manager.GetDataArray();
-                            PlayBGMCoroutine(data_array.Count - 1);
+                            PlayBGM(data_array.Count - 1);
                         }
                         break;
                 }
@@ -90,7 +90,7 @@ namespace MyApplication {
                         {
                             if (last_played_index_ != -1)
                             {
-                                PlayBGMCoroutine(last_played_index_);
+                                PlayBGM(last_played_index_);
                             }
                         }
                         break;
@@ -107,7 +107,7 @@ namespace MyApplication {
                             {
                                 next_index = 0;
                             }
-                            PlayBGMCoroutine(next_index);
+                            PlayBGM(next_index);
                         }
                         break;
                 }
@@ -213,7 +213,7 @@ namespace MyApplication {
                 {
                     next_index = 0;
                 }
-                PlayBGMCoroutine(next_index);
+                PlayBGM(next_index);
             }
 
             if (MyInput.GetButtonDown(MyInput.Label.Cancel))
@@ -243,14 +243,14 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ - 1);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_num_ - 1);
-                    ChangePageCoroutine(page_num_ - 1);
+                    ChangePage(page_num_ - 1);
                 }
                 return;
             }
@@ -261,14 +261,14 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(0);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
             }
         }
@@ -305,7 +305,7 @@ namespace MyApplication {
                 int index = int.Parse(name);
 
                 int data_index = page_index_ * PAGE_IMAGE_NUM + index;
-                PlayBGMCoroutine(data_index);
+                PlayBGM(data_index);
                 return;
             }
 
@@ -323,14 +323,14 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ - 1);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_num_ - 1);
-                    ChangePageCoroutine(page_num_ - 1);
+                    ChangePage(page_num_ - 1);
                 }
                 return;
             }
@@ -342,14 +342,14 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(0);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
                 return;
             }
@@ -370,7 +370,7 @@ namespace MyApplication {
             yield return 0;
         }
 
-        void ChangePageCoroutine(int page_index)
+        void ChangePage(int page_index)
         {
             page_index_ = page_index;
             RefreshTexture();
@@ -499,7 +499,7 @@ namespace MyApplication {
                 return tex;
         }
 
-        void PlayBGMCoroutine(int data_index)
+        void PlayBGM(int data_index)
         {
             List<ConcertHallDataManager.ConcertHallData> data_list = data_manager.GetDataArray();
 
