@@ -577,13 +577,13 @@ namespace MyApplication {
 
             Color [] rpixels = result.GetPixels(0);
 
-            float incX = (1.0f / (float)source.width) * ((float)source.width / targetWidth);
-            float incY = (1.0f / (float)source.height) * ((float)source.height / targetHeight);
+            float incX = (1.0f / source.width) * ((float)source.width / targetWidth);
+            float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
 
             for(int px = 0; px < rpixels.Length; px++)
             {
                 rpixels[px] = source.GetPixelBilinear(incX*((float)px%targetWidth),
-                                                      incY*((float)Mathf.Floor(px/targetWidth)));
+                                                      incY*(Mathf.Floor(px/targetWidth)));
             }
 
             result.SetPixels(rpixels,0);
