@@ -22,9 +22,7 @@ namespace MyApplication {
 		/// <param name="savedata_index"></param>
 		/// <returns></returns>
 		string GetFileName(int savedata_index) {
-			string filename =  Application.dataPath + "/save" + savedata_index;
-			
-			return filename;
+			return Application.dataPath + "/save" + savedata_index;
 		}
 
 		/// <summary>
