@@ -34,13 +34,13 @@ namespace MyApplication
 
             GameObject.Find("ConcertHall").GetComponent<MyButton>().SetFirstSelectFlag();
 
-			Vector3 a = GameObject.Find("ArtGallery").GetComponent<RectTransform>().localPosition;
-			a.x = 360;
-			GameObject.Find("ArtGallery").GetComponent<RectTransform>().localPosition = a;
+			Vector3 art_gallery_pos = GameObject.Find("ArtGallery").GetComponent<RectTransform>().localPosition;
+			art_gallery_pos.x = 360;
+			GameObject.Find("ArtGallery").GetComponent<RectTransform>().localPosition = art_gallery_pos;
 
-			Vector3 b = GameObject.Find("ConcertHall").GetComponent<RectTransform>().localPosition;
-			b.x = -360;
-			GameObject.Find("ConcertHall").GetComponent<RectTransform>().localPosition = b;
+			Vector3 concert_hall_pos = GameObject.Find("ConcertHall").GetComponent<RectTransform>().localPosition;
+			concert_hall_pos.x = -360;
+			GameObject.Find("ConcertHall").GetComponent<RectTransform>().localPosition = concert_hall_pos;
 
 
 			GameObject.Find("VoiceCollection").SetActive(false);
