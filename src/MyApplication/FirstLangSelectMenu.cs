@@ -27,16 +27,16 @@ namespace MyApplication
 
         private void SetItemsByLangID()
         {
-            MenuItemSelect tab_menu = GameObject.Find( "LanguageSelect" ).GetComponent<MenuItemSelect>();
+            MenuItemSelect lang_select = GameObject.Find( "LanguageSelect" ).GetComponent<MenuItemSelect>();
 
             for( int i = 0; i < SingletonMonoBehaviour<LanguageDataManager>.Instance.GetLanguageNum(); i++ )
             {
-                tab_menu.AddLabel( SingletonMonoBehaviour<LanguageDataManager>.Instance.GetLanguageName(i) );
+                lang_select.AddLabel( SingletonMonoBehaviour<LanguageDataManager>.Instance.GetLanguageName(i) );
             }
 
-            tab_menu.SetLabelIndex( UserData.Instance.LanguageIndex );
+            lang_select.SetLabelIndex( UserData.Instance.LanguageIndex );
 
-            tab_menu.SetOnChangedCallback( 
+            lang_select.SetOnChangedCallback( 
                     (int index) => 
                         {
                             UserData.Instance.LanguageIndex = index;
