@@ -350,7 +350,7 @@ namespace MyApplication
 			int sum = 0;
 			int begin_page_num = 0;
 			ArtGalleryDataManager.TabGroupID tab_id = ArtGalleryDataManager.TabGroupID.NUM;
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < (int)ArtGalleryDataManager.TabGroupID.NUM; i++)
 			{
 				begin_page_num = page_index_ - sum;
 				sum += s_page_num_data[(ArtGalleryDataManager.TabGroupID)i];
@@ -497,7 +497,7 @@ namespace MyApplication
 			int sum = 0;
 			int begin_page_num = 0;
 			ArtGalleryDataManager.TabGroupID tab_id = ArtGalleryDataManager.TabGroupID.NUM;
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < (int)ArtGalleryDataManager.TabGroupID.NUM; i++)
 			{
 				begin_page_num = page_index_ - sum;
 
@@ -601,12 +601,11 @@ namespace MyApplication
 		//画像を参照するサブコルーチン
 		private IEnumerator DispImageCoroutineSub(string image_file_name, string dir_name, bool is_multi)
 		{
-			string disp_image_filename = image_file_name;
-			Sprite sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("bgimage", disp_image_filename);
+			Sprite sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("bgimage", image_file_name);
 
 			//CGフォルダ以外も存在しうるので、ロード対象を分ける。
 			if(!sprite_image)
-					sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", disp_image_filename);
+					sprite_image = SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetSpriteData("ui_images", image_file_name);
 
 			GameObject image_tween_object = GameObject.Find("MainImage2");
 			var image_anim = image_tween_object.GetComponent<TweenDispControl>();
@@ -615,11 +614,11 @@ namespace MyApplication
 			var rect = image_tween_object.GetComponent<RectTransform>().sizeDelta;
 
 			//アスペクト比で上下左右に振り分け
-			bool is_vertical_scroll = (float)sprite_image.rect.height / (float)sprite_image.rect.width > 9f / 16f;
+			bool is_vertical_scroll = sprite_image.rect.height / sprite_image.rect.width > 9f / 16f;
 
 			//縦を基準に拡大率を算出
 			rect.x = 1920f;
-			rect.y = 1920f * ((float)sprite_image.rect.height / (float)sprite_image.rect.width);
+			rect.y = 1920f * (sprite_image.rect.height / sprite_image.rect.width);
 
 			//switch用
 			float min_scroll_value = -(rect.y - 1080) / 2;
@@ -629,7 +628,7 @@ namespace MyApplication
 			if(!is_vertical_scroll)
 			{
 				//横画像の場合横で16:9と同じ大きさになるように拡大率を算出
-				rect.x = 1080f * ((float)sprite_image.rect.width / (float)sprite_image.rect.height);
+				rect.x = 1080f * (sprite_image.rect.width / sprite_image.rect.height);
 				rect.y = 1080f;
 
 				//switch用
@@ -689,13 +688,13 @@ namespace MyApplication
 
 			//縦を基準に拡大率を算出
 			rect_2.x = 1920f;
-			rect_2.y = 1920f * ((float)sprite_image.rect.height / (float)sprite_image.rect.width);
+			rect_2.y = 1920f * (sprite_image.rect.height / sprite_image.rect.width);
 
 			//RectTransfomは中央表示なので片方方向にしかスクロールしたくない場合の処理
 			if(!is_vertical_scroll)
 			{
 				//横画像の場合横で16:9と同じ大きさになるように拡大率を算出
-				rect_2.x = 1080f * ((float)sprite_image.rect.width / (float)sprite_image.rect.height);
+				rect_2.x = 1080f * (sprite_image.rect.width / sprite_image.rect.height);
 				rect_2.y = 1080f;
 			}
 
@@ -774,13 +773,13 @@ namespace MyApplication
 				if(Input.GetAxis("Vertical") < -0.05f)
 				{
 					auto_scroll = false;
-					scroll_value -= Time.deltaTime / 0.01666f * 4f * (float)Input.GetAxis("Vertical");
+					scroll_value -= Time.deltaTime / 0.01666f * 4f * Input.GetAxis("Vertical");
 				}
 				//下が0.05,つまり上の場合
 				else if(Input.GetAxis("Vertical") > 0.05f)
 				{
 					auto_scroll = false;
-					scroll_value -= Time.deltaTime / 0.01666f * 4f * (float)Input.GetAxis("Vertical");
+					scroll_value -= Time.deltaTime / 0.01666f * 4f * Input.GetAxis("Vertical");
 				}
 				//デジタル方向パッド処理  
 				else if((is_vertical_scroll && MyInput.GetButton(MyInput.Label.Down)) || (!is_vertical_scroll && MyInput.GetButton(MyInput.Label.Right)))
@@ -937,7 +936,7 @@ namespace MyApplication
 			float incX = ((1.0f / source.width) * ((float)source.width / targetWidth));
 			float incY = ((1.0f / source.height) * ((float)source.height / targetHeight));
 			for (int px = 0; px < rpixels.Length; px++) {
-				rpixels [px] = source.GetPixelBilinear (incX * ((float)px % targetWidth), incY * (float)Mathf.Floor (px / targetWidth));
+				rpixels [px] = source.GetPixelBilinear (incX * ((float)px % targetWidth), incY * Mathf.Floor (px / targetWidth));
 			}
 			result.SetPixels (rpixels, 0);
 			result.Apply ();
@@ -949,10 +948,10 @@ namespace MyApplication
 		private IEnumerator LoadCoroutine(int slot_index)
 		{
 			//指定したスロット番号の要素を取得
-			var new_obj = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
+			var slot_image = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
 
 			//サムネが表示されていなかったら無視
-			if(new_obj.GetComponent<Image>().enabled == false) yield break;
+			if(slot_image.GetComponent<Image>().enabled == false) yield break;
 
 			CommonDialog.DispMessageDialog("now loading...", 0f);
 

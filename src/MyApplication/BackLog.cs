@@ -120,8 +120,6 @@ namespace MyApplication
             if (GetComponent<TweenDispControl>().is_disp() == false)
                 return;
 
-            var backlog_disp = transform.Find("mask");
-
             //前のページへ
             if (MyInput.GetButtonDownRepeat(MyInput.Label.Up) || Input.GetAxis("Mouse ScrollWheel") > 0)
             {
@@ -237,7 +235,6 @@ namespace MyApplication
                     float px_offset = (Input.mousePosition.y - start_mouse_y) * (1920.0f / Screen.width);
 
                     float one_box_offset = sizeDelta.y / MAX_DISP_LINE;
-                    float full_offset = (1600 - sizeDelta.y) / (max_scroll_ - MAX_DISP_LINE);
                     int scroll_cmd = (int)(px_offset / one_box_offset * (1.0f / 0.5f));
 
                     if (current_drag_scroll_y != scroll_cmd)
@@ -422,11 +419,11 @@ namespace MyApplication
             }
 
             var scroll_size_delta = scroll_transform.GetComponent<RectTransform>().sizeDelta;
-            float orig_height = 1600.0f;
-            scroll_size_delta.y = bar_rate * orig_height;
+            float full_bar_height = 1600.0f;
+            scroll_size_delta.y = bar_rate * full_bar_height;
 
-            float min_y_pos = -56 - (orig_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
-            float max_y_pos = -56 + (orig_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
+            float min_y_pos = -56 - (full_bar_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
+            float max_y_pos = -56 + (full_bar_height - scroll_size_delta.y) / 2 * scroll_transform.GetComponent<RectTransform>().localScale.y;
 
             scroll_transform.GetComponent<RectTransform>().sizeDelta = scroll_size_delta;
 
@@ -441,7 +438,7 @@ namespace MyApplication
             //日本語版だと選択肢より先に表示されるのでまずはこっち
             if (constructing_button != null)
             {
-                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*?>", ""); ;
+                constructing_button.voice_speaker = Regex.Replace(new_line, "<.*?>", "");
                 constructing_button = null;
             }
 
@@ -460,12 +457,12 @@ namespace MyApplication
                     button.obj.transform.localPosition = voice_button_orig.transform.localPosition;
                     button.obj.transform.localScale = voice_button_orig.transform.localScale;
 
-                    var size_delta = button.obj.GetComponent<RectTransform>().anchoredPosition;
+                    var anchored_pos = button.obj.GetComponent<RectTransform>().anchoredPosition;
                     int offset = MAX_DISP_LINE - disp_line_count - 1 - Mathf.Max(0, MAX_DISP_LINE - total_line_num); //これだと3行までしかログがない場合にずれる
                     
                     float one_line_height = SingletonMonoBehaviour<LanguageDataManager>.Instance.GetBackLogOneLineHeight();
-                    size_delta.y = 340 - offset * one_line_height;
-                    button.obj.GetComponent<RectTransform>().anchoredPosition = size_delta;
+                    anchored_pos.y = 340 - offset * one_line_height;
+                    button.obj.GetComponent<RectTransform>().anchoredPosition = anchored_pos;
                     button.obj.name = voice_name;
 
                     //なるべく下から探して下から6行目にある奴をデフォルトにする

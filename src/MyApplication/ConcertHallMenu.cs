@@ -37,7 +37,7 @@ namespace MyApplication {
             //ページ切替タブのイベント追加
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetOnChangedCallback((int index) => {
 
-                ChangePageCoroutine(index);
+                ChangePage(index);
             });
             //ボタン選択腕先のイベント追加
             MenuItemTab buttonlist = GameObject.Find("ButtonList").GetComponent<MenuItemTab>();
@@ -68,12 +68,12 @@ namespace MyApplication {
                 {
                         if (playing_index_ > 0)
                         {
-                            PlayBGMCoroutine(playing_index_ - 1);
+                            PlayBGM(playing_index_ - 1);
                         }
                         else if (playing_index_ == 0)
                         {
                             List<ConcertHallDataManager.ConcertHallData> data_array = data_manager.GetDataArray();
-                            PlayBGMCoroutine(data_array.Count - 1);
+                            PlayBGM(data_array.Count - 1);
                         }
                         break;
                 }
@@ -90,7 +90,7 @@ namespace MyApplication {
                         {
                             if (last_played_index_ != -1)
                             {
-                                PlayBGMCoroutine(last_played_index_);
+                                PlayBGM(last_played_index_);
                             }
                         }
                         break;
@@ -107,7 +107,7 @@ namespace MyApplication {
                             {
                                 next_index = 0;
                             }
-                            PlayBGMCoroutine(next_index);
+                            PlayBGM(next_index);
                         }
                         break;
                 }
@@ -213,7 +213,7 @@ namespace MyApplication {
                 {
                     next_index = 0;
                 }
-                PlayBGMCoroutine(next_index);
+                PlayBGM(next_index);
             }
 
             if (MyInput.GetButtonDown(MyInput.Label.Cancel))
@@ -243,14 +243,14 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ - 1);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_num_ - 1);
-                    ChangePageCoroutine(page_num_ - 1);
+                    ChangePage(page_num_ - 1);
                 }
                 return;
             }
@@ -261,24 +261,24 @@ namespace MyApplication {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(0);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
             }
         }
 
         public override void OnButtonSelected(SelectableInterface button){
-            GameObject button2 = button.GetObject();
+            GameObject obj = button.GetObject();
 
-            if (button2.name.IndexOf("ConcertHallTextButton") != -1)
+            if (obj.name.IndexOf("ConcertHallTextButton") != -1)
             {
-                string name = button2.name.Replace("ConcertHallTextButton","");
+                string name = obj.name.Replace("ConcertHallTextButton","");
                 name = name.Replace(" (","");
                 name = name.Replace(")","");
                 selecting_index_ = int.Parse(name);
@@ -288,68 +288,68 @@ namespace MyApplication {
         override public void OnClick(SelectableInterface button){
             base.OnClick(button);
 
-            GameObject button2 = button.GetObject();
+            GameObject obj = button.GetObject();
 
             //戻る
-            if (button2.name == "Title") {
+            if (obj.name == "Title") {
                 StartMenuCoroutine(ExitMenuCoroutine());
                 return;
             }
 
             //リスト選択
-            if (button2.name.IndexOf("ConcertHallTextButton") != -1)
+            if (obj.name.IndexOf("ConcertHallTextButton") != -1)
             {
-                string name = button2.name.Replace("ConcertHallTextButton","");
+                string name = obj.name.Replace("ConcertHallTextButton","");
                 name = name.Replace(" (","");
                 name = name.Replace(")","");
                 int index = int.Parse(name);
 
                 int data_index = page_index_ * PAGE_IMAGE_NUM + index;
-                PlayBGMCoroutine(data_index);
+                PlayBGM(data_index);
                 return;
             }
 
             //ページ切替
-            if (button2.name.IndexOf("PageTab") != -1)
+            if (obj.name.IndexOf("PageTab") != -1)
             {
-                MenuItemTab mit = button2.GetComponent<MenuItemTab>();
+                MenuItemTab mit = obj.GetComponent<MenuItemTab>();
                 int index = (int)mit.GetValue();
                 return;
             }
-            if (button2.name.IndexOf("LButton") != -1)
+            if (obj.name.IndexOf("LButton") != -1)
             {
                 if(page_index_ > 0)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ - 1);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_num_ - 1);
-                    ChangePageCoroutine(page_num_ - 1);
+                    ChangePage(page_num_ - 1);
                 }
                 return;
             }
 
-            if (button2.name.IndexOf("RButton") != -1)
+            if (obj.name.IndexOf("RButton") != -1)
             {
                 if(page_index_ < page_num_ - 1)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON);
 						
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(0);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
                 return;
             }
@@ -370,7 +370,7 @@ namespace MyApplication {
             yield return 0;
         }
 
-        void ChangePageCoroutine(int page_index)
+        void ChangePage(int page_index)
         {
             page_index_ = page_index;
             RefreshTexture();
@@ -499,7 +499,7 @@ namespace MyApplication {
                 return tex;
         }
 
-        void PlayBGMCoroutine(int data_index)
+        void PlayBGM(int data_index)
         {
             List<ConcertHallDataManager.ConcertHallData> data_list = data_manager.GetDataArray();
 
@@ -577,13 +577,13 @@ namespace MyApplication {
 
             Color [] rpixels = result.GetPixels(0);
 
-            float incX = (1.0f / (float)source.width) * ((float)source.width / targetWidth);
-            float incY = (1.0f / (float)source.height) * ((float)source.height / targetHeight);
+            float incX = (1.0f / source.width) * ((float)source.width / targetWidth);
+            float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
 
             for(int px = 0; px < rpixels.Length; px++)
             {
                 rpixels[px] = source.GetPixelBilinear(incX*((float)px%targetWidth),
-                                                      incY*((float)Mathf.Floor(px/targetWidth)));
+                                                      incY*(Mathf.Floor(px/targetWidth)));
             }
 
             result.SetPixels(rpixels,0);
