@@ -12,7 +12,7 @@ namespace MyApplication
     public class SystemMessageDataManager : SingletonMonoBehaviour<SystemMessageDataManager>
     {
 
-        private const int lang_num = 8;
+        private const int lang_num = (int)defs.LangIndex.NUM;
 
         //テキスト格納data用クラス
         public class SystemMessageData
@@ -64,7 +64,7 @@ namespace MyApplication
         {
             if (data_array[mes_id].message_array.Length <= lang_index)
             {
-                return data_array[mes_id].message_array[1];
+                return data_array[mes_id].message_array[(int)defs.LangIndex.EN];
             }
             else
             {
