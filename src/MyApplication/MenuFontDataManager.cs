@@ -15,8 +15,8 @@ namespace MyApplication
 
         public class MenuFontData
         {
-            public string[] font_name = new string[8];
-            public string[] mat_name = new string[8];
+            public string[] font_name = new string[(int)defs.LangIndex.NUM];
+            public string[] mat_name = new string[(int)defs.LangIndex.NUM];
         }
 
         protected override void Awake()
@@ -34,7 +34,7 @@ namespace MyApplication
             {
                 MenuFontData menu_font_data = new MenuFontData();
 
-                for (int i = 0; i< 8; ++i)
+                for (int i = 0; i< (int)defs.LangIndex.NUM; ++i)
                 {
                     if(csv_array["MenuFontData"].getColNum() <= i*2+1)
                     {
