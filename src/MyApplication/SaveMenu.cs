@@ -133,14 +133,14 @@ namespace MyApplication
             {
                 if (!this.is_load)
                 {
-                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastManualSavedIndex / 20;
+                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastManualSavedIndex / PAGE_IMAGE_NUM;
                 }
                 else
                 {
-                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastSavedIndex / 20;
+                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastSavedIndex / PAGE_IMAGE_NUM;
                 }
             }
-            page_index_ = Mathf.Clamp(page_index_, 0, 7);
+            page_index_ = Mathf.Clamp(page_index_, 0, MAX_PAGE_INDEX);
 
             this.load_request_handles[page_index_] = SingletonMonoBehaviour<SaveRequestManager>.Instance.RequestLoadLiveSavePageData(page_index_);
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_);
@@ -153,13 +153,13 @@ namespace MyApplication
             this.transform.Find("PageTab/Item7/Text2").gameObject.GetComponent<TextMeshProUGUI>().text = auto_save_str;
 
             if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex
-                == 2)
+                == (int)defs.LangIndex.CH_SC)
             {
                 new_texture_translated = Resources.Load<Sprite>("SaveLoad_new_sc");
                 nodata_texture_translated = Resources.Load<Sprite>("SaveLoad_NoData_sc");
             }
             else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex
-                == 3)
+                == (int)defs.LangIndex.CH_TC)
             {
                 new_texture_translated = Resources.Load<Sprite>("SaveLoad_new_tc");
                 nodata_texture_translated = Resources.Load<Sprite>("SaveLoad_NoData_tc");
@@ -359,13 +359,13 @@ namespace MyApplication
                 else
                 {
                     SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON, 0.0f);
-                    GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(7);
-                    this.StartMenuCoroutine(this.ChangePageCoroutine(7));
+                    GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(MAX_PAGE_INDEX);
+                    this.StartMenuCoroutine(this.ChangePageCoroutine(MAX_PAGE_INDEX));
                 }
             }
             else if (button_object.name.IndexOf("RButton") != -1)
             {
-                if (page_index_ < 7)
+                if (page_index_ < MAX_PAGE_INDEX)
                 {
                     SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON, 0.0f);
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
@@ -774,7 +774,7 @@ namespace MyApplication
 		public static string GetPageString(int pageIndex)
 		{
 
-			if(pageIndex < 6)
+			if(pageIndex < QUICK_PAGE_INDEX)
 			{
 				return "Page " + (pageIndex + 1).ToString();
 			}
