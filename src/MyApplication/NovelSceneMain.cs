@@ -368,11 +368,11 @@ namespace MyApplication
             );
             
             // set flags if current save is a forced save from quicksave, or from autosave
-            if (page_index == 6)
+            if (page_index == SaveMenu.QUICK_PAGE_INDEX)
             {
                 req_handle.is_quicksave = true;
             }
-            else if (page_index == 7)
+            else if (page_index == SaveMenu.AUTO_PAGE_INDEX)
             {
                 req_handle.is_async_save = true;
             }
@@ -386,7 +386,7 @@ namespace MyApplication
             {
                 UserData user_data = SingletonMonoBehaviour<UserData>.Instance;
                 user_data.LastSavedIndex = SaveMenu.GetSaveDataIndex(page_index, slot_index);
-                if (page_index != 6 && page_index != 7)
+                if (page_index != SaveMenu.QUICK_PAGE_INDEX && page_index != SaveMenu.AUTO_PAGE_INDEX)
                 {
                     user_data.LastManualSavedIndex = SaveMenu.GetSaveDataIndex(page_index, slot_index);
                 }
@@ -535,7 +535,7 @@ namespace MyApplication
             {
                 yield return null;
             }
-            ConsoleSaveManager.LoadLiveSavePageData(6, false);
+            ConsoleSaveManager.LoadLiveSavePageData(SaveMenu.QUICK_PAGE_INDEX, false);
             while (!ConsoleSaveManager.pageLoadComplete && !ConsoleSaveManager.loadCorrupt)
             {
                 yield return null;
@@ -560,7 +560,7 @@ namespace MyApplication
                 FadeManager.Instance.RequestFadeOut(0.5f);
                 // not using the custom save messages since data is corrupted and unusable
                 yield return StartCoroutine(CommonDialog.StartConfirmDialog(SystemMessageDataManager.GetMessage(SystemMessage.MENU_QUICKLOAD_CORRUPT), ""));
-                ConsoleSaveManager.EraseSaveSlot(6);
+                ConsoleSaveManager.EraseSaveSlot(SaveMenu.QUICK_PAGE_INDEX);
                 while (!ConsoleSaveManager.fileDeletionComplete)
                 {
                     yield return null;
@@ -579,7 +579,7 @@ namespace MyApplication
             if (didLoadSave == true)
             {
                 // Change NovelScene.
-                TransitionManager.Instance.RequestNovelScene("", SaveMenu.GetSaveDataIndex(6, UserData.Instance.LastQuickSavedIndex), "", false);
+                TransitionManager.Instance.RequestNovelScene("", SaveMenu.GetSaveDataIndex(SaveMenu.QUICK_PAGE_INDEX, UserData.Instance.LastQuickSavedIndex), "", false);
                 // Waiting Fade-in complete.
                 while (FadeManager.Instance.isChanging())
                 {
