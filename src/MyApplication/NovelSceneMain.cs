@@ -1034,12 +1034,12 @@ namespace MyApplication
                         // セーブメニュー
                         GameObject menu_prefab = Resources.Load<GameObject>("SaveMenu");
                         GameObject menu_obj = GameObject.Instantiate<GameObject>(menu_prefab);
-                        SaveMenu option_menu = menu_obj.GetComponentInChildren<SaveMenu>();
+                        SaveMenu save_menu = menu_obj.GetComponentInChildren<SaveMenu>();
                         if (pause_menu.LastSelected == 1)
                         {
-                            option_menu.SetLoadMode();
+                            save_menu.SetLoadMode();
                         }
-                        while (!option_menu.IsFinished)
+                        while (!save_menu.IsFinished)
                         {
                             yield return null;
                         }
