@@ -1454,8 +1454,8 @@ namespace MyApplication
             GameObject.Find("RawImage00").GetComponent<RectTransform>().sizeDelta = new Vector2(x, y);
             GameObject.Find("RawImage01").GetComponent<RectTransform>().sizeDelta = new Vector2(x, y);
 
-            page00Canvas.GetComponent<CanvasScaler>().scaleFactor = (float)w / (float)x;
-            page01Canvas.GetComponent<CanvasScaler>().scaleFactor = (float)w / (float)x;
+            page00Canvas.GetComponent<CanvasScaler>().scaleFactor = w / x;
+            page01Canvas.GetComponent<CanvasScaler>().scaleFactor = w / x;
 
             GameObject.Find("RawImage00").GetComponent<RectTransform>().anchorMin.Set(0, 0);
             GameObject.Find("RawImage00").GetComponent<RectTransform>().anchorMax.Set(0, 0);
