@@ -260,8 +260,7 @@ namespace MyApplication
                 CommonMesWin mes_win = GameObject.Find("MessageWindow").GetComponent<CommonMesWin>();
                 info.disp_message = mes_win.get_text();
 
-                UserData user_data = UserData.Instance;
-                info.language_index = user_data.LanguageIndex;
+                info.language_index = UserData.Instance.LanguageIndex;
             }
 
             if (binary_serializer.VersionCode >= 0)
