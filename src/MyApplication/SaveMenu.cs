@@ -84,8 +84,8 @@ namespace MyApplication
             save_data_info_array = new NovelSceneMain.SaveDataInfo[PAGE_IMAGE_NUM];
             load_request_handles = new SaveRequestManager.RequestHandle[8];
             bg_texture = this.GetComponent<SpriteHolder>().sprite_list[0];
-            var singPageTab = GameObject.Find("PageTab").GetComponent<MenuItemTab>();
-            singPageTab.SetOnChangedCallback((int index) =>       //ページ切り替え
+            var page_tab = GameObject.Find("PageTab").GetComponent<MenuItemTab>();
+            page_tab.SetOnChangedCallback((int index) =>       //ページ切り替え
             {
                 this.StartMenuCoroutine(this.ChangePageCoroutine(index));
             }
@@ -117,10 +117,10 @@ namespace MyApplication
             GameObject.Find("Info_Message").GetComponent<TextMeshProUGUI>().text = " ";
 
             var button_caption = this.transform.Find("ButtonCaption").GetComponent<ButtonCaptionUI>();
-            var singleton = button_caption.AddCaption(ButtonCaptionUI.ButtonType.CANCEL, SystemMessageDataManager.GetMessage(Label.SystemMessage.CAPTION_BACK));
+            var back_caption = button_caption.AddCaption(ButtonCaptionUI.ButtonType.CANCEL, SystemMessageDataManager.GetMessage(Label.SystemMessage.CAPTION_BACK));
 
             var buttonnav = GameObject.Find("PageTab").GetComponent<MenuItemTab>().navigation;
-            buttonnav.selectOnUp = singleton.GetComponentInChildren<MyButton>();
+            buttonnav.selectOnUp = back_caption.GetComponentInChildren<MyButton>();
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().navigation = buttonnav;
 
 
@@ -608,11 +608,11 @@ namespace MyApplication
                     yield break;
                 }
 
-                Texture2D thumb_texture2 = this.CreateTexture(NovelSceneMain.GetImageFileName(this.GetSaveDataIndex(indices_with_thumbs[i])));
+                Texture2D thumb_texture = this.CreateTexture(NovelSceneMain.GetImageFileName(this.GetSaveDataIndex(indices_with_thumbs[i])));
 
 				Component image = save_slot_objects[indices_with_thumbs[i]].transform.Find("Image");
 
-                image.GetComponent<Image>().sprite = this.CreateThumbSprite(indices_with_thumbs[i], thumb_texture2);
+                image.GetComponent<Image>().sprite = this.CreateThumbSprite(indices_with_thumbs[i], thumb_texture);
 				image.GetComponent<Image>().color = Color.white;
                 spinners[indices_with_thumbs[i]].enabled = false;
 
