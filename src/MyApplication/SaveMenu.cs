@@ -715,7 +715,6 @@ namespace MyApplication
                     yield return new WaitForSecondsRealtime(0.5f);
 
                     //セーブ実行
-                    int save_data_index = this.GetSaveDataIndex(slot_index);
                     GameObject scene_main_object = GameObject.Find("NovelSceneRoot");
                     NovelSceneMain scene_main = scene_main_object.GetComponent<NovelSceneMain>();
                     scene_main.SaveExec(page_index_, slot_index);
@@ -736,7 +735,6 @@ namespace MyApplication
         private IEnumerator LoadCoroutine(int slot_index)
         {
             Transform image = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
-            Component shine = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Shine");
             if (image.GetComponent<Image>().enabled == false)
             {
                 yield break;
