@@ -60,7 +60,7 @@ namespace MyApplication
                 new MenuItemTab.OnChangedCallBack(
                 (index) =>
                 {
-                    ChangePageCoroutine(index);
+                    ChangePage(index);
                 }
             ));
             if (ss_button_setting.Count < PAGE_BUTTON_NUM)
@@ -95,17 +95,17 @@ namespace MyApplication
             yield return null;
 
             //ゲートから戻ってきたとき、リストの中の、戻ってきたSSシナリオの項目を選択する
-            int corret_index = 0;
+            int return_index = 0;
             for (int i = 0; i < ss_button_setting.Count; i++)
             {
                 if (ss_button_setting[i].script_name == SingletonMonoBehaviour<TransitionManager>.Instance.novelscene_init_data_.script_name)
                 {
-                    corret_index = i;
+                    return_index = i;
                     break;
                 }
             }
-            ChangePageCoroutine(corret_index / PAGE_BUTTON_NUM);
-            GameObject.Find("Button" + (corret_index % PAGE_BUTTON_NUM).ToString()).GetComponent<MyButton>().SetFirstSelectFlag();
+            ChangePage(return_index / PAGE_BUTTON_NUM);
+            GameObject.Find("Button" + (return_index % PAGE_BUTTON_NUM).ToString()).GetComponent<MyButton>().SetFirstSelectFlag();
 
             if (SingletonMonoBehaviour<UserData>.Instance.GetIsLowResolutionMode() == false)
             {
@@ -136,12 +136,12 @@ namespace MyApplication
                 if (page_index_ > 0)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(max_page_num - 1);
+                    ChangePage(max_page_num - 1);
                 }
             }
             else if (MyInput.GetButtonDown(MyInput.Label.R1) && max_page_num != 1)
@@ -149,12 +149,12 @@ namespace MyApplication
                 if (page_index_ < max_page_num - 1)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
             }
         }
@@ -178,12 +178,12 @@ namespace MyApplication
                 if (page_index_ > 0)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(page_index_ - 1);
+                    ChangePage(page_index_ - 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(max_page_num - 1);
+                    ChangePage(max_page_num - 1);
                 }
             }
             //右ボタン押下時（ページ遷移）
@@ -192,12 +192,12 @@ namespace MyApplication
                 if (page_index_ < max_page_num - 1)
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(page_index_ + 1);
+                    ChangePage(page_index_ + 1);
                 }
                 else
                 {
                     SoundManager.Instance.PlaySE(Label.SE.BUTTON, 0, 1.0f);
-                    ChangePageCoroutine(0);
+                    ChangePage(0);
                 }
             }
         }
@@ -263,7 +263,7 @@ namespace MyApplication
         /// <summary>
         /// ページ遷移はこちらで！
         /// </summary>
-        void ChangePageCoroutine(int page_index)
+        void ChangePage(int page_index)
         {
             if (UnityEngine.GameObject.Find("PageTab"))
             {
@@ -292,12 +292,12 @@ namespace MyApplication
                     if (remain_button <= idx)
                     {
                         //選択中のボタンが空欄になる場合は、最後の有効なボタンへ選択を移す
-                        var temp = GameObject.Find("Button" + (remain_button - 1).ToString());
-                        if (temp && temp.GetComponent<MyButton>())
+                        var last_button = GameObject.Find("Button" + (remain_button - 1).ToString());
+                        if (last_button && last_button.GetComponent<MyButton>())
                         {
-                            temp.GetComponent<MyButton>().SetSelectSEEnabled(false);
-                            temp.GetComponent<MyButton>().Select();
-                            temp.GetComponent<MyButton>().SetSelectSEEnabled(true);
+                            last_button.GetComponent<MyButton>().SetSelectSEEnabled(false);
+                            last_button.GetComponent<MyButton>().Select();
+                            last_button.GetComponent<MyButton>().SetSelectSEEnabled(true);
                         }
                     }
                 }
