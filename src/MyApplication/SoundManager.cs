@@ -31,11 +31,11 @@ namespace MyApplication
 				Voice = 1.0f;
 			}
 
-			public void Serialize(BinarySerializer se)
+			public void Serialize(BinarySerializer serializer)
 			{
-				se.Serialize(ref BGM);
-				se.Serialize(ref SE);
-				se.Serialize(ref Voice);
+				serializer.Serialize(ref BGM);
+				serializer.Serialize(ref SE);
+				serializer.Serialize(ref Voice);
 			}
 		}
 
