@@ -54,21 +54,21 @@ namespace MyApplication
 
 		//string archor_chara_name, string body
 		public float GetOffset(string chara_name, string body) {
-			int p_num = 0;
-			bool is_star = false;
+			int offset = 0;
+			bool found = false;
 			for(int i=0; i<csv_array["yoffset_data"].getRowNum(); ++i){
 				//キャラ名なし、bodyも
-				if ( !is_star && csv_array["yoffset_data"].getValue(i,0) == chara_name  && csv_array["yoffset_data"].getValue(i,1) == ""){
-					p_num = csv_array["yoffset_data"].getValueAsInt(i,2);
-					is_star = true;
+				if ( !found && csv_array["yoffset_data"].getValue(i,0) == chara_name  && csv_array["yoffset_data"].getValue(i,1) == ""){
+					offset = csv_array["yoffset_data"].getValueAsInt(i,2);
+					found = true;
 				}
 				//キャラ名AND、bodyAND
 				else if( csv_array["yoffset_data"].getValue(i,0) == chara_name  && csv_array["yoffset_data"].getValue(i,1) == body) {
-					p_num = csv_array["yoffset_data"].getValueAsInt(i,2);
-					is_star = true;
+					offset = csv_array["yoffset_data"].getValueAsInt(i,2);
+					found = true;
 				}
 			}
-			return p_num;
+			return offset;
 		}
 	}
 }
