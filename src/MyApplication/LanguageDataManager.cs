@@ -82,15 +82,15 @@ namespace MyApplication
             }
 
 
-            Vector3 vector = img.rectTransform.localPosition;
-            float left_x = vector.x - img.rectTransform.sizeDelta.x / 2f * img.rectTransform.localScale.x;
+            Vector3 position = img.rectTransform.localPosition;
+            float left_x = position.x - img.rectTransform.sizeDelta.x / 2f * img.rectTransform.localScale.x;
 
             Vector2 size = img.rectTransform.sizeDelta;
             size.x = (size.y * lang_sprite.rect.width / lang_sprite.rect.height);
             img.rectTransform.sizeDelta = size;
 
-            vector.x = left_x + img.rectTransform.sizeDelta.x / 2f * img.rectTransform.localScale.x;
-            img.rectTransform.localPosition = vector;
+            position.x = left_x + img.rectTransform.sizeDelta.x / 2f * img.rectTransform.localScale.x;
+            img.rectTransform.localPosition = position;
         }
 
         internal int GetLanguageNum()
