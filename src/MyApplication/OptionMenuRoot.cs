@@ -83,8 +83,8 @@ namespace MyApplication
 			// フッターボタン表示
 			GameObject.Find("Footer").GetComponent<TweenDispControl>().disp();
 
-			TextMeshProUGUI get_caption = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
-			get_caption.text = "";
+			TextMeshProUGUI footer_text = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
+			footer_text.text = "";
 			
 			language_select.SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.LanguageIndex );
 			
@@ -359,23 +359,23 @@ namespace MyApplication
 		// 説明文を出すために、上のfunctionを上書き
 		public override void OnButtonSelected(SelectableInterface selectable)
 		{
-			TextMeshProUGUI get_caption = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI footer_text = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
 			switch( selectable.GetObject().name )
 			{
 				case "BGMVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BGM_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BGM_VOL);
 					break;
 				case "VoiceVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_VOICE_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_VOICE_VOL);
 					break;
 				case "SEVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SE_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SE_VOL);
 					break;
 				case "SystemVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SYS_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SYS_VOL);
 					break;
 				case "BGMAutoControll":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_BGM);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_BGM);
 					break;
 				case "GiselleButton":
 				case "MichelButton":
@@ -387,40 +387,40 @@ namespace MyApplication
 				case "PaulineButton":
 				case "MariaButton":
 				case "OtherButton":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_MUTE_CHARA);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_MUTE_CHARA);
 					break;
 				case "TextDispSpeed":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_TEXT_SPEED);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_TEXT_SPEED);
 					break;
 				case "WindowAlpha":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_WIN_TRANSPA);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_WIN_TRANSPA);
 					break;
 				case "TextAutoSpeed":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_TEXT_SPEED);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_TEXT_SPEED);
 					break;
 				case "SkipMode":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_MODE);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_MODE);
 					break;
 				case "StopSkipOnSelect":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_AUTO_STOP);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_AUTO_STOP);
 					break;
 				case "LanguageSelect":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_LANG_SEL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_LANG_SEL);
 					break;
 				case "DecideButtonSwap":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BUTTON_LAYOUT);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BUTTON_LAYOUT);
 					break;
 				case "Resolution":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_RESOLUTION);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_RESOLUTION);
 					break;
 				case "FullScreen":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_FULLSCREEN);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_FULLSCREEN);
 					break;
 				case "AutoSave":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_SAVE);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_SAVE);
 					break;
 				default:
-					get_caption.text = "";
+					footer_text.text = "";
 					break;
 			}
 		}
