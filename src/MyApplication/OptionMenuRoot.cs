@@ -91,12 +91,12 @@ namespace MyApplication
 			decide_button.SetLabelIndex(SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) == true ? 1 : 0);
 
 			// タブ類の生成
-			Transform group_list_ = transform.Find("Menu").transform.Find("MenuGroups");
-			tab_obj_list.Add(group_list_.transform.Find("SoundOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("VoiceOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("TextOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("SystemOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("GuideOptionGroup").gameObject);
+			Transform group_list = transform.Find("Menu").transform.Find("MenuGroups");
+			tab_obj_list.Add(group_list.transform.Find("SoundOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("VoiceOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("TextOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("SystemOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("GuideOptionGroup").gameObject);
 			
 			// 説明文の変更
 			SetCaption();
@@ -310,13 +310,13 @@ namespace MyApplication
 			//自動BGMの削除
 			GameObject.Find("BGMAutoControll").SetActive(false);
 
-			GameObject sound_group_ = GameObject.Find("SoundOptionGroup");
-			if(sound_group_)
+			GameObject sound_group = GameObject.Find("SoundOptionGroup");
+			if(sound_group)
 			{
 				//上を詰める
-				Vector3 pos = sound_group_.GetComponent<RectTransform>().localPosition;
+				Vector3 pos = sound_group.GetComponent<RectTransform>().localPosition;
 				pos.y = -140;
-				sound_group_.GetComponent<RectTransform>().localPosition = pos;
+				sound_group.GetComponent<RectTransform>().localPosition = pos;
 			}
 
 			//SEの表示位置を音声のスライダーと同じ位置にする
@@ -621,22 +621,22 @@ namespace MyApplication
 				bgm_auto.GetComponent<MenuItemTab>().SetSelectIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.DISABLE_DUCKING) ? 0 : 1 );
 			}
 
-			GameObject BGM_ = GameObject.Find("BGMVolume");
-			if(BGM_)
+			GameObject bgm_slider = GameObject.Find("BGMVolume");
+			if(bgm_slider)
 			{
-				BGM_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.BGM );
+				bgm_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.BGM );
 			}
 
-			GameObject Voice_ = GameObject.Find("VoiceVolume");
-			if(Voice_)
+			GameObject voice_slider = GameObject.Find("VoiceVolume");
+			if(voice_slider)
 			{
-				Voice_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.Voice );
+				voice_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.Voice );
 			}
 
-			GameObject SE_ = GameObject.Find("SEVolume");
-			if(SE_)
+			GameObject se_slider = GameObject.Find("SEVolume");
+			if(se_slider)
 			{
-				SE_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.SE );
+				se_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.SE );
 			}
 
 			Action<GameObject, Label.SystemMessage> displayMute = (obj, messageId)=>{
