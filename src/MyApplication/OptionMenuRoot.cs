@@ -180,12 +180,12 @@ namespace MyApplication
 				full_select.SetLabelText();
 			}
 
-			var tmpObj = GameObject.Find("OptionMenuRoot");
-			if(!tmpObj){
-				tmpObj = GameObject.Find("OptionMenuRoot(Clone)");
+			var root_obj = GameObject.Find("OptionMenuRoot");
+			if(!root_obj){
+				root_obj = GameObject.Find("OptionMenuRoot(Clone)");
 			}
 
-			var children = tmpObj.FindComponentsRecursive<SystemMessageSetter>();
+			var children = root_obj.FindComponentsRecursive<SystemMessageSetter>();
 
 			foreach(var child in children){
 
@@ -491,13 +491,13 @@ namespace MyApplication
 			{
 				if(selectable.GetValue() == 0)
 				{
-					bool con = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
-					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, !con);
+					bool is_on = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
+					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, !is_on);
 				}
 				else if(selectable.GetValue() == 1)
 				{
-					bool con = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
-					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, !con);
+					bool is_on = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
+					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, !is_on);
 				}
 			}
 			else if( select_obj.name == "GiselleButton" )
@@ -572,14 +572,14 @@ namespace MyApplication
 			}
 
 			//トグルボタン
-			GameObject other_toggles = GameObject.Find("AutoSave");
-			if(other_toggles)
+			GameObject auto_save_toggles = GameObject.Find("AutoSave");
+			if(auto_save_toggles)
 			{
-				Transform toggle_obj = other_toggles.transform.Find("Item0");
+				Transform toggle_obj = auto_save_toggles.transform.Find("Item0");
 				bool flag_1 = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
 				toggle_obj.transform.Find("Text_toggle").GetComponent<TextMeshProUGUI>().enabled = flag_1;
 
-				Transform toggle_obj2 = other_toggles.transform.Find("Item1");
+				Transform toggle_obj2 = auto_save_toggles.transform.Find("Item1");
 				bool flag_2 = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
 				toggle_obj2.transform.Find("Text_toggle").GetComponent<TextMeshProUGUI>().enabled = flag_2;
 			}
@@ -715,10 +715,10 @@ namespace MyApplication
 				displayMute(other, Label.SystemMessage.CONFIG_OTHER);
 			}
 
-			GameObject decide_button = GameObject.Find("DecideButtonSwap");
-			if(decide_button)
+			GameObject decide_button_obj = GameObject.Find("DecideButtonSwap");
+			if(decide_button_obj)
 			{
-				decide_button.GetComponent<MenuItemSelect>().SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) ? 1 : 0 );
+				decide_button_obj.GetComponent<MenuItemSelect>().SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) ? 1 : 0 );
 			}
 
 			GameObject resolution = GameObject.Find("Resolution");
@@ -768,14 +768,14 @@ namespace MyApplication
 				button_only_ps4.gameObject.SetActive(button_only_ps4 == button_only);
 				button_only_xb.gameObject.SetActive(button_only_xb == button_only);
 
-				Transform c_bjp = button_only.Find("Button_for_JP");
-				if(c_bjp){
-					c_bjp.gameObject.SetActive( !SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
+				Transform button_for_jp = button_only.Find("Button_for_JP");
+				if(button_for_jp){
+					button_for_jp.gameObject.SetActive( !SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
 				}
 			
-				Transform c_ben = button_only.Find("Button_for_WW");
-				if(c_ben){
-					c_ben.gameObject.SetActive( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
+				Transform button_for_ww = button_only.Find("Button_for_WW");
+				if(button_for_ww){
+					button_for_ww.gameObject.SetActive( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
 				}
 			}
 
