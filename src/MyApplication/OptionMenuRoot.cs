@@ -471,7 +471,7 @@ namespace MyApplication
 			else if( select_obj.name == "FullScreen" )
 			{
 				int selected_num = Mathf.RoundToInt(selectable.GetValue());
-				SingletonMonoBehaviour<UserData>.Instance.IsFullScreen = selected_num == 1 ? true : false;
+				SingletonMonoBehaviour<UserData>.Instance.IsFullScreen = selected_num == 1;
 			}
 			else if( select_obj.name == "SEVolume" )
 			{
