@@ -260,8 +260,7 @@ namespace MyApplication
                 CommonMesWin mes_win = GameObject.Find("MessageWindow").GetComponent<CommonMesWin>();
                 info.disp_message = mes_win.get_text();
 
-                UserData user_data = UserData.Instance;
-                info.language_index = user_data.LanguageIndex;
+                info.language_index = UserData.Instance.LanguageIndex;
             }
 
             if (binary_serializer.VersionCode >= 0)
@@ -368,11 +367,11 @@ namespace MyApplication
             );
             
             // set flags if current save is a forced save from quicksave, or from autosave
-            if (page_index == 6)
+            if (page_index == SaveMenu.QUICK_PAGE_INDEX)
             {
                 req_handle.is_quicksave = true;
             }
-            else if (page_index == 7)
+            else if (page_index == SaveMenu.AUTO_PAGE_INDEX)
             {
                 req_handle.is_async_save = true;
             }
@@ -386,7 +385,7 @@ namespace MyApplication
             {
                 UserData user_data = SingletonMonoBehaviour<UserData>.Instance;
                 user_data.LastSavedIndex = SaveMenu.GetSaveDataIndex(page_index, slot_index);
-                if (page_index != 6 && page_index != 7)
+                if (page_index != SaveMenu.QUICK_PAGE_INDEX && page_index != SaveMenu.AUTO_PAGE_INDEX)
                 {
                     user_data.LastManualSavedIndex = SaveMenu.GetSaveDataIndex(page_index, slot_index);
                 }
@@ -535,7 +534,7 @@ namespace MyApplication
             {
                 yield return null;
             }
-            ConsoleSaveManager.LoadLiveSavePageData(6, false);
+            ConsoleSaveManager.LoadLiveSavePageData(SaveMenu.QUICK_PAGE_INDEX, false);
             while (!ConsoleSaveManager.pageLoadComplete && !ConsoleSaveManager.loadCorrupt)
             {
                 yield return null;
@@ -560,7 +559,7 @@ namespace MyApplication
                 FadeManager.Instance.RequestFadeOut(0.5f);
                 // not using the custom save messages since data is corrupted and unusable
                 yield return StartCoroutine(CommonDialog.StartConfirmDialog(SystemMessageDataManager.GetMessage(SystemMessage.MENU_QUICKLOAD_CORRUPT), ""));
-                ConsoleSaveManager.EraseSaveSlot(6);
+                ConsoleSaveManager.EraseSaveSlot(SaveMenu.QUICK_PAGE_INDEX);
                 while (!ConsoleSaveManager.fileDeletionComplete)
                 {
                     yield return null;
@@ -579,7 +578,7 @@ namespace MyApplication
             if (didLoadSave == true)
             {
                 // Change NovelScene.
-                TransitionManager.Instance.RequestNovelScene("", SaveMenu.GetSaveDataIndex(6, UserData.Instance.LastQuickSavedIndex), "", false);
+                TransitionManager.Instance.RequestNovelScene("", SaveMenu.GetSaveDataIndex(SaveMenu.QUICK_PAGE_INDEX, UserData.Instance.LastQuickSavedIndex), "", false);
                 // Waiting Fade-in complete.
                 while (FadeManager.Instance.isChanging())
                 {
@@ -1034,12 +1033,12 @@ namespace MyApplication
                         // セーブメニュー
                         GameObject menu_prefab = Resources.Load<GameObject>("SaveMenu");
                         GameObject menu_obj = GameObject.Instantiate<GameObject>(menu_prefab);
-                        SaveMenu option_menu = menu_obj.GetComponentInChildren<SaveMenu>();
+                        SaveMenu save_menu = menu_obj.GetComponentInChildren<SaveMenu>();
                         if (pause_menu.LastSelected == 1)
                         {
-                            option_menu.SetLoadMode();
+                            save_menu.SetLoadMode();
                         }
-                        while (!option_menu.IsFinished)
+                        while (!save_menu.IsFinished)
                         {
                             yield return null;
                         }
@@ -1454,8 +1453,8 @@ namespace MyApplication
             GameObject.Find("RawImage00").GetComponent<RectTransform>().sizeDelta = new Vector2(x, y);
             GameObject.Find("RawImage01").GetComponent<RectTransform>().sizeDelta = new Vector2(x, y);
 
-            page00Canvas.GetComponent<CanvasScaler>().scaleFactor = (float)w / (float)x;
-            page01Canvas.GetComponent<CanvasScaler>().scaleFactor = (float)w / (float)x;
+            page00Canvas.GetComponent<CanvasScaler>().scaleFactor = w / x;
+            page01Canvas.GetComponent<CanvasScaler>().scaleFactor = w / x;
 
             GameObject.Find("RawImage00").GetComponent<RectTransform>().anchorMin.Set(0, 0);
             GameObject.Find("RawImage00").GetComponent<RectTransform>().anchorMax.Set(0, 0);

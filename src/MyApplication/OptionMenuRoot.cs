@@ -83,20 +83,20 @@ namespace MyApplication
 			// フッターボタン表示
 			GameObject.Find("Footer").GetComponent<TweenDispControl>().disp();
 
-			TextMeshProUGUI get_caption = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
-			get_caption.text = "";
+			TextMeshProUGUI footer_text = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
+			footer_text.text = "";
 			
 			language_select.SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.LanguageIndex );
 			
 			decide_button.SetLabelIndex(SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) == true ? 1 : 0);
 
 			// タブ類の生成
-			Transform group_list_ = transform.Find("Menu").transform.Find("MenuGroups");
-			tab_obj_list.Add(group_list_.transform.Find("SoundOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("VoiceOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("TextOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("SystemOptionGroup").gameObject);
-			tab_obj_list.Add(group_list_.transform.Find("GuideOptionGroup").gameObject);
+			Transform group_list = transform.Find("Menu").transform.Find("MenuGroups");
+			tab_obj_list.Add(group_list.transform.Find("SoundOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("VoiceOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("TextOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("SystemOptionGroup").gameObject);
+			tab_obj_list.Add(group_list.transform.Find("GuideOptionGroup").gameObject);
 			
 			// 説明文の変更
 			SetCaption();
@@ -180,12 +180,12 @@ namespace MyApplication
 				full_select.SetLabelText();
 			}
 
-			var tmpObj = GameObject.Find("OptionMenuRoot");
-			if(!tmpObj){
-				tmpObj = GameObject.Find("OptionMenuRoot(Clone)");
+			var root_obj = GameObject.Find("OptionMenuRoot");
+			if(!root_obj){
+				root_obj = GameObject.Find("OptionMenuRoot(Clone)");
 			}
 
-			var children = tmpObj.FindComponentsRecursive<SystemMessageSetter>();
+			var children = root_obj.FindComponentsRecursive<SystemMessageSetter>();
 
 			foreach(var child in children){
 
@@ -310,13 +310,13 @@ namespace MyApplication
 			//自動BGMの削除
 			GameObject.Find("BGMAutoControll").SetActive(false);
 
-			GameObject sound_group_ = GameObject.Find("SoundOptionGroup");
-			if(sound_group_)
+			GameObject sound_group = GameObject.Find("SoundOptionGroup");
+			if(sound_group)
 			{
 				//上を詰める
-				Vector3 pos = sound_group_.GetComponent<RectTransform>().localPosition;
+				Vector3 pos = sound_group.GetComponent<RectTransform>().localPosition;
 				pos.y = -140;
-				sound_group_.GetComponent<RectTransform>().localPosition = pos;
+				sound_group.GetComponent<RectTransform>().localPosition = pos;
 			}
 
 			//SEの表示位置を音声のスライダーと同じ位置にする
@@ -359,23 +359,23 @@ namespace MyApplication
 		// 説明文を出すために、上のfunctionを上書き
 		public override void OnButtonSelected(SelectableInterface selectable)
 		{
-			TextMeshProUGUI get_caption = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI footer_text = GameObject.Find("FooterText").GetComponent<TextMeshProUGUI>();
 			switch( selectable.GetObject().name )
 			{
 				case "BGMVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BGM_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BGM_VOL);
 					break;
 				case "VoiceVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_VOICE_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_VOICE_VOL);
 					break;
 				case "SEVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SE_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SE_VOL);
 					break;
 				case "SystemVolume":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SYS_VOL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SYS_VOL);
 					break;
 				case "BGMAutoControll":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_BGM);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_BGM);
 					break;
 				case "GiselleButton":
 				case "MichelButton":
@@ -387,40 +387,40 @@ namespace MyApplication
 				case "PaulineButton":
 				case "MariaButton":
 				case "OtherButton":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_MUTE_CHARA);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_MUTE_CHARA);
 					break;
 				case "TextDispSpeed":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_TEXT_SPEED);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_TEXT_SPEED);
 					break;
 				case "WindowAlpha":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_WIN_TRANSPA);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_WIN_TRANSPA);
 					break;
 				case "TextAutoSpeed":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_TEXT_SPEED);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_TEXT_SPEED);
 					break;
 				case "SkipMode":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_MODE);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_MODE);
 					break;
 				case "StopSkipOnSelect":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_AUTO_STOP);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_SKIP_AUTO_STOP);
 					break;
 				case "LanguageSelect":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_LANG_SEL);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_LANG_SEL);
 					break;
 				case "DecideButtonSwap":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BUTTON_LAYOUT);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_BUTTON_LAYOUT);
 					break;
 				case "Resolution":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_RESOLUTION);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_RESOLUTION);
 					break;
 				case "FullScreen":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_FULLSCREEN);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_FULLSCREEN);
 					break;
 				case "AutoSave":
-					get_caption.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_SAVE);
+					footer_text.text = SystemMessageDataManager.GetMessage(Label.SystemMessage.CONFIG_CAP_AUTO_SAVE);
 					break;
 				default:
-					get_caption.text = "";
+					footer_text.text = "";
 					break;
 			}
 		}
@@ -471,7 +471,7 @@ namespace MyApplication
 			else if( select_obj.name == "FullScreen" )
 			{
 				int selected_num = Mathf.RoundToInt(selectable.GetValue());
-				SingletonMonoBehaviour<UserData>.Instance.IsFullScreen = selected_num == 1 ? true : false;
+				SingletonMonoBehaviour<UserData>.Instance.IsFullScreen = selected_num == 1;
 			}
 			else if( select_obj.name == "SEVolume" )
 			{
@@ -491,13 +491,13 @@ namespace MyApplication
 			{
 				if(selectable.GetValue() == 0)
 				{
-					bool con = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
-					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, !con);
+					bool is_on = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
+					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT, !is_on);
 				}
 				else if(selectable.GetValue() == 1)
 				{
-					bool con = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
-					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, !con);
+					bool is_on = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
+					SingletonMonoBehaviour<UserData>.Instance.SetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE, !is_on);
 				}
 			}
 			else if( select_obj.name == "GiselleButton" )
@@ -572,14 +572,14 @@ namespace MyApplication
 			}
 
 			//トグルボタン
-			GameObject other_toggles = GameObject.Find("AutoSave");
-			if(other_toggles)
+			GameObject auto_save_toggles = GameObject.Find("AutoSave");
+			if(auto_save_toggles)
 			{
-				Transform toggle_obj = other_toggles.transform.Find("Item0");
+				Transform toggle_obj = auto_save_toggles.transform.Find("Item0");
 				bool flag_1 = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_SELECT);
 				toggle_obj.transform.Find("Text_toggle").GetComponent<TextMeshProUGUI>().enabled = flag_1;
 
-				Transform toggle_obj2 = other_toggles.transform.Find("Item1");
+				Transform toggle_obj2 = auto_save_toggles.transform.Find("Item1");
 				bool flag_2 = SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE);
 				toggle_obj2.transform.Find("Text_toggle").GetComponent<TextMeshProUGUI>().enabled = flag_2;
 			}
@@ -621,22 +621,22 @@ namespace MyApplication
 				bgm_auto.GetComponent<MenuItemTab>().SetSelectIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.DISABLE_DUCKING) ? 0 : 1 );
 			}
 
-			GameObject BGM_ = GameObject.Find("BGMVolume");
-			if(BGM_)
+			GameObject bgm_slider = GameObject.Find("BGMVolume");
+			if(bgm_slider)
 			{
-				BGM_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.BGM );
+				bgm_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.BGM );
 			}
 
-			GameObject Voice_ = GameObject.Find("VoiceVolume");
-			if(Voice_)
+			GameObject voice_slider = GameObject.Find("VoiceVolume");
+			if(voice_slider)
 			{
-				Voice_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.Voice );
+				voice_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.Voice );
 			}
 
-			GameObject SE_ = GameObject.Find("SEVolume");
-			if(SE_)
+			GameObject se_slider = GameObject.Find("SEVolume");
+			if(se_slider)
 			{
-				SE_.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.SE );
+				se_slider.GetComponent<MenuItemSlider>().SetValue( SoundManager.Instance.master_volume.SE );
 			}
 
 			Action<GameObject, Label.SystemMessage> displayMute = (obj, messageId)=>{
@@ -715,10 +715,10 @@ namespace MyApplication
 				displayMute(other, Label.SystemMessage.CONFIG_OTHER);
 			}
 
-			GameObject decide_button = GameObject.Find("DecideButtonSwap");
-			if(decide_button)
+			GameObject decide_button_obj = GameObject.Find("DecideButtonSwap");
+			if(decide_button_obj)
 			{
-				decide_button.GetComponent<MenuItemSelect>().SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) ? 1 : 0 );
+				decide_button_obj.GetComponent<MenuItemSelect>().SetLabelIndex( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) ? 1 : 0 );
 			}
 
 			GameObject resolution = GameObject.Find("Resolution");
@@ -768,14 +768,14 @@ namespace MyApplication
 				button_only_ps4.gameObject.SetActive(button_only_ps4 == button_only);
 				button_only_xb.gameObject.SetActive(button_only_xb == button_only);
 
-				Transform c_bjp = button_only.Find("Button_for_JP");
-				if(c_bjp){
-					c_bjp.gameObject.SetActive( !SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
+				Transform button_for_jp = button_only.Find("Button_for_JP");
+				if(button_for_jp){
+					button_for_jp.gameObject.SetActive( !SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
 				}
 			
-				Transform c_ben = button_only.Find("Button_for_WW");
-				if(c_ben){
-					c_ben.gameObject.SetActive( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
+				Transform button_for_ww = button_only.Find("Button_for_WW");
+				if(button_for_ww){
+					button_for_ww.gameObject.SetActive( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SWAP_DECIDE_BUTTON_FOR_EN) );
 				}
 			}
 

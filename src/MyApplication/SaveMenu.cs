@@ -84,8 +84,8 @@ namespace MyApplication
             save_data_info_array = new NovelSceneMain.SaveDataInfo[PAGE_IMAGE_NUM];
             load_request_handles = new SaveRequestManager.RequestHandle[8];
             bg_texture = this.GetComponent<SpriteHolder>().sprite_list[0];
-            var singPageTab = GameObject.Find("PageTab").GetComponent<MenuItemTab>();
-            singPageTab.SetOnChangedCallback((int index) =>       //ページ切り替え
+            var page_tab = GameObject.Find("PageTab").GetComponent<MenuItemTab>();
+            page_tab.SetOnChangedCallback((int index) =>       //ページ切り替え
             {
                 this.StartMenuCoroutine(this.ChangePageCoroutine(index));
             }
@@ -117,10 +117,10 @@ namespace MyApplication
             GameObject.Find("Info_Message").GetComponent<TextMeshProUGUI>().text = " ";
 
             var button_caption = this.transform.Find("ButtonCaption").GetComponent<ButtonCaptionUI>();
-            var singleton = button_caption.AddCaption(ButtonCaptionUI.ButtonType.CANCEL, SystemMessageDataManager.GetMessage(Label.SystemMessage.CAPTION_BACK));
+            var back_caption = button_caption.AddCaption(ButtonCaptionUI.ButtonType.CANCEL, SystemMessageDataManager.GetMessage(Label.SystemMessage.CAPTION_BACK));
 
             var buttonnav = GameObject.Find("PageTab").GetComponent<MenuItemTab>().navigation;
-            buttonnav.selectOnUp = singleton.GetComponentInChildren<MyButton>();
+            buttonnav.selectOnUp = back_caption.GetComponentInChildren<MyButton>();
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().navigation = buttonnav;
 
 
@@ -133,14 +133,14 @@ namespace MyApplication
             {
                 if (!this.is_load)
                 {
-                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastManualSavedIndex / 20;
+                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastManualSavedIndex / PAGE_IMAGE_NUM;
                 }
                 else
                 {
-                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastSavedIndex / 20;
+                    page_index_ = SingletonMonoBehaviour<UserData>.Instance.LastSavedIndex / PAGE_IMAGE_NUM;
                 }
             }
-            page_index_ = Mathf.Clamp(page_index_, 0, 7);
+            page_index_ = Mathf.Clamp(page_index_, 0, MAX_PAGE_INDEX);
 
             this.load_request_handles[page_index_] = SingletonMonoBehaviour<SaveRequestManager>.Instance.RequestLoadLiveSavePageData(page_index_);
             GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_);
@@ -153,13 +153,13 @@ namespace MyApplication
             this.transform.Find("PageTab/Item7/Text2").gameObject.GetComponent<TextMeshProUGUI>().text = auto_save_str;
 
             if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex
-                == 2)
+                == (int)defs.LangIndex.CH_SC)
             {
                 new_texture_translated = Resources.Load<Sprite>("SaveLoad_new_sc");
                 nodata_texture_translated = Resources.Load<Sprite>("SaveLoad_NoData_sc");
             }
             else if (SingletonMonoBehaviour<UserData>.Instance.LanguageIndex
-                == 3)
+                == (int)defs.LangIndex.CH_TC)
             {
                 new_texture_translated = Resources.Load<Sprite>("SaveLoad_new_tc");
                 nodata_texture_translated = Resources.Load<Sprite>("SaveLoad_NoData_tc");
@@ -359,13 +359,13 @@ namespace MyApplication
                 else
                 {
                     SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON, 0.0f);
-                    GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(7);
-                    this.StartMenuCoroutine(this.ChangePageCoroutine(7));
+                    GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(MAX_PAGE_INDEX);
+                    this.StartMenuCoroutine(this.ChangePageCoroutine(MAX_PAGE_INDEX));
                 }
             }
             else if (button_object.name.IndexOf("RButton") != -1)
             {
-                if (page_index_ < 7)
+                if (page_index_ < MAX_PAGE_INDEX)
                 {
                     SoundManager.Instance.PlaySE(MyApplication.Label.SE.BUTTON, 0.0f);
                     GameObject.Find("PageTab").GetComponent<MenuItemTab>().SetSelectIndex(page_index_ + 1);
@@ -608,11 +608,11 @@ namespace MyApplication
                     yield break;
                 }
 
-                Texture2D thumb_texture2 = this.CreateTexture(NovelSceneMain.GetImageFileName(this.GetSaveDataIndex(indices_with_thumbs[i])));
+                Texture2D thumb_texture = this.CreateTexture(NovelSceneMain.GetImageFileName(this.GetSaveDataIndex(indices_with_thumbs[i])));
 
 				Component image = save_slot_objects[indices_with_thumbs[i]].transform.Find("Image");
 
-                image.GetComponent<Image>().sprite = this.CreateThumbSprite(indices_with_thumbs[i], thumb_texture2);
+                image.GetComponent<Image>().sprite = this.CreateThumbSprite(indices_with_thumbs[i], thumb_texture);
 				image.GetComponent<Image>().color = Color.white;
                 spinners[indices_with_thumbs[i]].enabled = false;
 
@@ -715,7 +715,6 @@ namespace MyApplication
                     yield return new WaitForSecondsRealtime(0.5f);
 
                     //セーブ実行
-                    int save_data_index = this.GetSaveDataIndex(slot_index);
                     GameObject scene_main_object = GameObject.Find("NovelSceneRoot");
                     NovelSceneMain scene_main = scene_main_object.GetComponent<NovelSceneMain>();
                     scene_main.SaveExec(page_index_, slot_index);
@@ -736,7 +735,6 @@ namespace MyApplication
         private IEnumerator LoadCoroutine(int slot_index)
         {
             Transform image = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Image");
-            Component shine = GameObject.Find("saveslot" + slot_index.ToString("00")).transform.Find("Shine");
             if (image.GetComponent<Image>().enabled == false)
             {
                 yield break;
@@ -774,7 +772,7 @@ namespace MyApplication
 		public static string GetPageString(int pageIndex)
 		{
 
-			if(pageIndex < 6)
+			if(pageIndex < QUICK_PAGE_INDEX)
 			{
 				return "Page " + (pageIndex + 1).ToString();
 			}
