@@ -241,7 +241,7 @@ public class VideoPlayerControl : MonoBehaviour
 
         yield return null;
     }
-	public void SetFadeoutDurartion(float fade_duration)
+	public void SetFadeoutDuration(float fade_duration)
 	{
 		this.fadeout_duration_ = fade_duration;
 		

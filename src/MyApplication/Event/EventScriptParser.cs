@@ -3268,7 +3268,7 @@ namespace MyApplication.Event
 				video.PlayMovie( storage, is_loop, fade_time/1000f, 1.0f, true );
 
 				if( fadeout_time != 0 ) {
-					video.SetFadeoutDurartion( fadeout_time / 1000f );
+					video.SetFadeoutDuration( fadeout_time / 1000f );
 				}
 
 				if( is_loop ) {
