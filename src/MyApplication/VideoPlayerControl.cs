@@ -37,10 +37,8 @@ public class VideoPlayerControl : MonoBehaviour
 		// プレイヤー設定
 		video_player = gameObject.AddComponent<UnityEngine.Video.VideoPlayer>();
 		
-		int ow = Mathf.RoundToInt(NovelUtil.target_image_resolution_x);
-		int oh = Mathf.RoundToInt(NovelUtil.target_image_resolution_y);
-		int w = ow;
-		int h = oh;
+		int w = Mathf.RoundToInt(NovelUtil.target_image_resolution_x);
+		int h = Mathf.RoundToInt(NovelUtil.target_image_resolution_y);
 		render_texture = new RenderTexture(w, h, 0, RenderTextureFormat.ARGB32);
 		render_texture.filterMode = FilterMode.Bilinear;
 		
@@ -301,8 +299,7 @@ public class VideoPlayerControl : MonoBehaviour
 	public bool IsEndReached() {
 		
 		//ループじゃない場合の判定
-		bool a = video_player.isLooping == false ? (video_player.frame >= (long)video_player.frameCount - 1) : false;
-		return a;
+		return video_player.isLooping == false ? (video_player.frame >= (long)video_player.frameCount - 1) : false;
 		
 	}
 	
