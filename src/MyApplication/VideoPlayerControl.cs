@@ -153,10 +153,10 @@ public class VideoPlayerControl : MonoBehaviour
 		string movie_path = "";
 		
 		//ビデオフォルダパスを取得
-		var moviepath = LanguageDataManager.Instance.GetMoviePath();
+		var movie_folder = LanguageDataManager.Instance.GetMoviePath();
 		
 		//入力データパスを補正
-		movie_path = Application.streamingAssetsPath + "/" + moviepath + "/" + movie_id;
+		movie_path = Application.streamingAssetsPath + "/" + movie_folder + "/" + movie_id;
 		if ( !File.Exists ( movie_path ) ) movie_path = "";
 		
 		if ( movie_path == "" ) {
