@@ -155,8 +155,8 @@ namespace MyApplication
 				}
 				Transform text = g_button.transform.Find("Text_");
 				Transform text2 = g_button.transform.Find("Text2");
-				Transform text3 = g_button.transform.Find("Text_num");
-				Transform text4 = g_button.transform.Find("Text_speaker");
+				Transform text_num = g_button.transform.Find("Text_num");
+				Transform text_speaker = g_button.transform.Find("Text_speaker");
 
 				if ( SingletonMonoBehaviour<UserData>.Instance.voice_info_list[ scroll_num + i ].voice_id == Label.VOICE.INVALID ) {
 					if (text) {
@@ -167,9 +167,9 @@ namespace MyApplication
 						text2.gameObject.GetComponent<TMPro.TextMeshProUGUI>().text = SystemMessageDataManager.GetMessage( Label.SystemMessage.VOICESAVE_NODATA );
 						text2.GetComponent<FontReplacer>().ForceSwapFont( SingletonMonoBehaviour<UserData>.Instance.LanguageIndex );
 					}
-					if (text4) {
-						text4.GetComponent<TMPro.TextMeshProUGUI>().text = " ";
-						text4.GetComponent<FontReplacer>().ForceSwapFont( SingletonMonoBehaviour<UserData>.Instance.LanguageIndex );
+					if (text_speaker) {
+						text_speaker.GetComponent<TMPro.TextMeshProUGUI>().text = " ";
+						text_speaker.GetComponent<FontReplacer>().ForceSwapFont( SingletonMonoBehaviour<UserData>.Instance.LanguageIndex );
 					}
 				} else {
 					var info = SingletonMonoBehaviour<UserData>.Instance.voice_info_list[ scroll_num + i ];
@@ -181,12 +181,12 @@ namespace MyApplication
 						text2.gameObject.GetComponent<TMPro.TextMeshProUGUI>().text = info.message;
 						text2.GetComponent<FontReplacer>().ForceSwapFont( info.lang_index );
 					}
-					if (text4) {
-						text4.GetComponent<TMPro.TextMeshProUGUI>().text = info.speaker;
-						text4.GetComponent<FontReplacer>().ForceSwapFont( info.lang_index );
+					if (text_speaker) {
+						text_speaker.GetComponent<TMPro.TextMeshProUGUI>().text = info.speaker;
+						text_speaker.GetComponent<FontReplacer>().ForceSwapFont( info.lang_index );
 					}
 				}
-				if (text3) { text3.GetComponent<TMPro.TextMeshProUGUI>().text = (scroll_num + i + 1).ToString("00"); }
+				if (text_num) { text_num.GetComponent<TMPro.TextMeshProUGUI>().text = (scroll_num + i + 1).ToString("00"); }
 			}
 
 			UpdateScrollBar( MAX_SLOT_NUM, scroll_num );
