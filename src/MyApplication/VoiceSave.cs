@@ -232,7 +232,7 @@ namespace MyApplication
 				var size_delta = transform.Find("Scroller").GetComponent<RectTransform>().sizeDelta;
 				var diff_y = ( Input.mousePosition.y - start_mouse_y ) * ( 1920.0f / Screen.width );
 
-				float scroll_len = ( 775.0f - size_delta.y ) / ( 100 - 6 );
+				float scroll_len = ( 775.0f - size_delta.y ) / ( MAX_SLOT_NUM - DISP_BUTTON_NUM );
 				int scroll_y = ( int )( diff_y / scroll_len );
 				if ( current_drag_scroll_y != scroll_y ) {
 					scroll_num -= scroll_y - current_drag_scroll_y;
