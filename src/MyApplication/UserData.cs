@@ -455,29 +455,29 @@ namespace MyApplication
       if (USER_DATA_VERSION_DEV_01 <= se.VersionCode) {
         //ここの列挙以外をDictionaryに突っ込んで可変して、フラグが追加される形にする。
 
-        int flag_num2 = novel_flag_list.Count;
-        se.Serialize(ref flag_num2);
+        int novel_flag_num = novel_flag_list.Count;
+        se.Serialize(ref novel_flag_num);
         if(se.IsLoad)
         {
           novel_flag_list.Clear();
 
-          for (int i = 0; i < flag_num2; ++i)
+          for (int i = 0; i < novel_flag_num; ++i)
           {
-            string str = "";
-            int key = 0;
-            se.Serialize( ref str );
+            string key = "";
+            int value = 0;
             se.Serialize( ref key );
-            novel_flag_list.Add(str, key);
+            se.Serialize( ref value );
+            novel_flag_list.Add(key, value);
           }
         }
         else
         {
           foreach (KeyValuePair<string, int> kvp in novel_flag_list)
           {
-            string str = kvp.Key;
-            int key = kvp.Value;
-            se.Serialize( ref str );
+            string key = kvp.Key;
+            int value = kvp.Value;
             se.Serialize( ref key );
+            se.Serialize( ref value );
           }
         }
 
