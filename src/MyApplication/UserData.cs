@@ -338,15 +338,15 @@ namespace MyApplication
     {
       // OS言語から初期言語を決める
       if (Application.systemLanguage == SystemLanguage.Japanese) {
-        lang_index = 0; //JA
+        lang_index = (int)defs.LangIndex.JP; //JA
       }else if (Application.systemLanguage == SystemLanguage.Chinese || Application.systemLanguage == SystemLanguage.ChineseSimplified) {
-        lang_index = 2; //簡体字中国語
+        lang_index = (int)defs.LangIndex.CH_SC; //簡体字中国語
       }else if (Application.systemLanguage == SystemLanguage.ChineseTraditional) {
-        lang_index = 3; //繁体字中国語
+        lang_index = (int)defs.LangIndex.CH_TC; //繁体字中国語
       }else if (Application.systemLanguage == SystemLanguage.French) {
-        lang_index = 4; //フランス語
+        lang_index = (int)defs.LangIndex.FR; //フランス語
       }else{
-        lang_index = 1; //EN
+        lang_index = (int)defs.LangIndex.EN; //EN
       }
 
       CheckDisableLangChange();
@@ -427,11 +427,11 @@ namespace MyApplication
       }
       else if(flags_[(int)Flags.LANG_JP_] == true)
       {
-        lang_index = 0;
+        lang_index = (int)defs.LangIndex.JP;
       }
       else
       {
-        lang_index = 1;
+        lang_index = (int)defs.LangIndex.EN;
       }
       CheckDisableLangChange();
 
