@@ -344,11 +344,11 @@ namespace MyApplication{
 
             GameObject menu_obj = GameObject.Instantiate<GameObject>(menu_prefab);
 
-            SaveMenu option_menu = menu_obj.GetComponentInChildren<SaveMenu>();
+            SaveMenu save_menu = menu_obj.GetComponentInChildren<SaveMenu>();
                         
-            option_menu.SetLoadMode();
+            save_menu.SetLoadMode();
 
-            while (option_menu.IsFinished == false)
+            while (save_menu.IsFinished == false)
                 yield return null;
 
             GameObject.Destroy(menu_obj);

@@ -181,15 +181,15 @@ namespace MyApplication
         yield return null;
       }
 
-      GameObject prefab_option_menu = (GameObject)Resources.Load ("SaveMenu");
-      GameObject obj_option_menu = (GameObject)Instantiate (prefab_option_menu);
-      SaveMenu option_menu = obj_option_menu.GetComponentInChildren<SaveMenu>();
-      option_menu.SetLoadMode();
-      while(!option_menu.IsFinished)
+      GameObject prefab_save_menu = (GameObject)Resources.Load ("SaveMenu");
+      GameObject obj_save_menu = (GameObject)Instantiate (prefab_save_menu);
+      SaveMenu save_menu = obj_save_menu.GetComponentInChildren<SaveMenu>();
+      save_menu.SetLoadMode();
+      while(!save_menu.IsFinished)
       {
         yield return null;
       }
-      Destroy(obj_option_menu);
+      Destroy(obj_save_menu);
 
       SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(0.5f);
 
