@@ -182,7 +182,7 @@ namespace MyApplication
       }
 
       GameObject prefab_save_menu = (GameObject)Resources.Load ("SaveMenu");
-      GameObject obj_save_menu = (GameObject)Instantiate (prefab_save_menu);
+      GameObject obj_save_menu = Instantiate (prefab_save_menu);
       SaveMenu save_menu = obj_save_menu.GetComponentInChildren<SaveMenu>();
       save_menu.SetLoadMode();
       while(!save_menu.IsFinished)
