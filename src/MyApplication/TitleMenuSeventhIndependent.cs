@@ -37,8 +37,7 @@ namespace MyApplication
       extra_obj  = GameObject.Find("Extras");
       quit_obj   = GameObject.Find("Quit");
 
-      var fade = SingletonMonoBehaviour<FadeManager>.Instance;
-      fade.RequestFadeOut(0.5f);
+      SingletonMonoBehaviour<FadeManager>.Instance.RequestFadeOut(0.5f);
 
       //今回見れるようになるのはここだけ
       is_cleared = SingletonMonoBehaviour<UserData>.Instance.GetNovelFlag("sf.sevenend", true); //クリア
