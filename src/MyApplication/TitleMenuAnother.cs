@@ -76,20 +76,19 @@ namespace MyApplication
         private void SetButtonPosition(bool is_open_fragment)
         {
             //ボタンの場所指定
-            float y1 = -134.0f;
+            float main_button_pos_y = -134.0f;
 
             //縦に並べる
-            float tate = 83f;
-            float new_y1 = y1;
-            main.GetComponent<RectTransform>().SetLocalPositionY(new_y1);
-            Assent_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate);
-            AfterHappyEnd_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate * 2f);
-            Fragment_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate * 3f);
-            omake_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate * 100f);
+            float button_interval = 83f;
+            main.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y);
+            Assent_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval);
+            AfterHappyEnd_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval * 2f);
+            Fragment_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval * 3f);
+            omake_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval * 100f);
             //表示だけはしているが選べない状態にしておく
             omake_obj.GetComponent<MyButton>().SetUnselectableFlag(true);
 
-            ToTitle_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate * 4f);
+            ToTitle_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval * 4f);
 
             if (!is_open_fragment)
             {

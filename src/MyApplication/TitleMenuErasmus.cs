@@ -67,14 +67,13 @@ namespace MyApplication
         private void SetButtonPosition(bool is_open_fragment)
         {
             //ボタンの場所指定
-            float y1 = -164.0f;
+            float main_button_pos_y = -164.0f;
 
             //縦に並べる
-            float tate = 83f;
-            float new_y1 = y1;
-            main.GetComponent<RectTransform>().SetLocalPositionY(new_y1);
-            truth_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate);
-            ToTitle_obj.GetComponent<RectTransform>().SetLocalPositionY(new_y1 - tate *2f);
+            float button_interval = 83f;
+            main.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y);
+            truth_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval);
+            ToTitle_obj.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval *2f);
 
             if (!is_open_fragment)
             {
