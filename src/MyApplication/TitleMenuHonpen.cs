@@ -116,16 +116,15 @@ namespace MyApplication
             //ボタンの間隔
             float button_interval = 83f;
 
-            float main_button_pos = main_button_pos_y;
 
-            main.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos);
-            prologue.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - button_interval);
+            main.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y);
+            prologue.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - button_interval);
 
-            endinglist.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - (button_interval * 2));
+            endinglist.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - (button_interval * 2));
             if(is_enable_omake)
             {
-                omake.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - (button_interval * 3));
-                totitle.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - (button_interval * 4));
+                omake.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - (button_interval * 3));
+                totitle.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - (button_interval * 4));
 
                 //プロローグが未解禁状態の場合、おまけボタンを隠し状態にする
                 if (is_enable_prologue == false)
@@ -164,8 +163,8 @@ namespace MyApplication
                 }
             }else
             {
-                omake.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - (button_interval * 100));
-                totitle.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos - (button_interval * 3));
+                omake.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - (button_interval * 100));
+                totitle.GetComponent<RectTransform>().SetLocalPositionY(main_button_pos_y - (button_interval * 3));
             
                 omake.GetComponent<MyButton>().SetNormalstate();
                 omake.GetComponent<MyButton>().SetUnselectableFlag(true);
