@@ -37,10 +37,8 @@ public class VideoPlayerControl : MonoBehaviour
 		// プレイヤー設定
 		video_player = gameObject.AddComponent<UnityEngine.Video.VideoPlayer>();
 		
-		int ow = Mathf.RoundToInt(NovelUtil.target_image_resolution_x);
-		int oh = Mathf.RoundToInt(NovelUtil.target_image_resolution_y);
-		int w = ow;
-		int h = oh;
+		int w = Mathf.RoundToInt(NovelUtil.target_image_resolution_x);
+		int h = Mathf.RoundToInt(NovelUtil.target_image_resolution_y);
 		render_texture = new RenderTexture(w, h, 0, RenderTextureFormat.ARGB32);
 		render_texture.filterMode = FilterMode.Bilinear;
 		
@@ -155,10 +153,10 @@ public class VideoPlayerControl : MonoBehaviour
 		string movie_path = "";
 		
 		//ビデオフォルダパスを取得
-		var moviepath = LanguageDataManager.Instance.GetMoviePath();
+		var movie_folder = LanguageDataManager.Instance.GetMoviePath();
 		
 		//入力データパスを補正
-		movie_path = Application.streamingAssetsPath + "/" + moviepath + "/" + movie_id;
+		movie_path = Application.streamingAssetsPath + "/" + movie_folder + "/" + movie_id;
 		if ( !File.Exists ( movie_path ) ) movie_path = "";
 		
 		if ( movie_path == "" ) {
@@ -241,7 +239,7 @@ public class VideoPlayerControl : MonoBehaviour
 
         yield return null;
     }
-	public void SetFadeoutDurartion(float fade_duration)
+	public void SetFadeoutDuration(float fade_duration)
 	{
 		this.fadeout_duration_ = fade_duration;
 		
@@ -301,8 +299,7 @@ public class VideoPlayerControl : MonoBehaviour
 	public bool IsEndReached() {
 		
 		//ループじゃない場合の判定
-		bool a = video_player.isLooping == false ? (video_player.frame >= (long)video_player.frameCount - 1) : false;
-		return a;
+		return video_player.isLooping == false ? (video_player.frame >= (long)video_player.frameCount - 1) : false;
 		
 	}
 	
