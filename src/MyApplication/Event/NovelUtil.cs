@@ -14,9 +14,9 @@ namespace MyApplication.Event
 		//使用言語サブフォルダ
 		public static string get_language_path()
 		{
-			string text = "ks_" + SingletonMonoBehaviour<LanguageDataManager>.Instance.GetLanguageTag(SingletonMonoBehaviour<UserData>.Instance.LanguageIndex) + "/";
-			Debug.Log(text);
-			return text;
+			string language_path = "ks_" + SingletonMonoBehaviour<LanguageDataManager>.Instance.GetLanguageTag(SingletonMonoBehaviour<UserData>.Instance.LanguageIndex) + "/";
+			Debug.Log(language_path);
+			return language_path;
 		}
 
 		//シナリオIDを返す
@@ -74,7 +74,7 @@ namespace MyApplication.Event
 		public static IEnumerator MessageWindowWaitEnd(EventScriptParser script)
 		{
 			float flip_sec = 0f;
-			CommonMesWin component = GameObject.Find("MessageWindow").GetComponent<CommonMesWin>();
+			CommonMesWin mes_win = GameObject.Find("MessageWindow").GetComponent<CommonMesWin>();
 			script.AutoWaitTime = (float)((int)SingletonMonoBehaviour<UserData>.Instance.TextPageDelay + UserData.MIN_PAGE_DELAY) / 1000f;
 
 			while (true)
@@ -82,14 +82,14 @@ namespace MyApplication.Event
 				bool is_already_read = SingletonMonoBehaviour<UserData>.Instance.IsAlreadyRead(script.CurrentTag) || SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.SKIP_DISPITE_READ_OR_NOT);
 				if ((NovelUtil.GetEnterInput(script) || (script.IsSkipMode && is_already_read) || script.chapter_skip_flag_ || (script.IsAutoMode && flip_sec > script.AutoWaitTime)))
 				{
-					if (component.is_textput_end())
+					if (mes_win.is_textput_end())
 					{
 						break;
 					}
-					component.textput_set_end();
+					mes_win.textput_set_end();
 				}
 
-				if (component.is_textput_end() && !SoundManager.Instance.IsPlayingVoice())
+				if (mes_win.is_textput_end() && !SoundManager.Instance.IsPlayingVoice())
 				{
 					flip_sec += Time.deltaTime;
 				}
@@ -146,21 +146,21 @@ namespace MyApplication.Event
 
 		public static GameObject GetStillObject(int layer, string page)
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
-			string text = "ScriptImage" + "_" + layer.ToString();
-			Transform transform = gameObject.transform.Find(text);
-			if (transform)
+			string object_name = "ScriptImage" + "_" + layer.ToString();
+			Transform image_transform = page_object.transform.Find(object_name);
+			if (image_transform)
 			{
-				return transform.gameObject;
+				return image_transform.gameObject;
 			}
 			return null;
 		}
@@ -168,20 +168,20 @@ namespace MyApplication.Event
 		public static void Serialize(BinarySerializer serializer, bool is_fore)
 		{
 
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (is_fore)
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			else
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 
-			int num = gameObject.transform.childCount;
-			serializer.Serialize(ref num);
-			for (int i = 0; i < num; i++)
+			int child_count = page_object.transform.childCount;
+			serializer.Serialize(ref child_count);
+			for (int i = 0; i < child_count; i++)
 			{
 				string sprite_name = "";
 				string prefix_objname = "";
@@ -194,7 +194,7 @@ namespace MyApplication.Event
 				bool is_grayscale = false;
 				if (!serializer.IsLoad)
 				{
-					Transform child = gameObject.transform.GetChild(i);
+					Transform child = page_object.transform.GetChild(i);
 					RectTransform rect_transform = child.GetComponent<RectTransform>();
 					sprite_name = child.GetComponent<Image>().sprite.name;
 					sprite_name = sprite_name.Replace("(Clone)", "");
@@ -241,24 +241,24 @@ namespace MyApplication.Event
 
 		internal static void StillSetColor(string layer, string page, string prefix_objname, bool is_fgimg, Color? color, Vector3? gamma, bool is_grayscale)
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			string name = prefix_objname+ "_" + layer;
-			Transform transform = gameObject.transform.Find(name);
+			Transform image_transform = page_object.transform.Find(name);
 			GameObject image_object = null;
-			if (transform == null)
+			if (image_transform == null)
 			{
 				return;
 			}
-			image_object = transform.gameObject;
+			image_object = image_transform.gameObject;
 
 			
 			if (color != null)
@@ -343,31 +343,31 @@ namespace MyApplication.Event
 					return;
 				}
 			}
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			string object_name = prefix_objname + "_" + layer;
-			Transform transform = gameObject.transform.Find(object_name);
+			Transform image_transform = page_object.transform.Find(object_name);
 			GameObject image_object = null;
-			if (transform == null)
+			if (image_transform == null)
 			{
 				image_object = new GameObject(object_name, new Type[]
 				{
 					typeof(RectTransform)
 				});
-				image_object.transform.SetParent(gameObject.transform);
+				image_object.transform.SetParent(page_object.transform);
 				image_object.AddComponent<Image>();
 			}
 			else
 			{
-				image_object = transform.gameObject;
+				image_object = image_transform.gameObject;
 				if (set_sort_upper)
 				{
 					image_object.transform.SetSiblingIndex(image_object.transform.parent.childCount);
@@ -407,39 +407,39 @@ namespace MyApplication.Event
 
 		public static bool StillIsDisp(string layer, string page, string prefix_objname, bool is_fgimg)
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			string name = prefix_objname + "_" + layer;
-			return !(gameObject.transform.Find(name) == null);
+			return !(page_object.transform.Find(name) == null);
 		}
 
 		public static bool StillSetposition(string layer, string page, string prefix_objname, bool is_fgimg, Vector2 offset)
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			string name = prefix_objname + "_" + layer;
-			Transform transform = gameObject.transform.Find(name);
-			if (transform == null)
+			Transform image_transform = page_object.transform.Find(name);
+			if (image_transform == null)
 			{
 				return false;
 			}
-			RectTransform rect_transform = transform.gameObject.GetComponent<RectTransform>();
+			RectTransform rect_transform = image_transform.gameObject.GetComponent<RectTransform>();
 			Vector2 anchorMin = rect_transform.anchorMin;
 			anchorMin.x = 0.5f;
 			anchorMin.y = 1f;
@@ -455,33 +455,33 @@ namespace MyApplication.Event
 
 		public static void StillHideSub(string layer, string page, string prefix_objname)
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			GameObject gameObject = null;
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			GameObject page_object = null;
 			if (page == "back")
 			{
-				gameObject = component.GetBackPage();
+				page_object = page_manager.GetBackPage();
 			}
 			else
 			{
-				gameObject = component.GetForePage();
+				page_object = page_manager.GetForePage();
 			}
 			string name = prefix_objname + "_" + layer;
-			Transform transform = gameObject.transform.Find(name);
-			if (transform == null)
+			Transform image_transform = page_object.transform.Find(name);
+			if (image_transform == null)
 			{
 				return;
 			}
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(image_transform.gameObject);
 		}
 
 		public static void StillHideAll()
 		{
-			NovelPageManager component = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
-			foreach (Image image in component.GetForePage().transform.GetComponentsInChildren<Image>())
+			NovelPageManager page_manager = GameObject.Find("NovelSceneRoot").GetComponent<NovelPageManager>();
+			foreach (Image image in page_manager.GetForePage().transform.GetComponentsInChildren<Image>())
 			{
 				UnityEngine.Object.Destroy(image.gameObject);
 			}
-			foreach (Image image in component.GetBackPage().transform.GetComponentsInChildren<Image>())
+			foreach (Image image in page_manager.GetBackPage().transform.GetComponentsInChildren<Image>())
 			{
 				UnityEngine.Object.Destroy(image.gameObject);
 			}
@@ -489,13 +489,13 @@ namespace MyApplication.Event
 
 		public static void RequestAutoSave()
 		{
-			NovelSceneMain component = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
+			NovelSceneMain novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
 			SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex++;
 			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex = 0;
 			}
-			component.SaveExec(7, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
+			novel_scene_main.SaveExec(7, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
 		}
 
 		public static IEnumerator RequestAutoSaveAsync()
@@ -527,13 +527,13 @@ namespace MyApplication.Event
 
 		public static void RequestQuickSave()
 		{
-			NovelSceneMain component = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
+			NovelSceneMain novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
 			SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex++;
 			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex = 0;
 			}
-			component.SaveExec(6, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
+			novel_scene_main.SaveExec(6, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
 		}
 
 		public static IEnumerator RequestQuickSaveAsync()
