@@ -75,7 +75,7 @@ namespace MyApplication.Event
 		{
 			float flip_sec = 0f;
 			CommonMesWin mes_win = GameObject.Find("MessageWindow").GetComponent<CommonMesWin>();
-			script.AutoWaitTime = (float)((int)SingletonMonoBehaviour<UserData>.Instance.TextPageDelay + UserData.MIN_PAGE_DELAY) / 1000f;
+			script.AutoWaitTime = (SingletonMonoBehaviour<UserData>.Instance.TextPageDelay + UserData.MIN_PAGE_DELAY) / 1000f;
 
 			while (true)
 			{
@@ -233,8 +233,8 @@ namespace MyApplication.Event
 				}
 				if (serializer.IsLoad)
 				{
-					NovelUtil.StillDispSub(sprite_name, layer.ToString(), is_fore ? "fore" : "back", prefix_objname, is_fgimg, offset, false, local_scale.x < 0f);
-					NovelUtil.StillSetColor(layer.ToString(), is_fore ? "fore" : "back", prefix_objname, true, new Color?(new Color(color_rgb.x, color_rgb.y, color_rgb.z)), gamma != Vector3.one ? new Vector3?(gamma) : null, is_grayscale);
+					NovelUtil.StillDispSub(sprite_name, layer, is_fore ? "fore" : "back", prefix_objname, is_fgimg, offset, false, local_scale.x < 0f);
+					NovelUtil.StillSetColor(layer, is_fore ? "fore" : "back", prefix_objname, true, new Color(color_rgb.x, color_rgb.y, color_rgb.z), gamma != Vector3.one ? new Vector3?(gamma) : null, is_grayscale);
 				}
 			}
 		}
