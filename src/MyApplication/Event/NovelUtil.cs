@@ -210,7 +210,7 @@ namespace MyApplication.Event
 					offset.Set(rect_transform.anchoredPosition.x / NovelUtil.target_image_scale, rect_transform.anchoredPosition.y / NovelUtil.target_image_scale);
 					local_scale = child.transform.localScale;
 					color_rgb = new Vector3(child.GetComponent<Image>().color.r, child.GetComponent<Image>().color.g, child.GetComponent<Image>().color.b);
-					if (child.GetComponent<Image>().material.name == NovelUtil.shader_name_list[2])
+					if (child.GetComponent<Image>().material.name == NovelUtil.shader_name_list[(int)NovelUtil.ShaderType.GRAY_GAMMA])
 					{
 						is_grayscale = true;
 					}
@@ -491,11 +491,11 @@ namespace MyApplication.Event
 		{
 			NovelSceneMain novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
 			SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex++;
-			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex)
+			if (SaveMenu.PAGE_IMAGE_NUM <= SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex = 0;
 			}
-			novel_scene_main.SaveExec(7, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
+			novel_scene_main.SaveExec(SaveMenu.AUTO_PAGE_INDEX, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
 		}
 
 		public static IEnumerator RequestAutoSaveAsync()
@@ -509,11 +509,11 @@ namespace MyApplication.Event
 			}
 
 			SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex++;
-			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex)
+			if (SaveMenu.PAGE_IMAGE_NUM <= SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex = 0;
 			}
-			novel_scene_main.SaveExec(7, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
+			novel_scene_main.SaveExec(SaveMenu.AUTO_PAGE_INDEX, SingletonMonoBehaviour<UserData>.Instance.LastAutoSavedIndex);
 
 			// セーブの処理が終わるまで待つ
 			while (novel_scene_main.IsSaving)
@@ -529,11 +529,11 @@ namespace MyApplication.Event
 		{
 			NovelSceneMain novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
 			SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex++;
-			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex)
+			if (SaveMenu.PAGE_IMAGE_NUM <= SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex = 0;
 			}
-			novel_scene_main.SaveExec(6, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
+			novel_scene_main.SaveExec(SaveMenu.QUICK_PAGE_INDEX, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
 		}
 
 		public static IEnumerator RequestQuickSaveAsync()
@@ -550,11 +550,11 @@ namespace MyApplication.Event
 			}
 
 			SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex++;
-			if (20 <= SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex)
+			if (SaveMenu.PAGE_IMAGE_NUM <= SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex)
 			{
 				SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex = 0;
 			}
-			novel_scene_main.SaveExec(6, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
+			novel_scene_main.SaveExec(SaveMenu.QUICK_PAGE_INDEX, SingletonMonoBehaviour<UserData>.Instance.LastQuickSavedIndex);
 
 			// セーブの処理が終わるまで待つ
 			while (novel_scene_main.IsSaving)
