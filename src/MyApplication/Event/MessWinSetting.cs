@@ -28,17 +28,17 @@ namespace MyApplication.Event
 
         public static void MessageWindowSetSize(int margint = 420)
         {
-            GameObject obj = GameObject.Find("MessageWindow");
-            RectTransform window_rect = obj.GetComponent<RectTransform>();
-            TextMeshProUGUI text      = obj.transform.Find("Text").GetComponent<TextMeshProUGUI>();//mesForCalc
+            GameObject message_window = GameObject.Find("MessageWindow");
+            RectTransform window_rect = message_window.GetComponent<RectTransform>();
+            TextMeshProUGUI text      = message_window.transform.Find("Text").GetComponent<TextMeshProUGUI>();//mesForCalc
             RectTransform text_rect = text.GetComponent<RectTransform>();
-            RectTransform ruby_text_rect = obj.transform.Find("Ruby").GetComponent<RectTransform>();
-            RectTransform image_rect = obj.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
+            RectTransform ruby_text_rect = message_window.transform.Find("Ruby").GetComponent<RectTransform>();
+            RectTransform image_rect = message_window.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
 
-            GameObject obj2 = GameObject.Find("SpeakerWindow");
-            TextMeshProUGUI name_tag_text = obj2.transform.Find("Text").GetComponent<TextMeshProUGUI>();//mesForCalc
+            GameObject speaker_window = GameObject.Find("SpeakerWindow");
+            TextMeshProUGUI name_tag_text = speaker_window.transform.Find("Text").GetComponent<TextMeshProUGUI>();//mesForCalc
             RectTransform name_tag_text_rect = name_tag_text.GetComponent<RectTransform>();
-            RectTransform name_tag_image_rect = obj2.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
+            RectTransform name_tag_image_rect = speaker_window.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
 
 
             if (margint == 70 || margint == 120)
@@ -122,17 +122,17 @@ namespace MyApplication.Event
         }
 
         public static void SetFaceDispMode( bool is_face_on ) {
-            GameObject obj = GameObject.Find("MessageWindow");
-            RectTransform window_rect = obj.GetComponent<RectTransform>();
+            GameObject message_window = GameObject.Find("MessageWindow");
+            RectTransform window_rect = message_window.GetComponent<RectTransform>();
             MesWinSettingDataManager.MesWinData data = SingletonMonoBehaviour<MesWinSettingDataManager>.Instance.GetMesWinData(
                 SingletonMonoBehaviour<UserData>.Instance.LanguageIndex
                 , current_type);
 
-            RectTransform image_rect = obj.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
-            RectTransform text = obj.transform.Find("Text").GetComponent<TextMeshProUGUI>().GetComponent<RectTransform>();
-            text.sizeDelta = new Vector2( is_face_on ? data.text_width-200: data.text_width , data.text_height);
+            RectTransform image_rect = message_window.transform.Find("Image").GetComponent<Image>().GetComponent<RectTransform>();
+            RectTransform text_rect = message_window.transform.Find("Text").GetComponent<TextMeshProUGUI>().GetComponent<RectTransform>();
+            text_rect.sizeDelta = new Vector2( is_face_on ? data.text_width-200: data.text_width , data.text_height);
 
-            text.SetLocalPositionX(is_face_on? -100 : 0);
+            text_rect.SetLocalPositionX(is_face_on? -100 : 0);
 
             image_rect.sizeDelta = window_rect.sizeDelta;
             image_rect.position = window_rect.position;
