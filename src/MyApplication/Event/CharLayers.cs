@@ -115,9 +115,9 @@ namespace MyApplication.Event
 				return charadata.LastposX.Vector.x;
 			}
 
-			List<CharData> chars = getDispChars();
+			List<CharData> dispchars = getDispChars();
 			float idx = charadata.PosOrder;
-			return (int)(getCenterX(idx, chars.Count) - NovelUtil.base_resolution_x / 2.0f) + charadata.pose_data["base"].InitPos.x;
+			return (int)(getCenterX(idx, dispchars.Count) - NovelUtil.base_resolution_x / 2.0f) + charadata.pose_data["base"].InitPos.x;
 		}
 
 		public float getAlignedY(CharData charadata)
@@ -310,11 +310,11 @@ namespace MyApplication.Event
 			}
 			else if (pos == "center")
 			{
-				List<CharData> chars = getDispChars();
-				newposval = chars.Count / 2.0f;
+				List<CharData> dispchars = getDispChars();
+				newposval = dispchars.Count / 2.0f;
 
 				// 自身（キャラクター）は中央値に含められない。その調整
-				if (1.0f <= curposval && curposval <= chars.Count / 2.0f)
+				if (1.0f <= curposval && curposval <= dispchars.Count / 2.0f)
 				{
 					newposval += 0.6f;
 				}
