@@ -352,9 +352,9 @@ namespace MyApplication.Event
 					float newx = getCenterX(newposval, max);
 
 					// 合わせて、相対座標の修正を行う
-					Vector2 _pos = chara_data.Relpos;
-					_pos.x = (int)(curx - newx);
-					chara_data.Relpos = _pos;
+					Vector2 relpos = chara_data.Relpos;
+					relpos.x = (int)(curx - newx);
+					chara_data.Relpos = relpos;
 					return;
 				}
 				if (!float.TryParse(pos, out newposval))
