@@ -83,11 +83,11 @@ namespace MyApplication.Event
             CharaTrans(transtime_);
         }
 
-        public void CharaTrans(int align_time)
+        public void CharaTrans(int trans_time)
         {
             GameObject scene_root = GameObject.Find("NovelSceneRoot");
             NovelPageManager manager = scene_root.GetComponent<NovelPageManager>();
-            manager.RequestCrossFadeTransition(align_time/1000f);
+            manager.RequestCrossFadeTransition(trans_time/1000f);
         }
 
 
