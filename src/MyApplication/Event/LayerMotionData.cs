@@ -13,11 +13,11 @@ namespace MyApplication.Event
         private int loopX_ = -1;
         private int loopY_ = -1;
 
-        public void Init(string name , string lacate_x , string lacate_y , int loop , int loopX , int loopY )
+        public void Init(string name , string locate_x , string locate_y , int loop , int loopX , int loopY )
         {
             motion_name_ = name;
-            Parse(ref locate_x_, lacate_x);
-            Parse(ref locate_y_, lacate_y);
+            Parse(ref locate_x_, locate_x);
+            Parse(ref locate_y_, locate_y);
             loop_ = loop;
             loopX_ = loopX;
             loopY_ = loopY;
