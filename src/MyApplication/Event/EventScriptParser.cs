@@ -3390,8 +3390,8 @@ namespace MyApplication.Event
 				script.Title = name;
 
 				if( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE) && script.autosave_disabled == false ) {
-					var script_tag = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
-					while( script_tag.IsSaving ) {
+					var novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
+					while( novel_scene_main.IsSaving ) {
 						yield return null;
 					}
 
