@@ -193,9 +193,9 @@ namespace MyApplication.Event
 
 			// 改行対応
 			if( message_log_[message_log_.Count-1].IndexOf('\n') != -1 ) {
-				string[] array = message_log_[message_log_.Count-1].Split( new char[]{'\n'});
+				string[] lines = message_log_[message_log_.Count-1].Split( new char[]{'\n'});
 				message_log_.RemoveAt( message_log_.Count-1 );
-				foreach( var elem in array ) {
+				foreach( var elem in lines ) {
 					AddLogTextNewline();
 					AddLogText( elem );
 				}
@@ -294,22 +294,22 @@ namespace MyApplication.Event
 		private static string [] getParamArray( string str, bool clear_space = true )
 		{
 			if( str.IndexOf("\"") != -1 ) {
-				string[] array = str.Split( '\"' );
+				string[] parts = str.Split( '\"' );
 				str = "";
-				for( int i=0; i < array.Length; ++i ) {
+				for( int i=0; i < parts.Length; ++i ) {
 					if( ( i % 2 ) == 1 ) {
 						if( clear_space == false ) {
-							array[i] = array[i].Replace(" ", "@");
+							parts[i] = parts[i].Replace(" ", "@");
 						}
 						else {
-							array[i] = array[i].Replace(" ", "");
+							parts[i] = parts[i].Replace(" ", "");
 						}
 					}
-					if( array[i] == "" ) {
+					if( parts[i] == "" ) {
 						str += "  ";
 					}
 					else {
-						str += array[i];
+						str += parts[i];
 					}
 				}
 			}
@@ -1238,11 +1238,11 @@ namespace MyApplication.Event
 			}
 			public void getParamVector2( ref Vector2 out_data, string str, string param_name )
 			{
-				var array = getParam(str, param_name).Replace("\"","").Split(',');
+				var components = getParam(str, param_name).Replace("\"","").Split(',');
 				int count = 0;
-				foreach( var conponent in array ) {
+				foreach( var component in components ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
+					if( float.TryParse( component, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
@@ -1250,11 +1250,11 @@ namespace MyApplication.Event
 			}
 			public void getParamVector4( ref Vector4 out_data, string str, string param_name )
 			{
-				var array = getParam(str, param_name).Replace("\"","").Split(',');
+				var components = getParam(str, param_name).Replace("\"","").Split(',');
 				int count = 0;
-				foreach( var conponent in array ) {
+				foreach( var component in components ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
+					if( float.TryParse( component, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
