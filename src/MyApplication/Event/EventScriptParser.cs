@@ -716,7 +716,7 @@ namespace MyApplication.Event
 
 			if( is_command == false ) {
 				if( command != "" ) {
-					list.Enqueue( (CommandBase) new MessageCommand( command ) );
+					list.Enqueue( new MessageCommand( command ) );
 				}
 				return;
 			}
@@ -1533,9 +1533,9 @@ namespace MyApplication.Event
 			public AddChoiceTimerCommand( string str )
 			{
 				jump_target = getParam(str, "target", true);
-				int _time = 0;
-				getParamInt(ref _time, str, "time" );
-				time = (float) _time / 1000f;
+				int time_ms = 0;
+				getParamInt(ref time_ms, str, "time" );
+				time = time_ms / 1000f;
 			}
 			public override IEnumerator exec( EventScriptParser script )
 			{
