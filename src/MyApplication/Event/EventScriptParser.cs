@@ -1172,7 +1172,7 @@ namespace MyApplication.Event
 				speaker_name_log_reserve_flag = false;
 				if( speaker_name != "" ) {
 					AddLogTextNewline(true);
-					if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == 0 ) {
+					if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.JP ) {
 						AddLogText("－ "+speaker_name+" －");
 					}
 					else {
@@ -3449,7 +3449,7 @@ namespace MyApplication.Event
 					}
 					_name = name;
 				}
-				if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == 0 ) {
+				if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.JP ) {
 					script.AddLogText("－ "+_name+" －");
 				}
 				else {
