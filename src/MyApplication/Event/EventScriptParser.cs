@@ -1340,7 +1340,7 @@ namespace MyApplication.Event
 					foreach( var moji in disp_text ) {
 						if( moji != '…') {
 							all_moji = false;
-							break;;
+							break;
 						}
 					}
 					if( all_moji ) {
