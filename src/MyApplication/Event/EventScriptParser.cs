@@ -282,7 +282,6 @@ namespace MyApplication.Event
 			foreach( var param in getParamArray( str, clear_space )) {
 				if( param.IndexOf('=') != -1 ) {
 					string name = param.Substring(0, param.IndexOf('='));
-					string value = param.Substring( param.IndexOf('=') + 1,param.Length - param.IndexOf('=') -1);
 					if( param_name == name ) {
 						return true;
 					}
@@ -704,7 +703,6 @@ namespace MyApplication.Event
 					macro_list_[making_macro_name] += command;
 				}
 				else {
-					string name = GetCommandName(command);
 					if( GetCommandName(command) =="endmacro" ) {
 						is_macro_mode = false;
 						return;
@@ -2352,7 +2350,6 @@ namespace MyApplication.Event
 			public override void exec_on_skip( EventScriptParser script  )
 			{
 				EvalFunction.EvalSubstitute( exp, ref script.value_list, (string name, int value) => {
-					var pos = name.IndexOf(FLAG_PREFIX);
 					if( name.IndexOf("sf.") == 0 ) {
 						SingletonMonoBehaviour<UserData>.Instance.SetNovelFlag(name, value);
 						SingletonMonoBehaviour<UserData>.Instance.SaveSystemData();
@@ -2811,7 +2808,6 @@ namespace MyApplication.Event
 			{
 				if( method == "universal") {
 					Texture ruleTexture = (Texture) SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetData("ui_images", rule);
-					float t = time/1000f;
 
 					NovelPageManager page_manager = GameObject.Find("NovelSceneRoot" ).GetComponent<NovelPageManager>();
 					page_manager.RequestUniversalTransition( ruleTexture, time/1000f, vague/256f /2 );
