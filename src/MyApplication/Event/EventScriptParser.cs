@@ -193,9 +193,9 @@ namespace MyApplication.Event
 
 			// 改行対応
 			if( message_log_[message_log_.Count-1].IndexOf('\n') != -1 ) {
-				string[] array = message_log_[message_log_.Count-1].Split( new char[]{'\n'});
+				string[] lines = message_log_[message_log_.Count-1].Split( new char[]{'\n'});
 				message_log_.RemoveAt( message_log_.Count-1 );
-				foreach( var elem in array ) {
+				foreach( var elem in lines ) {
 					AddLogTextNewline();
 					AddLogText( elem );
 				}
@@ -282,7 +282,6 @@ namespace MyApplication.Event
 			foreach( var param in getParamArray( str, clear_space )) {
 				if( param.IndexOf('=') != -1 ) {
 					string name = param.Substring(0, param.IndexOf('='));
-					string value = param.Substring( param.IndexOf('=') + 1,param.Length - param.IndexOf('=') -1);
 					if( param_name == name ) {
 						return true;
 					}
@@ -294,22 +293,22 @@ namespace MyApplication.Event
 		private static string [] getParamArray( string str, bool clear_space = true )
 		{
 			if( str.IndexOf("\"") != -1 ) {
-				string[] array = str.Split( '\"' );
+				string[] parts = str.Split( '\"' );
 				str = "";
-				for( int i=0; i < array.Length; ++i ) {
+				for( int i=0; i < parts.Length; ++i ) {
 					if( ( i % 2 ) == 1 ) {
 						if( clear_space == false ) {
-							array[i] = array[i].Replace(" ", "@");
+							parts[i] = parts[i].Replace(" ", "@");
 						}
 						else {
-							array[i] = array[i].Replace(" ", "");
+							parts[i] = parts[i].Replace(" ", "");
 						}
 					}
-					if( array[i] == "" ) {
+					if( parts[i] == "" ) {
 						str += "  ";
 					}
 					else {
-						str += array[i];
+						str += parts[i];
 					}
 				}
 			}
@@ -704,7 +703,6 @@ namespace MyApplication.Event
 					macro_list_[making_macro_name] += command;
 				}
 				else {
-					string name = GetCommandName(command);
 					if( GetCommandName(command) =="endmacro" ) {
 						is_macro_mode = false;
 						return;
@@ -716,7 +714,7 @@ namespace MyApplication.Event
 
 			if( is_command == false ) {
 				if( command != "" ) {
-					list.Enqueue( (CommandBase) new MessageCommand( command ) );
+					list.Enqueue( new MessageCommand( command ) );
 				}
 				return;
 			}
@@ -1172,7 +1170,7 @@ namespace MyApplication.Event
 				speaker_name_log_reserve_flag = false;
 				if( speaker_name != "" ) {
 					AddLogTextNewline(true);
-					if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == 0 ) {
+					if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.JP ) {
 						AddLogText("－ "+speaker_name+" －");
 					}
 					else {
@@ -1238,11 +1236,11 @@ namespace MyApplication.Event
 			}
 			public void getParamVector2( ref Vector2 out_data, string str, string param_name )
 			{
-				var array = getParam(str, param_name).Replace("\"","").Split(',');
+				var components = getParam(str, param_name).Replace("\"","").Split(',');
 				int count = 0;
-				foreach( var conponent in array ) {
+				foreach( var component in components ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
+					if( float.TryParse( component, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
@@ -1250,11 +1248,11 @@ namespace MyApplication.Event
 			}
 			public void getParamVector4( ref Vector4 out_data, string str, string param_name )
 			{
-				var array = getParam(str, param_name).Replace("\"","").Split(',');
+				var components = getParam(str, param_name).Replace("\"","").Split(',');
 				int count = 0;
-				foreach( var conponent in array ) {
+				foreach( var component in components ) {
 					float result = 0.0f;
-					if( float.TryParse( conponent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
+					if( float.TryParse( component, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result ) ) {
 						out_data[count] = result;
 					}
 					count++;
@@ -1340,7 +1338,7 @@ namespace MyApplication.Event
 					foreach( var moji in disp_text ) {
 						if( moji != '…') {
 							all_moji = false;
-							break;;
+							break;
 						}
 					}
 					if( all_moji ) {
@@ -1533,9 +1531,9 @@ namespace MyApplication.Event
 			public AddChoiceTimerCommand( string str )
 			{
 				jump_target = getParam(str, "target", true);
-				int _time = 0;
-				getParamInt(ref _time, str, "time" );
-				time = (float) _time / 1000f;
+				int time_ms = 0;
+				getParamInt(ref time_ms, str, "time" );
+				time = time_ms / 1000f;
 			}
 			public override IEnumerator exec( EventScriptParser script )
 			{
@@ -2352,7 +2350,6 @@ namespace MyApplication.Event
 			public override void exec_on_skip( EventScriptParser script  )
 			{
 				EvalFunction.EvalSubstitute( exp, ref script.value_list, (string name, int value) => {
-					var pos = name.IndexOf(FLAG_PREFIX);
 					if( name.IndexOf("sf.") == 0 ) {
 						SingletonMonoBehaviour<UserData>.Instance.SetNovelFlag(name, value);
 						SingletonMonoBehaviour<UserData>.Instance.SaveSystemData();
@@ -2811,7 +2808,6 @@ namespace MyApplication.Event
 			{
 				if( method == "universal") {
 					Texture ruleTexture = (Texture) SingletonMonoBehaviour<MyAssetBundleManager>.Instance.GetData("ui_images", rule);
-					float t = time/1000f;
 
 					NovelPageManager page_manager = GameObject.Find("NovelSceneRoot" ).GetComponent<NovelPageManager>();
 					page_manager.RequestUniversalTransition( ruleTexture, time/1000f, vague/256f /2 );
@@ -3390,8 +3386,8 @@ namespace MyApplication.Event
 				script.Title = name;
 
 				if( SingletonMonoBehaviour<UserData>.Instance.GetFlag(UserData.Flags.ENABLE_AUTO_SAVE_TITLE) && script.autosave_disabled == false ) {
-					var script_tag = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
-					while( script_tag.IsSaving ) {
+					var novel_scene_main = GameObject.Find("NovelSceneRoot").GetComponent<NovelSceneMain>();
+					while( novel_scene_main.IsSaving ) {
 						yield return null;
 					}
 
@@ -3449,7 +3445,7 @@ namespace MyApplication.Event
 					}
 					_name = name;
 				}
-				if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == 0 ) {
+				if(  SingletonMonoBehaviour<UserData>.Instance.LanguageIndex == (int)defs.LangIndex.JP ) {
 					script.AddLogText("－ "+_name+" －");
 				}
 				else {
